@@ -1,0 +1,12 @@
+using System.Windows;
+using System.Windows.Controls;
+
+
+
+namespace Synth{
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App : System.Windows.Application{
+    }
+}
