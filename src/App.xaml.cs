@@ -8,5 +8,10 @@ namespace Synth{
     /// Interaction logic for App.xaml
     /// </summary>
     public partial class App : System.Windows.Application{
+        protected override void OnStartup(StartupEventArgs e){
+            base.OnStartup(e);
+            MainWindow = new Window1();
+            MainWindow.Show();
+        }
     }
 }

@@ -1,6 +1,6 @@
 namespace Synth
 {
-    public partial class Window1 : System.Windows.Window, System.Windows.Markup.IComponentConnector
+    public partial class Window1 : System.Windows.Window
     {
 
         /// <summary>

@@ -9,11 +9,9 @@ using System.Net;
 using System.Collections.Generic;
 
 using System.Drawing;
-using WpfApplication1;
 
 using Microsoft.DirectX;
 using Microsoft.DirectX.DirectSound;
-using Keyboard;
 using System.Windows.Forms;
 using System.Diagnostics;
 using System.Windows.Resources;

@@ -15,7 +15,7 @@ namespace Synth
     using System.Windows.Markup;
     using System.Windows.Media;
 
-    public partial class Window1 : System.Windows.Window, IComponentConnector
+    public partial class Window1 : System.Windows.Window
     {
         /// <summary>
         /// Fills the copy dialog with note counts and instrument names for tracks 1..16 (index 0 is
@@ -223,7 +223,7 @@ namespace Synth
             // the synth.
             if (RunAll == 1)
             {
-                this.StopMelody();
+                StopMelody();
             }
             if (Running == 0)
             {
@@ -443,7 +443,7 @@ namespace Synth
                 // The track is reset before the preset loads, and the selection is written again
                 // after LoadSet, so SoundNummer and TrackSound always end up holding the chosen
                 // sound.
-                this.ResetTrack(Track);
+                ResetTrack(Track);
                 LoadSet(fileName);
                 SoundNummer[Track] = selected;
                 midi.TrackSound[Track] = SoundNummer[Track];
@@ -898,7 +898,7 @@ namespace Synth
         /// </summary>
         private void SetPoing()
         {
-            this.ResetTrack(Track);
+            ResetTrack(Track);
             Adsr.Attack[Track, 1] = 10;
             Adsr.Hold[Track, 1] = 0;
             Adsr.Decay[Track, 1] = 50;

@@ -630,7 +630,7 @@ namespace Synth
             // The release pitch is played at a fixed velocity of 100/127 (about 0.79). Tonh must
             // be a valid index into Note.
             Freq[1] = Note[Tonh];
-            this.TonDauer = TonDauer;
+            Window1.TonDauer = TonDauer;
             Velocity = 100.0 / 127.0;
             makeKlang(Track, Freq[1], TonDauer, 1);
             Polyphon(Track, SamplesSecond);

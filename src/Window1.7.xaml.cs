@@ -463,11 +463,8 @@ namespace Synth
 
         public partial class MakeKlang
         {
-            /// <summary>
-            /// Inside MakeKlang this hides Window1.NumSamples. The arrays below are sized from this
-            /// field, not from the outer 132300.
-            /// </summary>
-            private static int NumSamples;
+            // MakeKlang.NumSamples (Window1.12.xaml.cs) hides Window1.NumSamples. The arrays below are
+            // sized from it, not from the outer 132300.
             private float[] rechts = new float[NumSamples];
             private float[] links = new float[NumSamples];
             private double A;

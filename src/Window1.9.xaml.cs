@@ -114,7 +114,7 @@ namespace Synth {
 				try {
 					float a = 0f;
 					float b = a + 1f;
-					float xh = Window1.fi;
+					float xh = (float)Window1.fi;
 					int n = 1;
 					// Smoothing grows linearly over the note, with a rising from 0 to about 10 *
 					// Filter at the last sample. For Filter = 1 the end of the note uses y = (x +

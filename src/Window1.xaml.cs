@@ -8,7 +8,6 @@ using Microsoft.DirectX;
 using Microsoft.DirectX.DirectSound;
 using Microsoft.Win32;
 using System.Windows.Controls.Primitives;
-using Peak;
 using System.Windows.Shell;
 using System.Windows.Markup;
 using System.Diagnostics;

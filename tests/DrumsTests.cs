@@ -1,0 +1,23 @@
+using System.IO;
+using Xunit;
+
+namespace Synth.Tests
+{
+    public class DrumsTests
+    {
+        static readonly string Ordner = Path.Combine(WavDatei.Documents, "MusikLabor", "Waves", "Drums");
+
+        [Fact]
+        public void LaedtDieDrumSamplesAusDemDrumsOrdner()
+        {
+            WavDatei.Schreibe(Path.Combine(Ordner, "036 Rock Kick.wav"), new short[] { 100, -200, 300 });
+
+            Drums drums = new Drums();
+
+            Assert.Equal(new short[] { 100, -200, 300, 0 },
+                new[] { drums.ReDrum[1, 0], drums.ReDrum[1, 1], drums.ReDrum[1, 2], drums.ReDrum[1, 3] });
+            Assert.Equal(-200, drums.LiDrum[1, 1]);
+            Assert.Equal("036 Rock Kick", drums.Drumname[36]);
+        }
+    }
+}
