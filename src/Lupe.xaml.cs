@@ -238,6 +238,7 @@ namespace Synth
             // Slider values 0..50 map to Mas 1..32.
             Mas = (int)(sliderScale.Value * 32.0 / 50.0);
             if (Mas < 1) Mas = 1;
+            if (Start > Window1.Samples - 1 - Mas * 800) Start = Window1.Samples - 1 - Mas * 800;
             zeichneWave();
             zeichneEnv();
             zeichneLupe();
@@ -354,6 +355,7 @@ namespace Synth
             // redraw.
             double faktor = (double) p.X / bmp_h;
             Start = (int) (faktor * 88200);
+            if (Start > Window1.Samples - 1 - Mas * 800) Start = Window1.Samples - 1 - Mas * 800;
             zeichneEnv();
         }
 

@@ -1068,7 +1068,7 @@ namespace Synth
             // Reached only for values in 100..200 other than 101, 102 and 103.
             for (int i = 1; i <= 16; i++)
             {
-                Wellenform[Track, 1] = 1;
+                Wellenform[Track, i] = 1;
             }
             
             Wellenform[Track, 0] = 0;

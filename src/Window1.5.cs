@@ -196,9 +196,9 @@ public partial class Window1 : System.Windows.Window
 	      stop++;
 	    }
 	    //------
-	    for (z = 0; z <= 2000; z++)
+	    for (z = 0; z <= LupenDauer; z++)
 	    {
-	      // The oscillator display gets the first 2001 samples, even after a failure.
+	      // The oscillator display gets samples 0 to LupenDauer, even after a failure.
 	      oszillator[z] = mono[z];
 	    }
             //--------------

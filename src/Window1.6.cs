@@ -357,7 +357,7 @@ namespace Synth {
                             case 13: Saw(t, FH, i, SampleDauer); break;
                             case 15: Break(t, FH, i, SampleDauer); break;
                             case 16: FMOdd(t, FH, i, SampleDauer); break;
-                            case 17: Quarter(t, FH, n, SampleDauer); break;
+                            case 17: Quarter(t, FH, i, SampleDauer); break;
                             case 19: RingEven(t, FH, i, SampleDauer); break;
                             case 30: makeNoise(t, FH, i, SampleDauer); break;
                             case 301: makeWave(t, FH, i, SampleDauer); break;
@@ -372,9 +372,9 @@ namespace Synth {
 
                             case 501: makeWavetableKlang(t, FH, i, SampleDauer); break;
                             case 502: makeWavetableKlang2(t, FH, i, SampleDauer); break;
-                            case 505: makeWavetableKlang5(t, FH, n, SampleDauer); break;
-                            case 520: makeWavetableKlang20(t, FH, n, SampleDauer); break;
-                            case 801: makeSPK(t, F1, n, SampleDauer); break;
+                            case 505: makeWavetableKlang5(t, FH, i, SampleDauer); break;
+                            case 520: makeWavetableKlang20(t, FH, i, SampleDauer); break;
+                            case 801: makeSPK(t, FH, i, SampleDauer); break;
 
                         }
                         TuneWave(t, FH, SampleDauer, i);

@@ -90,7 +90,7 @@ namespace Synth
         public static string LatenzInfo = ""; 
         public static int Latenz = 0;
         public static string InfoPhaser = "";
-        private static float[, ,] Wavetable = new float[17, 9, 402];
+        private static float[, ,] Wavetable = new float[17, 21, 402];
         private static int[] NumWTB=new int[17];
         private static int WTBIndex = 0;
         private static float[,] Wtb = new float[21, 2205];

@@ -510,11 +510,11 @@ namespace Synth {
 					double[] d = new double[6];
 					float alphafaktor2 = (float)(Window1.Alphafaktor / SampleDauer);
 
-					d[1] = Window1.Phaser1[Window1.Track];
-					d[2] = Window1.Phaser2[Window1.Track];
-					d[3] = Window1.Phaser3[Window1.Track];
-					d[4] = Window1.Phaser4[Window1.Track];
-					d[5] = Window1.Phaser5[Window1.Track];
+					d[1] = Window1.Phaser1[t];
+					d[2] = Window1.Phaser2[t];
+					d[3] = Window1.Phaser3[t];
+					d[4] = Window1.Phaser4[t];
+					d[5] = Window1.Phaser5[t];
 
 					for (n = 0; n <= SampleDauer; n++) {
 						Window1.kopie[n] = Window1.mono[n];
@@ -610,13 +610,13 @@ namespace Synth {
 						}
 					}
 
-					mlt = (float)(Window1.PhaserMul[Window1.Track] * Window1.alpha[t, 7, 0]);
+					mlt = (float)(Window1.PhaserMul[t] * Window1.alpha[t, 7, 0]);
 					float a0 = (1f - mlt) * 2f;
 					for (n = 0; n <= SampleDauer; n++) {
 						if (n % 100 == 0) {
 							// Every 100 samples the mix weight moves halfway toward the current
 							// envelope value, which smooths sudden envelope steps.
-							mlt = (mlt + (float)(Window1.PhaserMul[Window1.Track] * Window1.alpha[t, 7, (int)(alphafaktor2 * n)])) / 2f;
+							mlt = (mlt + (float)(Window1.PhaserMul[t] * Window1.alpha[t, 7, (int)(alphafaktor2 * n)])) / 2f;
 							a0 = (1f - mlt) * 2f;
 						}
 						Window1.mono[n] = mlt * Window1.mono[n] + (1f - mlt) + a0 * Window1.kopie[n];
@@ -660,11 +660,11 @@ namespace Synth {
 					double[] d = new double[6];
 					float alphafaktor2 = (float)(Window1.Alphafaktor / SampleDauer);
 
-					d[1] = 10 * Window1.Phaser1[Window1.Track];
-					d[2] = 10 * Window1.Phaser2[Window1.Track];
-					d[3] = 10 * Window1.Phaser3[Window1.Track];
-					d[4] = 10 * Window1.Phaser4[Window1.Track];
-					d[5] = 10 * Window1.Phaser5[Window1.Track];
+					d[1] = 10 * Window1.Phaser1[t];
+					d[2] = 10 * Window1.Phaser2[t];
+					d[3] = 10 * Window1.Phaser3[t];
+					d[4] = 10 * Window1.Phaser4[t];
+					d[5] = 10 * Window1.Phaser5[t];
 
 					for (n = 0; n <= SampleDauer; n++) {
 						Window1.kopie[n] = Window1.mono[n];
@@ -753,11 +753,11 @@ namespace Synth {
 						}
 					}
 
-					mlt = (float)(Window1.PhaseAdd[Window1.Track] * Window1.alpha[t, 7, 0]);
+					mlt = (float)(Window1.PhaseAdd[t] * Window1.alpha[t, 7, 0]);
 					float a0 = 2f * (1f - mlt);
 					for (n = 0; n <= SampleDauer; n++) {
 						if (n % 100 == 0) {
-							mlt = (mlt + (float)(Window1.PhaseAdd[Window1.Track] * Window1.alpha[t, 7, (int)(alphafaktor2 * n)])) / 2f;
+							mlt = (mlt + (float)(Window1.PhaseAdd[t] * Window1.alpha[t, 7, (int)(alphafaktor2 * n)])) / 2f;
 							a0 = (1f - mlt) * 2f;
 						}
 						Window1.mono[n] = mlt * Window1.mono[n] + (1f - mlt) + a0 * Window1.kopie[n];

@@ -498,11 +498,11 @@ namespace Synth
 
             for (int i = 0; i <= 4; i++)
             {
-                ResetAlpha(t, i);
+                ResetAlpha(Track, i);
             }
             for (int i = 5; i <= 8; i++)
             {
-                SetAlpha(t, i);
+                SetAlpha(Track, i);
             }
             for (int it = 1; it <= 12; it++)
             {
