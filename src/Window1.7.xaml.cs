@@ -223,7 +223,7 @@ namespace Synth
         // Parameter für Audioausgabe
 
         public static short[] sam = new short[2 * Samples];
-        public static int[] pia = new int[Samples];
+        public static short[] pia = new short[2 * Samples];
         public static int[,] piano = new int[9, SamplesSecond+1];
 
         public static double[] frei = new double[1000];

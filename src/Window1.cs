@@ -610,21 +610,21 @@ long[] ZeitSum=new long [33];
       for (Pos0 = 0; Pos0 <= 44100; Pos0++) {
           // Resamples by linear interpolation. Because Pos1 < 44100, Pos1 + 1 never passes index
           // 44100; samples past the source are zero.
-          Pos1 = (int)(Fak * Pos0); if (Pos1 < 44100) { pia[Pos0] = (short)(piano[JJ, Pos1] + (piano[JJ, Pos1 + 1] - piano[JJ, Pos1]) * (Fak * Pos0 - Pos1)); }
-          else pia[Pos0] = 0;
+          Pos1 = (int)(Fak * Pos0); if (Pos1 < 44100) { pia[2 * Pos0] = pia[2 * Pos0 + 1] = (short)(piano[JJ, Pos1] + (piano[JJ, Pos1 + 1] - piano[JJ, Pos1]) * (Fak * Pos0 - Pos1)); }
+          else pia[2 * Pos0] = pia[2 * Pos0 + 1] = 0;
       }
 
       double w = 0;
       // Fades the last 5000 samples of the tone linearly, from 1 at 39100 down to 0 at 44100.
       for (Pos0 = 39100; Pos0 <= 44100; Pos0++) {
-          w = 1 - (Pos0 - 39100) / 5000.0; pia[Pos0] = (short)(pia[Pos0] * w);
+          w = 1 - (Pos0 - 39100) / 5000.0; pia[2 * Pos0] = pia[2 * Pos0 + 1] = (short)(pia[2 * Pos0] * w);
 
 
       }
       // Clears the second half so that the buffer written with EntireBuffer holds silence after
-      // the tone. pia needs at least 88200 entries.
+      // the tone. pia holds right and left as 16-bit pairs, so it needs 2 * 88200 entries.
       for (Pos0 = 44100; Pos0 < 88200; Pos0++) {
-          pia[Pos0] = 0;
+          pia[2 * Pos0] = pia[2 * Pos0 + 1] = 0;
       }
 
       TimeSpan EndTime = new TimeSpan();
@@ -659,9 +659,9 @@ long[] ZeitSum=new long [33];
           return;
       }
 
-      // Renders registers 1..5 at 110·2^(Register−1), that is 110, 220, 440, 880 and 1760 Hz, each
-      // lasting 1000 ms.
-      for (int Register = 1; Register < 6; Register++) {
+      // Renders registers 1..6 at 110·2^(Register−1), that is 110, 220, 440, 880, 1760 and 3520
+      // Hz, each lasting 1000 ms.
+      for (int Register = 1; Register <= 6; Register++) {
           double F = Freq[1] = (System.Math.Pow(2, Register - 1)) * 110;
           TonDauer = 1000;
           makeKlang(Track, F, 1000, 1);
