@@ -16,8 +16,8 @@ namespace Synth
         public string[] Drumname = new string[128];
         private string Homepath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\MusikLabor\\Waves\\Drums\\";
         /// <summary>
-        /// Slot i of ReDrum and LiDrum holds the sample for drum key 35 + i. Only slots 0 to 44
-        /// (keys 35 to 79) are loaded, each up to 44100 samples per channel.
+        /// Slot i of ReDrum and LiDrum holds the sample for drum key 35 + i. Slots 0 to 46
+        /// (keys 35 to 81) are loaded, each up to 44100 samples per channel.
         /// </summary>
         public short[,] ReDrum = new short[50, 44101];
         public short[,] LiDrum = new short[50, 44101];
@@ -123,7 +123,7 @@ namespace Synth
             Note[77] = 698.456;
             Note[78] = 739.989;
             Note[79] = 783.991;
-            Note[80] = 839.609;
+            Note[80] = 830.609;
             Note[81] = 880.000;
         }
 
@@ -131,11 +131,11 @@ namespace Synth
         public int GetIndex(double F)
         {
             int i = 0;
-            for (int j = 35; j < 81; j++)
+            for (int j = 35; j <= 81; j++)
             {
                 // Whole-Hz comparison. F = 103.9 truncates to 103, which is below 103.826, so key
-                // 44 is chosen and 9 is returned.
-                if (Note[j] > (int)F)
+                // 44 is chosen and 9 is returned; F = 110 gives key 45 and 10.
+                if (Note[j] >= (int)F)
                 {
                     i = j;
                     break;
@@ -153,40 +153,22 @@ namespace Synth
         // =============================================================================
         public void GetMono(double F, out float[] mono)
         {
-            int i = 0;
+            int i = GetIndex(F);
             int j;
             // Only the first 44100 elements are filled; the last stays 0. Only the ReDrum channel
             // is used.
             mono = new float[44101];
-            // Note[0..34] are 0 and never exceed a non-negative F, so only keys 35 to 44 can
-            // match. The key number itself is used as the slot index, and no match leaves slot 0.
-            for (j = 0; j < 45; j++)
-            {
-                if (Note[j] > (int)F)
-                {
-                    i = j;
-                    break;
-                }
-            }
             for (j = 0; j < 44100; j++)
                 mono[j] = (float)ReDrum[i, j];
         }
         // =============================================================================
         public void GetStereo(double F, out short[] re, out short[] li)
         {
-            int i = 0;
+            int i = GetIndex(F);
             int j;
             // Same search and slot choice as GetMono, but both channels are copied.
             re = new short[44101];
             li = new short[44101];
-            for (j = 0; j < 45; j++)
-            {
-                if (Note[j] > (int)F)
-                {
-                    i = j;
-                    break;
-                }
-            }
             for (j = 0; j < 44100; j++)
             {
                 re[j] = ReDrum[i, j];
@@ -202,7 +184,7 @@ namespace Synth
             int chunkSz, Channels, wBits = 16, data_start, numByte;
             int x = 0;
 
-            for (i = 0; i < 45; i++)
+            for (i = 0; i < 47; i++)
             {
                 strPfad = Homepath + Drumname[35 + i] + ".wav";
                 try

@@ -19,5 +19,18 @@ namespace Synth.Tests
             Assert.Equal(-200, drums.LiDrum[1, 1]);
             Assert.Equal("036 Rock Kick", drums.Drumname[36]);
         }
+
+        [Fact]
+        public void JederTonSpieltSeineEigeneTrommel()
+        {
+            WavDatei.Schreibe(Path.Combine(Ordner, "081 Open Triangle.wav"), new short[] { 81 });
+
+            Drums drums = new Drums();
+            short[] re, li;
+            drums.GetStereo(880, out re, out li);
+
+            Assert.Equal(81, re[0]);
+            Assert.Equal(10, drums.GetIndex(110));
+        }
     }
 }
