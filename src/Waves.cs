@@ -131,9 +131,8 @@ namespace Synth {
                  string file =  Homepath + "Waves\\" + Dir + "\\" + Sam + ".wav";
                  // Soundname is set before reading, so it changes even if loading fails.
                  Soundname[Track] = Sam; 
-                 // WaveRead reports failure through its return value, which is not checked here,
-                 // so rtn is 1 unless an exception escapes.
-                 WaveRead(file); 
+                 // A failed WaveRead returns -1 at once, so the caller loads its fallback.
+                 if (WaveRead(file) != 1) return (-1);
                  Fourieranalyse(); 
                  rtn = 1;
             }
