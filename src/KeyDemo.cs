@@ -8,7 +8,7 @@ namespace Synth
     {
        
         /// <summary>
-        /// Has no behaviour of its own; its XAML holds one empty label.
+        /// Has no behaviour of its own; its XAML holds the demo notice.
         /// </summary>
         public KeyDemo()
         {
