@@ -1201,7 +1201,7 @@ namespace Synth
         private void bResetOber_Click(object sender, RoutedEventArgs e)
         {
             ResetObert(Track);
-            Oberton = 0;
+            Oberton = 1;
             SetzeEinstellungen(1);
 
         }

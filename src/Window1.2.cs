@@ -707,7 +707,7 @@ namespace Synth
                 // Clears the wave sample flag of the current track before the project is loaded.
                 WaveSample[Track] = 0;
                 LoadProjekt(projektDialog.FileName);
-                Oberton = 0;
+                Oberton = 1;
                 txOberton.Text = "1";
             }
             // Runs even when the dialog was cancelled, which clears the play flags.

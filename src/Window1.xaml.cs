@@ -166,10 +166,12 @@ namespace Synth
         /// <summary>
         /// Loads the settings of Track and partial Oberton into the controls, then rebuilds the
         /// preview and the drawings. An exception stops this silently and leaves the later controls
-        /// unchanged.
+        /// unchanged. The static Oberton follows the partial shown, so the slider handlers fired
+        /// here write each value back to that partial only.
         /// </summary>
         private void SetzeEinstellungen(int Oberton)
         {
+            Window1.Oberton = Oberton;
             try
             {
                 sliderVol.Value = 100.0 * Vol[Track, Oberton];
