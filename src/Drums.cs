@@ -441,9 +441,9 @@ namespace Synth
                 listQuelle.Items.Add(LQuelle[t]);
                 listZiel.Items.Add(LZiel[t]);
             }
-            listQuelle.SelectedIndex = Quelle;
+            listQuelle.SelectedIndex = Quelle - 1;
             listQuelle.SelectedItem = Quelle;
-            listZiel.SelectedIndex = Ziel;
+            listZiel.SelectedIndex = Ziel - 1;
             listQuelle.SelectedItem = Quelle;
         }
 
@@ -505,7 +505,7 @@ namespace Synth
     {
         public int t;
         /// <summary>
-        /// Here tracks are indexed 0 to 15, and index 16 is never shown.
+        /// Here tracks are indexed 0 to 16.
         /// </summary>
         public int[] Num = new int[17];
         public string[] Instrument = new string[17];
@@ -520,7 +520,7 @@ namespace Synth
             comboTrack.Background = System.Windows.Media.Brushes.LightBlue;
             comboTrack.Visibility = Visibility.Visible;
             string Auswahl;
-            for (int k = 0; k < 16; k++)            
+            for (int k = 0; k <= 16; k++)            
             {                
                 Auswahl = "   " + k.ToString("d2") + "    " + Num[k].ToString("d4");
                 // The instrument name is shown only for tracks with a number above 0.

@@ -1024,6 +1024,7 @@ namespace Synth
             string outpath = uePath + Name;
             try
             {
+                System.IO.Directory.CreateDirectory(uePath);
                 if (!System.IO.File.Exists(outpath))
                 {
                     System.IO.File.Copy(openFileDialog1.FileName, outpath);
@@ -1044,8 +1045,8 @@ namespace Synth
         public void LoadMidi(string MidiFile)
         {
             string uePath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Keyboard\\Midi\\";
-            string Midiname = uePath + MidiFile;
-            MidiName = MidiFileName = MidiFile.Substring(0, MidiFile.Length - 4);
+            string Midiname = System.IO.Path.Combine(uePath, MidiFile);
+            MidiName = MidiFileName = System.IO.Path.GetFileName(MidiFile.Substring(0, MidiFile.Length - 4));
             Init();
             OpenMidi(Midiname);
         }
