@@ -584,8 +584,8 @@ namespace Synth
                 p2 = name.IndexOf('.');
                 // Removes 4 characters from the dot, so "song.wav" becomes "song".
                 if (p2 > 1) txProject.Text = name.Remove(p2, 4);
-                // The path played is the Out folder plus the chosen file name only.
-                ordner += waveDialog.SafeFileName;
+                // The chosen file is played, whatever folder it is in.
+                ordner = waveDialog.FileName;
             }
             else
                 return;
@@ -626,6 +626,8 @@ namespace Synth
             string filename = txMIDI.Text;
             if (txProject.Text.Length > 0)
                 filename = txProject.Text;
+            // A playing song shares the render buffers, so it is stopped first.
+            StopMelody();
             SaveWaveClick(filename);
         }
 
@@ -651,6 +653,7 @@ namespace Synth
                 // Running is set before the render thread starts, so a second click is ignored by
                 // the check at the top.
                 Running = 1;
+                SpeicherTrack = 0;
                 SaveWaveFileName = filename;
                 SaveWave = new Thread(SaveWaveFile);
                 SaveWave.Start();
@@ -740,13 +743,13 @@ namespace Synth
 
                 TesteTracks();
                 // LoadProjekt reads this count to know how many sound blocks follow, so it must
-                // match the SaveSound loop below.
+                // match the SaveSound loop below; a count of 0 (no notes) stands for 16 blocks.
                 sw.WriteLine(Bis);
                 sw.WriteLine(Tempo);
 
                 sw.WriteLine(txAutor.Text);
 
-                for (int i = 1; i <= Bis; i++)
+                for (int i = 1; i <= (Bis == 0 ? 16 : Bis); i++)
                     SaveSound(sw, i);
 
                 // Format 2 appends, for each track, the event count, the note count, the program

@@ -1177,8 +1177,10 @@ namespace Synth
         {
             try
             {
-                // A parse failure, such as an emptied box, leaves Tempo unchanged.
-                Tempo = int.Parse(txTempo.Text);
+                // A parse failure, such as an emptied box, or a tempo outside 30..300 leaves Tempo
+                // unchanged.
+                int t = int.Parse(txTempo.Text);
+                if (t >= 30 && t <= 300) Tempo = t;
             }
             catch
             {

@@ -867,7 +867,7 @@ namespace Synth
         }
         private void txAutor_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
         {
-            Autor = txAutor.Text;
+            Autor = Copyright = txAutor.Text;
         }
     }
 }
