@@ -112,7 +112,7 @@ namespace Synth
                         {
                             Alpha[t, k, i] = Convert.ToDouble(sr.ReadLine());
                         }
-                        CalAlpha(t, i);
+                        CalAlpha(t, k);
                     }
                 }
                 catch (Exception)

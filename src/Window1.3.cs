@@ -264,6 +264,7 @@ namespace Synth
                         Wave.Wavefile[b, t] = WaveName[t, b];
                         if (WaveName[t, b].Length > 0)
                         {
+                            Wave.Track = t;
                             Wave.LoadWTB(t, WaveName[t, b]);
                             float ww = 0;
                             // Scales so the largest positive value becomes 1. With a peak of 0.5
@@ -733,7 +734,7 @@ namespace Synth
             DelayEnv[t] = Delay[t] / 2;
             Delay[t] = 0;
             SetAlphaLevel(t, 5, 0.2);
-            SetAlphaLevel(Track, 7, 1);
+            SetAlphaLevel(t, 7, 1);
             PhaseAdd[t] = 0;
             Phaser1[t] = 0.1;
             Phaser2[t] = 0.24;
