@@ -112,7 +112,7 @@ namespace Synth
                         {
                             Alpha[t, k, i] = Convert.ToDouble(sr.ReadLine());
                         }
-                        CalAlpha(t, i);
+                        CalAlpha(t, k);
                     }
                 }
                 catch (Exception)
@@ -1109,8 +1109,8 @@ namespace Synth
              t.Visibility = Visibility.Visible;
              t.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 
-            // The dialog lists tracks 0..15.
-            for (i = 0; i < 16; i++)
+            // The dialog lists tracks 0..16.
+            for (i = 0; i <= 16; i++)
             {
                 t.Num[i] = midi.NumNotes[i];
                 t.Instrument[i] = midi.SoundName[i];
