@@ -259,8 +259,9 @@ namespace Synth
             int i, j;
             string s, t;
 
-            // The folder must already exist. FileMode.Create replaces an existing file.
+            // The folder is created when missing. FileMode.Create replaces an existing file.
             string filename = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\MusikLabor\\" + Dir + "\\" + Filename + ".spk";
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\MusikLabor\\" + Dir);
             FileStream fs = new FileStream(filename, FileMode.Create, FileAccess.Write);
             BinaryWriter bw = new BinaryWriter(fs);
 
