@@ -301,6 +301,7 @@ namespace Synth
             midiInGetDevCaps(deviceNo, out caps, capSize);
             MidiInName = caps.ProductName;
 
+            midiInClose(hMidiIn);
             if (deviceNo >= 0) InitInput();
 
         }

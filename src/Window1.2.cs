@@ -267,6 +267,7 @@ namespace Synth
 
         private void MidiEinstellung()
         {
+            midi.DeviceDetails();
         }
 
         /// <summary>

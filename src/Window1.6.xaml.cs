@@ -210,6 +210,15 @@ namespace Synth
         internal Wpf.Button bSeqHelp;
         internal Wpf.Button bRecord;
 
+        internal Wpf.Button bExp;
+        internal Wpf.Button bExport;
+        internal Wpf.Button bExpSpk;
+        internal Wpf.Button bEffReset;
+        internal Wpf.Button bMHard1;
+        internal Wpf.Button bADSR;
+        internal Wpf.Button bMidiIn;
+        internal Wpf.Button bKeyboard;
+
         /// <summary>
         /// Adds the element to the panel and returns it typed as T, so a field can be assigned and
         /// wired to its handlers in one statement. WPF throws if the element already has another
@@ -527,7 +536,7 @@ namespace Synth
             bTrack = Place(track, new Wpf.Button());
             bTrack.Click += bTrack_Click;
             bTrack.MouseDoubleClick += bTrack_MouseDoubleClick;
-            bTrack.MouseRightButtonDown += bTrack_MouseRightButtonDown_1;
+            bTrack.MouseRightButtonDown += bTrack_MouseRightButtonDown;
             bSound = Place(track, new Wpf.Button());
             bSound.Click += bSound_Click;
 
@@ -636,6 +645,35 @@ namespace Synth
             bSeqHelp.Click += bSeqHelp_Click;
             bRecord = Place(seq, new Wpf.Button());
             bRecord.Click += bRecord_Click;
+
+            // Exports, editor windows and loop dialog, each in its group
+            bExp = Place(files, new Wpf.Button());
+            bExp.Content = "Ton WAV";
+            bExp.Click += bExp_Click;
+            bExport = Place(files, new Wpf.Button());
+            bExport.Content = "Ton Stereo";
+            bExport.Click += bExport_Click;
+            bExpSpk = Place(files, new Wpf.Button());
+            bExpSpk.Content = "Sample Pack";
+            bExpSpk.Click += bExpSpk_Click;
+            bExpSpk.MouseRightButtonDown += bExpSpk_MouseRightButtonDown;
+            bEffReset = Place(effekte, new Wpf.Button());
+            bEffReset.Content = "Effekte Reset";
+            bEffReset.Click += bEffReset_Click;
+            bMHard1 = Place(obertone, new Wpf.Button());
+            bMHard1.Content = "Hard";
+            bMHard1.PreviewMouseLeftButtonDown += bMHard1_MouseLeftButtonDown;
+            bADSR = Place(adsr, new Wpf.Button());
+            bADSR.Content = "ADSR Editor";
+            bADSR.Click += (s, e) => CallADSR(Oberton);
+            bMidiIn = Place(settings, new Wpf.Button());
+            bMidiIn.Content = "MIDI In";
+            bMidiIn.Click += (s, e) => MidiEinstellung();
+            bKeyboard = Place(track, new Wpf.Button());
+            bKeyboard.Content = "Keyboard";
+            bKeyboard.Click += (s, e) => new Keyboard { Trackvorgabe = Track }.Show();
+            bLoop.MouseDoubleClick += bLoop_MouseDoubleClick;
+            bLoop.MouseRightButtonDown += bLoop_MouseRightButtonDown;
         }
     }
 }
