@@ -167,8 +167,8 @@ namespace Synth
                 case MidiInMes.Data:
 
                     raw = MidiEvent.FromRawMessage(messageParameter1.ToInt32());
-                    if (raw >= 128 & raw < 143) { raw = 128; }
-                    if (raw >= 144 & raw < 159) { raw = 144; if (MidiEvent.Vel(messageParameter1.ToInt32()) == 0) raw = 128; }
+                    if (raw >= 128 & raw < 144) { raw = 128; }
+                    if (raw >= 144 & raw < 160) { raw = 144; if (MidiEvent.Vel(messageParameter1.ToInt32()) == 0) raw = 128; }
 
                     erkennung = raw;
                     switch (erkennung)
@@ -499,8 +499,8 @@ namespace Synth
             int x, Position, Suchbeginn;
             double posPosFaktor = 60000.0 / (double)Tempo;
             double StartPos = AbsZeit / posPosFaktor;
-            double EndPos = (AbsZeit + Delta) / posPosFaktor;
             if (Delta == 0) Delta = posPosFaktor;
+            double EndPos = (AbsZeit + Delta) / posPosFaktor;
 
             // Note On einfügen
             Position = ni[t] + 1;
@@ -528,7 +528,7 @@ namespace Synth
             Start[t, Position] = StartPos;
             Begin[t, Position] = (Int32)(AbsZeit * Ticks / posPosFaktor);
             if (Position > 1)
-                DeltaZeit[t, Position] = (Int32)Math.Round((Start[t, Position] - Start[t, Position - 1]) * Ticks / posPosFaktor);
+                DeltaZeit[t, Position] = (Int32)Math.Round((Start[t, Position] - Start[t, Position - 1]) * Ticks);
             else
                 DeltaZeit[t, Position] = Begin[t, Position];
             Dauer[t, Position] = Delta / posPosFaktor;
@@ -563,7 +563,7 @@ namespace Synth
             }
             ni[t]++;
             Event[t, Position] = 128;
-            DeltaZeit[t, Position] = (Int32)Math.Round(Delta * Ticks / posPosFaktor);
+            DeltaZeit[t, Position] = (Int32)Math.Round((EndPos - Start[t, Position - 1]) * Ticks);
             Start[t, Position] = (AbsZeit + Delta) / posPosFaktor;
             Begin[t, Position] = (Int32)((AbsZeit + Delta) * Ticks / posPosFaktor);
             Dauer[t, Position] = 0;
@@ -621,7 +621,6 @@ namespace Synth
             DeltaZeit[Track, NaechsteNote] = Summe;
             if (MerkOff < 1) return;
 
-            if (Run[Track, MerkEvent] == 0)
             {
                 if (OffPosition > MerkEvent + 1)
                 {
@@ -663,21 +662,6 @@ namespace Synth
                     }
                 }
                 ni[Track] = ni[Track] - 2;
-            }
-            else
-            {
-                for (x = MerkEvent; x <= ni[Track]; x++)
-                {
-                    Event[Track, x] = Event[Track, x + 1];
-                    DeltaZeit[Track, x] = DeltaZeit[Track, x + 1];
-                    Start[Track, x] = Start[Track, x + 1];
-                    Begin[Track, x] = Begin[Track, x + 1];
-                    Dauer[Track, x] = Dauer[Track, x + 1];
-                    Ton[Track, x] = Ton[Track, x + 1];
-                    TonKanal[Track, x] = TonKanal[Track, x + 1];
-                    Velo[Track, x] = Velo[Track, x + 1];
-                }
-                ni[Track] = ni[Track] - 1;
             }
             if (ni[Track] < 0) ni[Track] = 0;
             NumNotes[Track]--;
@@ -1106,7 +1090,7 @@ namespace Synth
                 Name += "\nFormat = " + Format;
                 br.Read(buffer, 0, 2);
                 Tracks = buffer[1] + buffer[0] * 256;
-                if (Tracks > 16) Tracks = 16;
+                if (Tracks > 17) Tracks = 17;
                 Name += "\nTracks = " + Tracks;
                 br.Read(buffer, 0, 2);
                 Ticks = 0;
@@ -1449,7 +1433,7 @@ namespace Synth
             sp2[0] = '\x0'; sp2[1] = '\x1';
             bw.Write(sp2);
             StreamOut.Position = 10;
-            sp2[1] = (char)Ntracks;
+            sp2[1] = (char)(Ntracks + 1);
             bw.Write(sp2);
             StreamOut.Position = 12;
 
@@ -2053,7 +2037,7 @@ namespace Synth
 				if (Eventcode >= 128)
 				{
 					Running = 0;
-                    Run[Track, i] = Running;
+                    Run[Track, ni[Track] + 1] = Running;
                     if ((Eventcode >= 128) && (Eventcode <= 143)) Merkposition = NoteOffEvent0(i);
 					if ((Eventcode >= 144) && (Eventcode <= 159)) Merkposition = NoteOnEvent0(i);
 					if ((Eventcode >= 160) && (Eventcode <= 175)) Merkposition = Kanaldaten0(i);
@@ -2069,7 +2053,7 @@ namespace Synth
 				else
 				{
 					Running = 1;
-                    Run[Track, i] = Running;
+                    Run[StatusByte % 16 + 1, ni[StatusByte % 16 + 1] + 1] = Running;
                     if ((StatusByte >= 128) && (StatusByte <= 143)) Merkposition = NoteOffEvent0(i);
 					if ((StatusByte >= 144) && (StatusByte <= 159)) Merkposition = NoteOnEvent0(i);
 					if ((StatusByte >= 160) && (StatusByte <= 175)) Merkposition = Kanaldaten0(i);
@@ -2130,7 +2114,7 @@ namespace Synth
 				if (Eventcode >= 128)
 				{
 					Running = 0;
-                    Run[Track, i] = Running;
+                    Run[Track, NI + 1] = Running;
 
                     if ((Eventcode >= 128) && (Eventcode <= 143)) Merkposition = NoteOffEvent(i);
 					if ((Eventcode >= 144) && (Eventcode <= 159)) Merkposition = NoteOnEvent(i);
@@ -2147,7 +2131,7 @@ namespace Synth
 				else
 				{ 
 					Running = 1;
-                    Run[Track, i] = Running;
+                    Run[Track, NI + 1] = Running;
                     if ((StatusByte >= 128) && (StatusByte <= 143)) Merkposition = NoteOffEvent(i);
 					if ((StatusByte >= 144) && (StatusByte <= 159)) Merkposition = NoteOnEvent(i);
 					if ((StatusByte >= 160) && (StatusByte <= 175)) Merkposition = Kanaldaten(i);
@@ -2267,7 +2251,7 @@ namespace Synth
 		{
 			StatusByte = b[pos];
 			Ton[Track, ni[Track]] = b[pos + 1];
-			TonKanal[Track, ni[Track]] = StatusByte - 144 + 1;
+			TonKanal[Track, ni[Track]] = StatusByte - 144;
 			Velo[Track, ni[Track]] = b[pos + 2];
 		}
 		else    
@@ -2306,13 +2290,13 @@ namespace Synth
 		{
 			StatusByte = b[pos];
 			Ton[Track, NI] = b[pos + 1];
-			TonKanal[Track, NI] = StatusByte - 128;
+			TonKanal[Track, NI] = StatusByte & 15;
 			Velo[Track, NI] = b[pos + 2];
 		}
 		else    
 		{
 			Ton[Track, NI] = b[pos];
-			TonKanal[Track, NI] = StatusByte - 144;
+			TonKanal[Track, NI] = StatusByte & 15;
 			Velo[Track, NI] = b[pos + 1];
 		}
 
@@ -2341,13 +2325,13 @@ namespace Synth
 		{
 			StatusByte = b[pos];
 			Ton[Track , NI] = b[pos + 1];
-			TonKanal[Track , NI] = StatusByte - 128  + 1;
+			TonKanal[Track , NI] = StatusByte - 128;
 			Velo[Track , NI] = b[pos + 2];
 		}
 		else 
 		{
 			Ton[Track , NI] = b[pos];
-			TonKanal[Track , NI] = StatusByte - 144 + 1;
+			TonKanal[Track , NI] = StatusByte - 128;
 			Velo[Track , NI] = b[pos + 1];
 		}
 
@@ -2753,11 +2737,11 @@ namespace Synth
 	private int SystemExclusive(int pos)
 	{
 		int FatL=0, Length;
-		while ((b[pos + FatL + 2] & 0x80) == 1) FatL++;
-		Length = b[pos + FatL + 2];
-		if (FatL >= 1) Length += 128 * (b[pos + FatL + 1] & 127);
-		if (FatL >= 2) Length += 128 * 128 * (b[pos + FatL] & 127) ;
-		if (FatL >= 3) Length += 128 * 128 * 128 * (b[pos + FatL -1] & 127);
+		while ((b[pos + FatL + 1] & 0x80) == 0x80) FatL++;
+		Length = b[pos + FatL + 1];
+		if (FatL >= 1) Length += 128 * (b[pos + FatL] & 127);
+		if (FatL >= 2) Length += 128 * 128 * (b[pos + FatL - 1] & 127) ;
+		if (FatL >= 3) Length += 128 * 128 * 128 * (b[pos + FatL - 2] & 127);
 		
 		return(FatL + Length + 1);
 	}
@@ -2849,7 +2833,6 @@ namespace Synth
 				Copyright = "";
 				for (i=0;i<Length; i++)
 					Copyright = Copyright + Convert.ToChar(b[pos + FatL + 3 + i]);
-                CopyrightTrack = Track;
 				break;
 			case 0x03: 
 				Daten = "";
@@ -2927,7 +2910,6 @@ namespace Synth
 				break;
 
 			default:
-                Length = 1;
 				break;
 		}
         return (2 + FatL + Length);
@@ -2969,7 +2951,6 @@ namespace Synth
 				for (i=0;i<Length; i++)
 					Text = Text + Convert.ToChar(b[pos + FatL + 3 + i]);
 
-                CopyrightTrack = Track;
 				break;
 			case 0x03: 
 				Text = "";
