@@ -647,6 +647,9 @@ namespace Synth
                                     midi.EventNummer[midi.InpTrack] = 0; 
                                     midi.MidiInRestart();
                                     midi.MidiInStarte = 2;
+                                    // Mouse notes (LookForMouse) count from here, where playback starts at 0.
+                                    KeyRecord = TrackRecord = DateTime.Now;
+                                    TastenEventNummer = 0;
                                     // The value 2 makes the recording start happen only once.
                                     KeyRecorded = 2;
                                 }

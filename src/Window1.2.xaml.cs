@@ -1056,7 +1056,7 @@ namespace Synth
 
                 if (RunAll == 1)
                 {
-                    if (KeyRecorded == 1) // spiele per Maus 
+                    if (KeyRecorded > 0) // spiele per Maus 
                     {
                         LookForMouse();
                     }

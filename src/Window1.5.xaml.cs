@@ -471,6 +471,7 @@ namespace Synth
             // makes TaktStart negative.
             if (midi.TaktStart > 4) midi.TaktStart = midi.TaktStart - 4;
             else (midi.TaktStart) = 0;
+            Zeitposition = midi.TaktStart * midi.Taktlange;
             zeichneNoten();
         }
 
@@ -478,6 +479,7 @@ namespace Synth
         {
             // There is no upper limit.
             midi.TaktStart = midi.TaktStart + 4;
+            Zeitposition = midi.TaktStart * midi.Taktlange;
             zeichneNoten();
         }
 

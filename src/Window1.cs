@@ -582,6 +582,7 @@ long[] ZeitSum=new long [33];
               // Advances the display window by at most four bars per timer tick.
               if (AbsZeit > Zeitposition + 4 * midi.Taktlange) {
                   Zeitposition += 4 * midi.Taktlange;
+                  midi.TaktStart += 4;
               }
 
               midi.EventReadPosition[midi.InpTrack] = n;		// aktuelle Eventnr

@@ -73,7 +73,7 @@ namespace Synth
                 // This is the gap to the previous event in ticks; for n = 1 it reads Start[...,
                 // 0]. With Ticks 480 and starts of 3.0 and 2.5, the gap is 240.
                 midi.DeltaZeit[midi.InpTrack, n] = (int)(midi.Ticks * (midi.Start[midi.InpTrack, n] - midi.Start[midi.InpTrack, n - 1]));
-                n++;
+                n = ++TastenEventNummer;
                 midi.ni[midi.InpTrack] = n;
                 midi.Event[midi.InpTrack, n] = 128;
                 midi.Ton[midi.InpTrack, n] = AktuelleNote;
