@@ -651,30 +651,22 @@ namespace Synth
             bRecord.Click += bRecord_Click;
 
             // Exports, editor windows and loop dialog, each in its group
-            bExp = Place(files, new Wpf.Button());
-            bExp.Content = "Ton WAV";
+            bExp = Place(files, new Wpf.Button { Content = "Ton WAV" });
             bExp.Click += bExp_Click;
-            bExport = Place(files, new Wpf.Button());
-            bExport.Content = "Ton Stereo";
+            bExport = Place(files, new Wpf.Button { Content = "Ton Stereo" });
             bExport.Click += bExport_Click;
-            bExpSpk = Place(files, new Wpf.Button());
-            bExpSpk.Content = "Sample Pack";
+            bExpSpk = Place(files, new Wpf.Button { Content = "Sample Pack" });
             bExpSpk.Click += bExpSpk_Click;
             bExpSpk.MouseRightButtonDown += bExpSpk_MouseRightButtonDown;
-            bEffReset = Place(effekte, new Wpf.Button());
-            bEffReset.Content = "Effekte Reset";
+            bEffReset = Place(effekte, new Wpf.Button { Content = "Effekte Reset" });
             bEffReset.Click += bEffReset_Click;
-            bMHard1 = Place(obertone, new Wpf.Button());
-            bMHard1.Content = "Hard";
+            bMHard1 = Place(obertone, new Wpf.Button { Content = "Hard" });
             bMHard1.PreviewMouseLeftButtonDown += bMHard1_MouseLeftButtonDown;
-            bADSR = Place(adsr, new Wpf.Button());
-            bADSR.Content = "ADSR Editor";
+            bADSR = Place(adsr, new Wpf.Button { Content = "ADSR Editor" });
             bADSR.Click += (s, e) => CallADSR(Oberton);
-            bMidiIn = Place(settings, new Wpf.Button());
-            bMidiIn.Content = "MIDI In";
+            bMidiIn = Place(settings, new Wpf.Button { Content = "MIDI In" });
             bMidiIn.Click += (s, e) => MidiEinstellung();
-            bKeyboard = Place(track, new Wpf.Button());
-            bKeyboard.Content = "Keyboard";
+            bKeyboard = Place(track, new Wpf.Button { Content = "Keyboard" });
             bKeyboard.Click += (s, e) => new Keyboard { Trackvorgabe = Track }.Show();
             bLoop.MouseDoubleClick += bLoop_MouseDoubleClick;
             bLoop.MouseRightButtonDown += bLoop_MouseRightButtonDown;
