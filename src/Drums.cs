@@ -487,7 +487,7 @@ namespace Synth
     {
         public int t;
         /// <summary>
-        /// Here tracks are indexed 0 to 16.
+        /// Here tracks are indexed 1 to 16; list entry 0 is track 1.
         /// </summary>
         public int[] Num = new int[17];
         public string[] Instrument = new string[17];
@@ -502,7 +502,7 @@ namespace Synth
             comboTrack.Background = System.Windows.Media.Brushes.LightBlue;
             comboTrack.Visibility = Visibility.Visible;
             string Auswahl;
-            for (int k = 0; k <= 16; k++)            
+            for (int k = 1; k <= 16; k++)            
             {                
                 Auswahl = "   " + k.ToString("d2") + "    " + Num[k].ToString("d4");
                 // The instrument name is shown only for tracks with a number above 0.
@@ -515,8 +515,8 @@ namespace Synth
         // ----------------------------------
         private void comboTrack_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Choosing an entry returns its position through t and closes the window at once.
-            t = comboTrack.SelectedIndex;
+            // Choosing an entry returns its track through t and closes the window at once.
+            t = comboTrack.SelectedIndex + 1;
             Close();
         }
 

@@ -1112,8 +1112,8 @@ namespace Synth
              t.Visibility = Visibility.Visible;
              t.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 
-            // The dialog lists tracks 0..16.
-            for (i = 0; i <= 16; i++)
+            // The dialog lists tracks 1..16.
+            for (i = 1; i <= 16; i++)
             {
                 t.Num[i] = midi.NumNotes[i];
                 t.Instrument[i] = midi.SoundName[i];

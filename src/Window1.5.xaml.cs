@@ -452,7 +452,7 @@ namespace Synth
             edlg.Visibility = System.Windows.Visibility.Visible;
             edlg.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
             //Afühlen Tonspuren
-            for (int i = 0; i <= 16; i++)
+            for (int i = 1; i <= 16; i++)
             {
                 edlg.Num[i] = midi.NumNotes[i];
                 edlg.Instrument[i] = midi.GetInstrument(midi.TrackSound[i]);
