@@ -1204,7 +1204,7 @@ namespace Synth
         private void bResetOber_Click(object sender, RoutedEventArgs e)
         {
             ResetObert(Track);
-            Oberton = 1;
+            Oberton = 0;
             SetzeEinstellungen(1);
 
         }

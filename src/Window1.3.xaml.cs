@@ -1223,9 +1223,9 @@ namespace Synth
                     txPreset.Text = fn.Remove(dot);
                 }
                 LoadSetting(openFileDialog.FileName);
-                // After a load, the track's WaveSample is reset and Oberton is set to 1.
+                // After a load, the track's WaveSample is reset and Oberton is set to 0.
                 WaveSample[Track] = 0;
-                Oberton = 1;
+                Oberton = 0;
                 txOberton.Text = "1";
             }
             SetzeEinstellungen(1);
