@@ -204,6 +204,12 @@ namespace Synth
 			this.Hide();
 		}
 
+		private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		{
+			e.Cancel = true;
+			this.Hide();
+		}
+
 		/// <summary>
 		/// These handlers overwrite any typed Reihe: 1 plays up, 2 plays down, 3 plays random, and
 		/// 4 plays 1-2-3-2.
