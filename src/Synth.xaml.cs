@@ -690,11 +690,15 @@ namespace Synth
             EndeDialog = 1;
             // The thread stays here until playback ends, which is when PlayUpdate or PlayAll
             // clears RunAll. Only then are the amplitude and the track it changed at the start
-            // restored.
-            while (RunAll == 1)
+            // restored, also when StopMelody aborts the thread while it waits here.
+            try
             {
-                Thread.Sleep(500);
+                while (RunAll == 1)
+                {
+                    Thread.Sleep(500);
+                }
             }
+            catch (ThreadAbortException) { Thread.ResetAbort(); }
             Amplitude = AmplitudenEinstellung;
 
             Track = OldTrack;

@@ -53,6 +53,7 @@ namespace Synth
 
         private void bO2_Click(object sender, System.Windows.RoutedEventArgs e)
         {
+            if (bO2Doppel == 1) { bO2Doppel = 0; return; }
             if (Oberton == 0)
             {
                 for (int o = 1; o <= 16; o++)
@@ -71,12 +72,15 @@ namespace Synth
             UpdateOsz();
         }
 
+        private int bO2Doppel = 0;
         /// <summary>
-        /// A double click also raises Click, so code 2 is stored first and then replaced by 12, the
-        /// same code as the right click.
+        /// WPF raises Click, MouseDoubleClick and Click again, so code 2 is stored first, then
+        /// replaced by 12, the same code as the right click, and bO2Doppel makes the second Click
+        /// keep the 12.
         /// </summary>
         private void bO2_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
+            bO2Doppel = 1;
             if (Oberton == 0)
             {
                 for (int o = 1; o <= 16; o++)
@@ -465,7 +469,7 @@ namespace Synth
 
             if (Oberton == 0)
             {
-                for (int o = 1; o <= 12; o++)
+                for (int o = 1; o <= 16; o++)
                 {
                     SymMod[Track, o] = (double)sliderSM.Value / 100.0;
                 }

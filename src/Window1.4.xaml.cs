@@ -940,6 +940,7 @@ namespace Synth
             adsr.Sustain[1, 1] = Adsr.Sustain[Track, Oberton];
             adsr.Release[1, 1] = Adsr.Release[Track, Oberton];
             adsr.Level[1, 1] = Adsr.Level[Track, Oberton];
+            adsr.After[1, 1] = Adsr.After[Track, Oberton];
             adsr.Master[1] = Adsr.Master[Track];
             adsr.ShowDialog();
             Adsr.Vol[Track, Oberton] = Vol[Track, Oberton];
@@ -950,6 +951,7 @@ namespace Synth
             Adsr.Sustain[Track, Oberton] = adsr.Sustain[1, 1];
             Adsr.Release[Track, Oberton] = adsr.Release[1, 1];
             Adsr.Level[Track, Oberton] = adsr.Level[1, 1];
+            Adsr.After[Track, Oberton] = adsr.After[1, 1];
             Adsr.Master[Track] = adsr.Master[1];
             adsr.Close();
             Adsr.Cal(Track, Oberton);

@@ -667,7 +667,12 @@ namespace Synth
             bMidiIn = Place(settings, new Wpf.Button { Content = "MIDI In" });
             bMidiIn.Click += (s, e) => MidiEinstellung();
             bKeyboard = Place(track, new Wpf.Button { Content = "Keyboard" });
-            bKeyboard.Click += (s, e) => new Keyboard { Trackvorgabe = Track }.Show();
+            bKeyboard.Click += (s, e) =>
+            {
+                Keyboard k = new Keyboard { Trackvorgabe = Track };
+                for (int i = 1; i <= 16; i++) { k.Num[i] = midi.NumNotes[i]; k.Instrument[i] = midi.SoundName[i]; }
+                k.Show();
+            };
             bLoop.MouseDoubleClick += bLoop_MouseDoubleClick;
             bLoop.MouseRightButtonDown += bLoop_MouseRightButtonDown;
         }

@@ -552,7 +552,7 @@ namespace Synth
                 // them.
                 Adsr.ADSRTyp[t, i] = 1; Adsr.Attack[t, i] = 10; Adsr.Hold[t, i] = 0; Adsr.Decay[t, i] = 500;
                 Adsr.Sustain[t, i] = 100; Adsr.Release[t, i] = 200; Adsr.Level[t, i] = 80; Adsr.After[t, i] = 200;
-                Adsr.hatSym[t, i] = 1;
+                Adsr.hatSym[t, i] = 0;
                 Adsr.Cal(t, i);
                 Adsr.CalSym(t, i);
 
