@@ -46,7 +46,7 @@ namespace Synth
             FSam[0] = 440.0;
             // The copy below reads ReRaw and LiRaw right after this call, before the next tone is
             // made.
-            Window1.makeKlang(1, FSam[0], 2000.0, 1.0);
+            Window1.makeKlang(Window1.Track, FSam[0], 2000.0, 1.0);
             for (int i = 0; i < 88200; i += 1)
             {
                 rechts[0, i] = (short)Window1.ReRaw[i];
@@ -60,7 +60,7 @@ namespace Synth
 
             Window1.Freq[1] = 220.0;
             FSam[1] = 220.0;
-            Window1.makeKlang(1, FSam[1], 2000.0, 1.0);
+            Window1.makeKlang(Window1.Track, FSam[1], 2000.0, 1.0);
             for (int i = 0; i < 88200; i += 1)
             {
                 rechts[1, i] = (short)Window1.ReRaw[i];
@@ -74,7 +74,7 @@ namespace Synth
 
             Window1.Freq[1] = 55.0;
             FSam[2] = 55.0;
-            Window1.makeKlang(1, FSam[2], 2000.0, 1.0);
+            Window1.makeKlang(Window1.Track, FSam[2], 2000.0, 1.0);
             for (int i = 0; i < 88200; i += 1)
             {
                 rechts[2, i] = (short)Window1.ReRaw[i];
@@ -84,7 +84,7 @@ namespace Synth
 
             Window1.Freq[1] = 110.0;
             FSam[3] = 110.0;
-            Window1.makeKlang(1, FSam[3], 2000.0, 1.0);
+            Window1.makeKlang(Window1.Track, FSam[3], 2000.0, 1.0);
             for (int i = 0; i < 88200; i += 1)
             {
                 rechts[3, i] = (short)Window1.ReRaw[i];
@@ -94,7 +94,7 @@ namespace Synth
 
             Window1.Freq[1] = 880.0;
             FSam[4] = 880.0;
-            Window1.makeKlang(1, FSam[4], 2000.0, 1.0);
+            Window1.makeKlang(Window1.Track, FSam[4], 2000.0, 1.0);
             for (int i = 0; i < 88200; i += 1)
             {
                 rechts[4, i] = (short)Window1.ReRaw[i];
@@ -104,7 +104,7 @@ namespace Synth
 
             Window1.Freq[1] = 1760.0;
             FSam[5] = 1760.0;
-            Window1.makeKlang(1, FSam[5], 2000.0, 1.0);
+            Window1.makeKlang(Window1.Track, FSam[5], 2000.0, 1.0);
             for (int i = 0; i < 88200; i += 1)
             {
                 rechts[5, i] = (short)Window1.ReRaw[i];
@@ -117,7 +117,7 @@ namespace Synth
 
             Window1.Freq[1] = 330.0;
             FSam[6] = 330.0;
-            Window1.makeKlang(1, FSam[6], 2000.0, 1.0);
+            Window1.makeKlang(Window1.Track, FSam[6], 2000.0, 1.0);
             for (int i = 0; i < 88200; i += 1)
             {
                 rechts[6, i] = (short)Window1.ReRaw[i];
@@ -127,7 +127,7 @@ namespace Synth
 
             Window1.Freq[1] = 660.0;
             FSam[7] = 660.0;
-            Window1.makeKlang(1, FSam[7], 2000.0, 1.0);
+            Window1.makeKlang(Window1.Track, FSam[7], 2000.0, 1.0);
             for (int i = 0; i < 88200; i += 1)
             {
                 rechts[7, i] = (short)Window1.ReRaw[i];

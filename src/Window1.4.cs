@@ -473,6 +473,8 @@ namespace Synth
                 objSPK.Filename = SPKName;
 
                 objSPK.makeSPK();
+                Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\Keyboard\Mono");
+                makeMonoPack(SPKName, dlg.GMNr, dlg.Copyright);
                 Amplitude = AmplitudenEinstellung;
             }
             SPKName = txPreset.Text;
@@ -549,7 +551,7 @@ namespace Synth
             // positive peak of each block is kept.
             for (Y = 0; Y < 4; Y++)
             {
-                int cut = 99;
+                int cut = 88199;
                 short e, f = 0;
                 int i, i1;
                 
