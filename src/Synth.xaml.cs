@@ -686,11 +686,12 @@ namespace Synth
                 LupenDauer = 1000;
                 GC.Collect();
             }
+            catch (ThreadAbortException) { Thread.ResetAbort(); }
             catch (Exception) { }
             EndeDialog = 1;
             // The thread stays here until playback ends, which is when PlayUpdate or PlayAll
             // clears RunAll. Only then are the amplitude and the track it changed at the start
-            // restored, also when StopMelody aborts the thread while it waits here.
+            // restored, also when StopMelody aborts the thread while it renders or waits here.
             try
             {
                 while (RunAll == 1)
