@@ -535,7 +535,7 @@ namespace Synth
             Dauer[t, Position] = Delta / posPosFaktor;
             Ton[t, Position] = Tonnummer;
             if (Position > 1) TonKanal[t, Position] = TonKanal[t, Position - 1];
-            else TonKanal[t, Position] = t;
+            else TonKanal[t, Position] = t - 1;
             Velo[t, Position] = Velocity;
             DeltaZeit[t, Position + 1] = DeltaZeit[t, Position + 1] - DeltaZeit[t, Position];
             if (DeltaZeit[t, Position + 1] < 0) DeltaZeit[t, Position + 1] = 0;
@@ -579,7 +579,6 @@ namespace Synth
         public void DelNote(int Tonnummer, double AbsZeit, int NeueNote)
         {
             int x;
-            int NaechsteNote = 0;
             int OffPosition = 0;
             double posPosFaktor = 60000.0 / (double)Tempo;
             MerkEvent = 0;
@@ -608,18 +607,9 @@ namespace Synth
             }
             if (MerkEvent == 0 || MerkOff == 0) return;
 
-            // Deltazeit der gelöschten Note der nächsten Note zuschlagen
-            int Summe = DeltaZeit[Track, MerkEvent];
-            for (x = MerkEvent + 1; x < ni[Track]; x++)
-            {
-                Summe += DeltaZeit[Track, x];
-                if (Event[Track, x] == 144)
-                {
-                    NaechsteNote = x;
-                    break;
-                }
-            }
-            DeltaZeit[Track, NaechsteNote] = Summe;
+            // Deltazeiten von Note On und Note Off dem jeweils folgenden Event zuschlagen
+            DeltaZeit[Track, MerkEvent + 1] += DeltaZeit[Track, MerkEvent];
+            DeltaZeit[Track, OffPosition + 1] += DeltaZeit[Track, OffPosition];
             if (MerkOff < 1) return;
 
             {
@@ -1465,7 +1455,7 @@ namespace Synth
                     StreamOut.WriteByte(hb);
                     StreamOut.WriteByte(lb);
                     StreamOut.WriteByte(0);
-                    B = (byte)(0xc0 + t);
+                    B = (byte)(0xc0 + t - 1);
                     StreamOut.WriteByte(B);
                     B = (byte)TrackSound[t];
                     StreamOut.WriteByte(B);
@@ -2089,7 +2079,7 @@ namespace Synth
 	private void ReadEvents(Int32 Tracklange)
 	{
 		Int32 i,j;
-		int Merkposition = 0;
+		int Merkposition = 0, Letzte = 0, NIalt = 0;
 		StatusByte = 0;
 		NI = 0;
 
@@ -2109,6 +2099,7 @@ namespace Synth
 				if (k >= 2) Zeit += 16384 * (b[i + k - 2] & 127);
 				if (k >= 3) Zeit += 2097152 * (b[i + k - 3] & 127);
 				TickSumme = TickSumme + Zeit; 
+				Zeit = TickSumme - Letzte;   // nicht gespeicherte Events (Meta, SysEx) reichen ihre Deltazeit weiter
 				i     = i + k + 1;
 				Eventcode = b[i];
 				Merkposition = 0;
@@ -2147,6 +2138,7 @@ namespace Synth
 					if ((StatusByte >= 248) && (StatusByte <= 254)) Merkposition = RealTime(i);
 				}
 				i = i + Merkposition;
+				if (NI != NIalt) { Letzte = TickSumme; NIalt = NI; }
 			}
 			
 			ni[Track] = NI;
@@ -2754,16 +2746,14 @@ namespace Synth
 			return(1);
 		}
 		NI = ni[Track];
-		int i,FatL=0,Length;
-		int count = 0;
-		while ((b[pos + FatL + 2] & 0x80)== 1) FatL++;
-		Length = b[pos + FatL + 2];
-		if (FatL >= 1) Length += 128 * (b[pos + FatL + 1] & 127);
-		if (FatL >= 2) Length += 128 * 128 * (b[pos + FatL] & 127) ;
-		if (FatL >= 3) Length += 128 * 128 * 128 * (b[pos + FatL -1] & 127);
+		int FatL=0,Length;
+		while ((b[pos + FatL + 1] & 0x80) == 0x80) FatL++;
+		Length = b[pos + FatL + 1];
+		if (FatL >= 1) Length += 128 * (b[pos + FatL] & 127);
+		if (FatL >= 2) Length += 128 * 128 * (b[pos + FatL - 1] & 127) ;
+		if (FatL >= 3) Length += 128 * 128 * 128 * (b[pos + FatL - 2] & 127);
 
-		for (i=0;i <= Length;i++) 
-			if (b[pos + i] == 0xf7) count = i;
+		int count = FatL + Length + 1;
 
 		Begin[Track , NI] = TickSumme;
 		DeltaZeit[Track , NI] = TickSumme - Begin[Track , NI - 1];

@@ -858,8 +858,8 @@ namespace Synth
                         midi.DeltaZeit[Track, n] = Convert.ToInt32(sr.ReadLine());
                         midi.Ton[Track, n] = Convert.ToInt32(sr.ReadLine());
                         // The channel is not stored in the project, so each event's channel is set
-                        // to its track number.
-                        midi.TonKanal[Track, n] = Track;
+                        // from its track number: track 1..16 gives channel 0..15.
+                        midi.TonKanal[Track, n] = Track - 1;
                         midi.Velo[Track, n] = Convert.ToInt32(sr.ReadLine());
                     }
                     midi.BestimmeStartDauerAll();
