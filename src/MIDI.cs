@@ -215,7 +215,7 @@ namespace Synth
                             ni[InpTrack] = EventNummer[InpTrack];
                             return;
                     }
-                    if (MidiInStarte == 2)
+                    if (MidiInStarte == 2 && EventNummer[InpTrack] == 0)
                     {
                         EventNummer[InpTrack] = 0;
                         EventReadPosition[InpTrack] = 0;
@@ -303,7 +303,7 @@ namespace Synth
 
             midiInClose(hMidiIn);
             if (deviceNo >= 0) InitInput();
-
+            Starte();
         }
         public void Dispose()
         {

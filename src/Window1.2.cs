@@ -155,13 +155,13 @@ namespace Synth
             catch { }
 
             // The live input track is the first track after the last used one, e.g. Bis 5 gives
-            // InpTrack 6. With Bis 16 it shares track 16.
+            // InpTrack 6. With Bis 16 it shares track 16 and keeps its notes.
             if (Bis <= 15)
                 midi.InpTrack = Bis + 1;
             else
                 midi.InpTrack = 16;
 
-            midi.ResetMidiTrack(midi.InpTrack);
+            if (midi.NumNotes[midi.InpTrack] == 0) midi.ResetMidiTrack(midi.InpTrack);
             Pfad2 = Program + "P000.set";
             // Track must point at the input track before LoadSetting so that P000 loads there and
             // not into a song track.
@@ -361,7 +361,7 @@ namespace Synth
             else
                 midi.InpTrack = 16;
 
-            midi.ResetMidiTrack(midi.InpTrack);
+            if (midi.NumNotes[midi.InpTrack] == 0) midi.ResetMidiTrack(midi.InpTrack);
             Pfad2 = Program + "P000.set";
             Track = midi.InpTrack;
             LoadSetting(Pfad2);
@@ -875,7 +875,7 @@ namespace Synth
                 else
                     midi.InpTrack = 16;
 
-                midi.ResetMidiTrack(midi.InpTrack);
+                if (midi.NumNotes[midi.InpTrack] == 0) midi.ResetMidiTrack(midi.InpTrack);
                 pfad = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\Keyboard\\Presets\\" + "P000.set";
                 Track = midi.InpTrack;
                 LoadSetting(pfad);

@@ -322,10 +322,10 @@ namespace Synth
                         if (ausgabeT < Zeitposition) continue;
                         xicht = msd * midi.Dauer[Track, i];
                         // This break gives the right set of notes only if events are ordered by
-                        // start. Drawing stops at the first note starting more than 15 beats after
+                        // start. Drawing stops at the first note starting 16 beats or more after
                         // Zeitposition, or after 64 notes. j is raised before use, so noten[0]
                         // stays empty and noten[64] is the last one filled.
-                        if ((ausgabeT > Zeitposition + msd * 15) || (j >= 64)) break;
+                        if ((ausgabeT >= Zeitposition + msd * 16) || (j >= 64)) break;
                         j++;
                         noten[j] = new System.Windows.Shapes.Line();
                         noten[j].Stroke = System.Windows.Media.Brushes.Chartreuse;

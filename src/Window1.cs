@@ -331,12 +331,10 @@ long[] ZeitSum=new long [33];
       txTempo.Text = Tempo.ToString();
       bTrack.Content = Track.ToString();
 
-      // LookForKeys is polled only when at least one MIDI input device exists.
-      if (midi.NumberDevices > 0) {                  //  MIDI 
-          KeyTimer.Interval = new TimeSpan(0, 0, 0, 0, 20);   // 20 ms     per click
-          KeyTimer.Tick += new EventHandler(LookForKeys);     
-          KeyTimer.Start();
-      }
+      // LookForKeys is polled even with no MIDI input yet, so a device chosen later is heard.
+      KeyTimer.Interval = new TimeSpan(0, 0, 0, 0, 20);   // 20 ms     per click
+      KeyTimer.Tick += new EventHandler(LookForKeys);     
+      KeyTimer.Start();
       if (midi.NumberDevices > 0) {
           InitKey();
       }

@@ -23,8 +23,8 @@ namespace Synth
     {
         /// <summary>
         /// Records one key press as two events in the input track: a note-on (144) at index n with
-        /// velocity 120, and a note-off (128) at n + 1 that is placed 500 ms later (TZeit2). Times
-        /// are stored in beats.
+        /// velocity 120, and a note-off (128) at n + 1 that is placed 500 ms later (TZeit2), or at
+        /// the next click if that comes sooner. Times are stored in beats.
         /// </summary>
         void LookForMouse()
         {
@@ -70,6 +70,13 @@ namespace Synth
                 T = System.DateTime.Now - KeyAnfang;
                 midi.Start[midi.InpTrack, n] = ((double)T.Milliseconds + 1000 * T.Seconds + 60000 * T.Minutes) / Tf;
                 midi.Dauer[midi.InpTrack, n] = Int1_Dauer;
+                // A previous mouse note that would end after this click ends here, so the events
+                // stay in time order.
+                if (n > 1 && midi.Start[midi.InpTrack, n - 1] > midi.Start[midi.InpTrack, n])
+                {
+                    midi.Start[midi.InpTrack, n - 1] = midi.Start[midi.InpTrack, n];
+                    midi.DeltaZeit[midi.InpTrack, n - 1] = (int)(midi.Ticks * (midi.Start[midi.InpTrack, n - 1] - midi.Start[midi.InpTrack, n - 2]));
+                }
                 // This is the gap to the previous event in ticks; for n = 1 it reads Start[...,
                 // 0]. With Ticks 480 and starts of 3.0 and 2.5, the gap is 240.
                 midi.DeltaZeit[midi.InpTrack, n] = (int)(midi.Ticks * (midi.Start[midi.InpTrack, n] - midi.Start[midi.InpTrack, n - 1]));
