@@ -155,13 +155,13 @@ namespace Synth
             catch { }
 
             // The live input track is the first track after the last used one, e.g. Bis 5 gives
-            // InpTrack 6. With Bis 16 it shares track 16.
+            // InpTrack 6. With Bis 16 it shares track 16 and keeps its notes.
             if (Bis <= 15)
                 midi.InpTrack = Bis + 1;
             else
                 midi.InpTrack = 16;
 
-            midi.ResetMidiTrack(midi.InpTrack);
+            if (midi.NumNotes[midi.InpTrack] == 0) midi.ResetMidiTrack(midi.InpTrack);
             Pfad2 = Program + "P000.set";
             // Track must point at the input track before LoadSetting so that P000 loads there and
             // not into a song track.
@@ -361,7 +361,7 @@ namespace Synth
             else
                 midi.InpTrack = 16;
 
-            midi.ResetMidiTrack(midi.InpTrack);
+            if (midi.NumNotes[midi.InpTrack] == 0) midi.ResetMidiTrack(midi.InpTrack);
             Pfad2 = Program + "P000.set";
             Track = midi.InpTrack;
             LoadSetting(Pfad2);
@@ -858,8 +858,8 @@ namespace Synth
                         midi.DeltaZeit[Track, n] = Convert.ToInt32(sr.ReadLine());
                         midi.Ton[Track, n] = Convert.ToInt32(sr.ReadLine());
                         // The channel is not stored in the project, so each event's channel is set
-                        // to its track number.
-                        midi.TonKanal[Track, n] = Track;
+                        // from its track number: track 1..16 gives channel 0..15.
+                        midi.TonKanal[Track, n] = Track - 1;
                         midi.Velo[Track, n] = Convert.ToInt32(sr.ReadLine());
                     }
                     midi.BestimmeStartDauerAll();
@@ -875,7 +875,7 @@ namespace Synth
                 else
                     midi.InpTrack = 16;
 
-                midi.ResetMidiTrack(midi.InpTrack);
+                if (midi.NumNotes[midi.InpTrack] == 0) midi.ResetMidiTrack(midi.InpTrack);
                 pfad = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\Keyboard\\Presets\\" + "P000.set";
                 Track = midi.InpTrack;
                 LoadSetting(pfad);
