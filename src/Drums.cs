@@ -250,6 +250,15 @@ namespace Synth
                     {
                         str1 = str1 + data[t];
                     }
+                    // Other chunks before the data chunk (e.g. LIST) are skipped by their size,
+                    // padded to an even count.
+                    while (str1 != "data")
+                    {
+                        fs.Position = data_start + 4;
+                        fs.Position = data_start + 8 + (br.ReadUInt32() + 1) / 2 * 2;
+                        data_start = (int)fs.Position;
+                        str1 = new string(br.ReadChars(4));
+                    }
                     fs.Position = 34;
                     wBits = br.ReadInt16();
                     numByte = (int)fs.Length - 44;
@@ -279,7 +288,8 @@ namespace Synth
                     {
                         for (t = 0; t < x; t++)
                         {
-                            ReDrum[i, t] = LiDrum[i, t] = (short)((wav_dat[t * 3] + 256 * wav_dat[t * 3 + 1] + 65536 * wav_dat[t * 3 + 2]));
+                            // 24-bit samples keep their upper two bytes, the signed 16-bit value.
+                            ReDrum[i, t] = LiDrum[i, t] = (short)(wav_dat[t * 3 + 1] + 256 * wav_dat[t * 3 + 2]);
                         }
                     }
                     if (Channels == 2 && wBits == 16)
@@ -297,8 +307,8 @@ namespace Synth
                     {
                         for (t = 0; t < x; t++)
                         {
-                            ReDrum[i, t] = (short)(wav_dat[t * 6] + 256 * wav_dat[t * 6 + 1] + 65536 * wav_dat[t * 6 + 2]);
-                            LiDrum[i, t] = (short)(wav_dat[t * 6 + 3] + 256 * wav_dat[t * 6 + 4] + 65536 * wav_dat[t * 6 + 5]);
+                            ReDrum[i, t] = (short)(wav_dat[t * 6 + 1] + 256 * wav_dat[t * 6 + 2]);
+                            LiDrum[i, t] = (short)(wav_dat[t * 6 + 4] + 256 * wav_dat[t * 6 + 5]);
                         }
                     }
                     // Files shorter than 44100 frames are padded with silence so no samples remain

@@ -32,5 +32,19 @@ namespace Synth.Tests
             Assert.Equal(81, re[0]);
             Assert.Equal(10, drums.GetIndex(110));
         }
+
+        [Fact]
+        public void LiestWav24BitUndUeberspringtFremdeChunks()
+        {
+            // 24 Bit 0x123456 ergibt 16 Bit 0x1234; der LIST-Chunk vor data ist kein Sample.
+            WavDatei.Schreibe(Path.Combine(Ordner, "037 Side Stick.wav"), 24, new byte[0], new byte[] { 0x56, 0x34, 0x12 });
+            byte[] list = { (byte)'L', (byte)'I', (byte)'S', (byte)'T', 4, 0, 0, 0, 1, 2, 3, 4 };
+            WavDatei.Schreibe(Path.Combine(Ordner, "038 Acoustic Snare.wav"), 16, list, new byte[] { 100, 0 });
+
+            Drums drums = new Drums();
+
+            Assert.Equal(0x1234, drums.ReDrum[2, 0]);
+            Assert.Equal(100, drums.ReDrum[3, 0]);
+        }
     }
 }

@@ -4,7 +4,7 @@ using System.IO;
 namespace Synth.Tests
 {
     /// <summary>
-    /// Schreibt eine 16-Bit-Mono-WAV-Datei mit 44-Byte-Kopf, wie sie Drums und SamplePKG lesen.
+    /// Schreibt eine Mono-WAV-Datei mit 44-Byte-Kopf, wie sie Drums und SamplePKG lesen.
     /// </summary>
     static class WavDatei
     {
@@ -15,15 +15,27 @@ namespace Synth.Tests
 
         public static void Schreibe(string pfad, short[] samples)
         {
+            byte[] daten = new byte[2 * samples.Length];
+            Buffer.BlockCopy(samples, 0, daten, 0, daten.Length);
+            Schreibe(pfad, 16, new byte[0], daten);
+        }
+
+        /// <summary>
+        /// vorDaten (ganze Chunks samt Kopf) stehen zwischen fmt- und data-Chunk.
+        /// </summary>
+        public static void Schreibe(string pfad, short bits, byte[] vorDaten, byte[] daten)
+        {
             Directory.CreateDirectory(Path.GetDirectoryName(pfad));
+            short block = (short)(bits / 8);
             using (BinaryWriter w = new BinaryWriter(File.Create(pfad)))
             {
-                w.Write("RIFF".ToCharArray()); w.Write(36 + 2 * samples.Length);
+                w.Write("RIFF".ToCharArray()); w.Write(36 + vorDaten.Length + daten.Length);
                 w.Write("WAVEfmt ".ToCharArray()); w.Write(16);
-                w.Write((short)1); w.Write((short)1); w.Write(44100); w.Write(88200);
-                w.Write((short)2); w.Write((short)16);
-                w.Write("data".ToCharArray()); w.Write(2 * samples.Length);
-                foreach (short s in samples) w.Write(s);
+                w.Write((short)1); w.Write((short)1); w.Write(44100); w.Write(44100 * block);
+                w.Write(block); w.Write(bits);
+                w.Write(vorDaten);
+                w.Write("data".ToCharArray()); w.Write(daten.Length);
+                w.Write(daten);
             }
         }
     }
