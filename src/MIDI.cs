@@ -988,7 +988,7 @@ namespace Synth
             if (openFileDialog1.FileName.Length > 0)
             {
                 Name = openFileDialog1.SafeFileName;
-                t = Name.IndexOf('.');
+                t = Name.LastIndexOf('.');
                 if (t > 1) MidiFileName = Name.Remove(t, 4);
                 MidiName = MidiFileName;
                 MidiPath = uePath + MidiFileName + ".mid";

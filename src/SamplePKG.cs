@@ -232,9 +232,9 @@ namespace Synth
             if (dlg.FileName.Length > 0)
             {
                 filename = dlg.SafeFileName;
-                pos = filename.IndexOf('.');
-                // Strips ".spk", so "Piano.spk" becomes "Piano". If the dot sits at index 0 or 1,
-                // the name stays "Demo".
+                pos = filename.LastIndexOf('.');
+                // Strips ".spk", so "Piano.spk" becomes "Piano" and "Piano.2.spk" "Piano.2". If the
+                // last dot sits at index 0 or 1, the name stays "Demo".
                 if (pos > 1)
                 {
                     filename2 = filename.Remove(pos, 4);
