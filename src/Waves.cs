@@ -328,7 +328,7 @@ namespace Synth {
                     for (m = 0; m < Lange; m++) wav[m] = (short)((bytes[2 * m]) + 256 * (bytes[2 * m + 1]));
                 }
                 else if (Channels == 1 && bits == 24) {
-                    for (m = 0; m < Lange; m++) wav[m] = (short)(bytes[3 * m] + 256 * bytes[3 * m + 1] + 65536 * bytes[3 * m + 2]);
+                    for (m = 0; m < Lange; m++) wav[m] = (short)(bytes[3 * m + 1] + 256 * bytes[3 * m + 2]);
                 }
                 else if (Channels == 2 && bits == 16) {
                     for (m = 0; m < Lange; m++) {
@@ -338,9 +338,9 @@ namespace Synth {
                 }
                 else if (Channels == 2 && bits == 24) {
                     for (m = 0; m < Lange; m++) {
-                        // The short cast keeps only the low 16 bits of each three-byte value.
-                        wav[2 * m] = (short)(bytes[6 * m] + 256 * bytes[6 * m + 1] + 65536 * bytes[6 * m + 2]);
-                        wav[2 * m + 1] = (short)(bytes[6 * m + 3] + 256 * bytes[6 * m + 4] + 65536 * bytes[6 * m + 5]);
+                        // The upper two of each three bytes give the signed 16-bit value.
+                        wav[2 * m] = (short)(bytes[6 * m + 1] + 256 * bytes[6 * m + 2]);
+                        wav[2 * m + 1] = (short)(bytes[6 * m + 4] + 256 * bytes[6 * m + 5]);
                     }
                 }
             }
@@ -428,6 +428,14 @@ namespace Synth {
                 stream.Position = i;
                 dataChunk = raw_read.ReadChars(4); //   char wav = new char[4]{'d','a','t','a'};
                 for (m = 0; m <= 3; m++) wave += dataChunk[m];
+                // Other chunks before the data chunk (e.g. LIST) are skipped by their size,
+                // padded to an even count.
+                while (wave != "data") {
+                    stream.Position = i + 4;
+                    stream.Position = i + 8 + (raw_read.ReadUInt32() + 1) / 2 * 2;
+                    i = (int)stream.Position;
+                    wave = new string(raw_read.ReadChars(4));
+                }
 
                 // Offset 34 is the same bits field already read at i + 22.
                 stream.Position = 34;            // 
@@ -470,9 +478,9 @@ namespace Synth {
                 }
                 if (Channels == 1 && bits == 24) {
                     for (m = 0; m < Lange; m++) {
-                        // The three bytes are combined as an unsigned value (0..16777215);
+                        // The upper two of the three bytes give the signed 16-bit value;
                         // makeShort rescales samples afterwards.
-                        left[m] = samples[m] = (bytes[3 * m] + 256 * bytes[3 * m + 1] + 65536 * bytes[3 * m + 2]);
+                        left[m] = samples[m] = (short)(bytes[3 * m + 1] + 256 * bytes[3 * m + 2]);
                     }
                     makeShort(Lange);
                 }
@@ -485,8 +493,8 @@ namespace Synth {
                 }
                 if (Channels == 2 && bits == 24) {
                     for (m = 0; m < Lange; m++) {
-                        samples[m] = (bytes[6 * m] + 256 * bytes[6 * m + 1] + 65536 * bytes[6 * m + 2]);
-                        left[m] = (bytes[6 * m + 3] + 256 * bytes[6 * m + 4] + 65536 * bytes[6 * m + 5]);
+                        samples[m] = (short)(bytes[6 * m + 1] + 256 * bytes[6 * m + 2]);
+                        left[m] = (short)(bytes[6 * m + 4] + 256 * bytes[6 * m + 5]);
                     }
                     makeShort(Lange);
                 }
@@ -499,7 +507,7 @@ namespace Synth {
                     }
                 }
 
-                // Order matters: CutVorlauf shifts samples and sets NumSamples to 88200.
+                // Order matters: CutVorlauf shifts samples and left and sets NumSamples to 88200.
                 // makeFourier and makeBigSample read the shifted data, and makeStereo copies
                 // NumSamples points.
                 CutVorlauf(2.0);
@@ -524,9 +532,9 @@ namespace Synth {
                 if (samples[i] > h) h = samples[i];
                 if (samples[i] < l) l = samples[i];
             }
-            // Scales samples so that the largest positive value h maps to 65000; left is not
-            // rescaled.
-            double faktor = 65000.0 / h;
+            // Scales samples so that the largest magnitude maps to 32767, the short range; left is
+            // not rescaled.
+            double faktor = 32767.0 / Math.Max(h, -l);
             for (i = 0; i <= Lange; i++) {
                 samples[i] = (short)(faktor * samples[i]);
             }
@@ -639,6 +647,7 @@ namespace Synth {
 
         public void LoadWTB(int t, string name) {
             string filename = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\MusikLabor\\Wavetables\\" + name;
+            Track = t;
             Wavefile[1, Track] = name;
             int i = name.IndexOf('.'); 
             if (i > 0) Wavename[Track] = name.Remove(i); 
@@ -1686,6 +1695,7 @@ namespace Synth {
             // target.
             for (i = 0; i < NumSamples; i++) {
                 samples[i] = samples[i + start];
+                left[i] = left[i + start];
             }
 
             for (i = NumSamples; i < 200000; i++) {
