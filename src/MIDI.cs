@@ -535,7 +535,7 @@ namespace Synth
             Dauer[t, Position] = Delta / posPosFaktor;
             Ton[t, Position] = Tonnummer;
             if (Position > 1) TonKanal[t, Position] = TonKanal[t, Position - 1];
-            else TonKanal[t, Position] = t - 1;
+            else TonKanal[t, Position] = (t - 1) & 15;
             Velo[t, Position] = Velocity;
             DeltaZeit[t, Position + 1] = DeltaZeit[t, Position + 1] - DeltaZeit[t, Position];
             if (DeltaZeit[t, Position + 1] < 0) DeltaZeit[t, Position + 1] = 0;
@@ -1435,6 +1435,8 @@ namespace Synth
             bw.Write(lb);
             int cpl = Copyright.Length;
             if (cpl > 127) cpl = 127;
+            // Hat die Copyright-Spur Noten, kommen Tempo und Copyright in die erste leere Spur
+            for (t = 0; t <= 16 && NumNotes[CopyrightTrack] > 0; t++) if (NumNotes[t] == 0) CopyrightTrack = t;
             for (t = 0; t <= Ntracks; t++)
             {
                 if (t == CopyrightTrack)
@@ -1455,7 +1457,7 @@ namespace Synth
                     StreamOut.WriteByte(hb);
                     StreamOut.WriteByte(lb);
                     StreamOut.WriteByte(0);
-                    B = (byte)(0xc0 + t - 1);
+                    B = (byte)(0xc0 + ((t - 1) & 15));
                     StreamOut.WriteByte(B);
                     B = (byte)TrackSound[t];
                     StreamOut.WriteByte(B);
@@ -1603,7 +1605,7 @@ namespace Synth
                 for (t = firstTrack; t <= 16; t++)
                     if (NumNotes[t] > 0) lastTrack = t;
                 offTracks = (lastTrack - firstTrack)+1;
-                for (i = 0; i < offTracks; i++)
+                for (i = 0; i < offTracks && lastTrack + 1 + i <= 16; i++)
                 {
                     ni[lastTrack + 1 + i] = ni[firstTrack+i];
                     NumNotes[lastTrack + 1 + i] = NumNotes[firstTrack+i];
@@ -1624,10 +1626,12 @@ namespace Synth
 
 
 
+                // Hat die Copyright-Spur Noten, kommen Tempo und Copyright in die erste leere Spur
+                for (t = 0; t <= 16 && NumNotes[CopyrightTrack] > 0; t++) if (NumNotes[t] == 0) CopyrightTrack = t;
                 Ntracks = 0;
                 for (t = 0; t <= 16; t++)
                 {
-                    TrackLangeTemp[t] = 0;
+                    TrackLangeTemp[t] = 4;  // leere Spur: nur End of Track
                     v_sumAll = 0;
                     y = 0;
                     if (NumNotes[t] > 0)
@@ -1652,6 +1656,7 @@ namespace Synth
                         TrackLangeTemp[t] = v_sumAll + 3 + 4;
                     }
                 }
+                if (Ntracks < CopyrightTrack) Ntracks = (UInt16)CopyrightTrack;
                 StreamOut.Position = 0;
                 bw.Write(new char[] { 'M', 'T', 'h', 'd' });
                 StreamOut.Position = 4;
@@ -1676,7 +1681,7 @@ namespace Synth
                 {
                     if (t == CopyrightTrack)
                         WriteCopyrightTrack(bw, t);
-                    else if (NumNotes[t] != 0)
+                    else
                     {
                         bw.Write(new char[] { 'M', 'T', 'r', 'k' });
                         Tracksumme = TrackLangeTemp[t];
@@ -1690,7 +1695,7 @@ namespace Synth
                         if (NumNotes[t] > 0)
                         {
                             StreamOut.WriteByte(0);
-                            B = (byte)(0xc0 + t);
+                            B = (byte)(0xc0 + ((t - 1) & 15));
                             StreamOut.WriteByte(B);
                             B = (byte)TrackSound[t];
                             StreamOut.WriteByte(B);
@@ -1729,7 +1734,7 @@ namespace Synth
                                     StreamOut.WriteByte(lb);
                                     db++;
                                 }
-                                B = (byte)(Event[t, Header] + t - 1);
+                                B = (byte)(Event[t, Header] + ((t - 1) & 15));
                                 StreamOut.WriteByte(B);
                                 B = (byte)Ton[t, Header];
                                 StreamOut.WriteByte(B);
@@ -2764,21 +2769,21 @@ namespace Synth
 	
 	private int SysExc7(int pos)
 	{
-		if (ni[Track]++ > EVENTZAHL) 
+		if (NI++ > EVENTZAHL) 
 		{
 			return(1);
 		}
-		NI = ni[Track];
+		Event[Track , NI] = 0;	// Format 1 zählt mit NI, nicht mit ni[Track]
 		Begin[Track , NI] = TickSumme;						
-		DeltaZeit[Track , NI] = TickSumme - Begin[Track , NI - 1];
+		DeltaZeit[Track , NI] = Zeit;
 		int FatL=0, Length;
-		while ((b[pos + FatL + 2] & 0x80) == 1) FatL++;
-		Length = b[pos + FatL + 2];
-		if (FatL >= 1) Length += 128 * (b[pos + FatL + 1] & 127);
-		if (FatL >= 2) Length += 128 * 128 * (b[pos + FatL] & 127) ;
-		if (FatL >= 3) Length += 128 * 128 * 128 * (b[pos + FatL -1] & 127);
+		while ((b[pos + FatL + 1] & 0x80) == 0x80) FatL++;
+		Length = b[pos + FatL + 1];
+		if (FatL >= 1) Length += 128 * (b[pos + FatL] & 127);
+		if (FatL >= 2) Length += 128 * 128 * (b[pos + FatL - 1] & 127) ;
+		if (FatL >= 3) Length += 128 * 128 * 128 * (b[pos + FatL - 2] & 127);
 		if (NI < NIDoc) EText[Track , NI] = DeltaZeit[Track , NI] + " SysExc7 : " + b[pos + 1];
-		return(FatL + Length);
+		return(FatL + Length + 1);
 	}
 	private int SysExc70(int pos)
 	{
@@ -2790,13 +2795,13 @@ namespace Synth
 		Begin[Track , NI] = TickSumme;						
 		DeltaZeit[Track , NI] = TickSumme - Begin[Track , NI - 1];
 		int FatL=0, Length;
-		while ((b[pos + FatL + 2] & 0x80) == 1) FatL++;
-		Length = b[pos + FatL + 2];
-		if (FatL >= 1) Length += 128 * (b[pos + FatL + 1] & 127);
-		if (FatL >= 2) Length += 128 * 128 * (b[pos + FatL] & 127) ;
-		if (FatL >= 3) Length += 128 * 128 * 128 * (b[pos + FatL -1] & 127);
+		while ((b[pos + FatL + 1] & 0x80) == 0x80) FatL++;
+		Length = b[pos + FatL + 1];
+		if (FatL >= 1) Length += 128 * (b[pos + FatL] & 127);
+		if (FatL >= 2) Length += 128 * 128 * (b[pos + FatL - 1] & 127) ;
+		if (FatL >= 3) Length += 128 * 128 * 128 * (b[pos + FatL - 2] & 127);
 		if (NI < NIDoc) EText[Track , NI] = DeltaZeit[Track , NI] + " SysExc70 : " + b[pos + 1];
-		return(FatL + Length);
+		return(FatL + Length + 1);
 	}
 
 	private int MetaEvent(int pos)
