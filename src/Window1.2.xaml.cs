@@ -507,6 +507,7 @@ namespace Synth
             {
                 k = found;
             }
+            else return;
 
 
             // Stoppe die Töne sanft durch Ausblenden:

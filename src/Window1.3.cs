@@ -153,7 +153,7 @@ namespace Synth
                 if (Dampfung[t] == 0) Dampfung[t] = 0.9;
                 if (Adsr.Sym[t, 1, 2] == 0)
                 {
-                    Adsr.SetSymValue(1, 1, Dampfung[1]);
+                    Adsr.SetSymValue(t, 1, Dampfung[t]);
                 }
                 Adsr.hatSym[t, 1] = 1;
                 Adsr.CalSym(t, 1);
@@ -302,8 +302,8 @@ namespace Synth
             {
                 int bb = 0;
                 Wave.Track = t;
-                Wave.Wavefile[b, t] = WaveName[t, b];
-                bb = Wave.GetSample("Drums", Wave.Wavefile[b, t]);
+                Wave.Wavefile[1, t] = WaveName[t, 1];
+                bb = Wave.GetSample("Drums", Wave.Wavefile[1, t]);
                 if (bb != 1)
                 {
                     bb = Wave.GetSample("Drums", "035 Acoustic Kick");

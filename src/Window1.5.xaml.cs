@@ -564,6 +564,8 @@ namespace Synth
         private void bRecord_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             while ((midi.Frei[Track] != 1) && (Track < 16)) Track++;
+            // If no track up to 16 is free, track 0 takes the recording, as for bPlay's right click.
+            if (midi.Frei[Track] != 1) Track = 0;
             midi.InpTrack = Track;
             Trackwahl = Track;
             midi.EventNummer[midi.InpTrack] = 1;
@@ -735,15 +737,15 @@ namespace Synth
             KeyTimer.Interval = new System.TimeSpan(0, 0, 0, 0, 20);
             TesteTracks();
             // With no input track yet, the first free track after Bis gets the preset P000.set
-            // from Program Files\Keyboard\Presets and the sound name "Keyboard". If no such track
-            // is free, InpTrack stays 0 and recording uses track 0.
+            // from Program Files\QuasaNo\Keyboard\Presets and the sound name "Keyboard". If no such
+            // track is free, InpTrack stays 0 and recording uses track 0.
             if (midi.InpTrack == 0)
             {
                 for (int i = Bis + 1; i <= 16; i++)
                     if (midi.Frei[i] == 1)
                     { 
                         midi.InpTrack = i;
-                        string laden = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles) + "\\Keyboard\\Presets\\P000.set";
+                        string laden = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles) + "\\QuasaNo\\Keyboard\\Presets\\P000.set";
                         // Track is switched before the preset is loaded and named.
                         Track = midi.InpTrack;
                         LoadSetting(laden);
