@@ -428,7 +428,7 @@ namespace Synth
                         {
                             int wStart = 0;
                             Wave.Track = t;
-                            Wave.Wavefile[0,t] = WaveName[t,0];
+                            Wave.Wavefile[0,t] = waveFileName;
                             wStart = Wave.GetSample("Drums", Wave.Wavefile[0, t]);
                             if (wStart != 1)
                             {
@@ -721,7 +721,7 @@ namespace Synth
 
         /// <summary>
         /// Writes the header, one sound block per used track and, for format 2, the events. Any
-        /// error stops the save silently.
+        /// error stops the save and is shown in a message box.
         /// </summary>
         private void SaveProjekt(string filename)
         {
@@ -759,25 +759,23 @@ namespace Synth
                 {
                     sw.WriteLine(midi.Ticks);
                     sw.WriteLine(midi.Tracks);
-                    // Reuses the Track field as the loop variable, so Track is midi.Tracks + 1
-                    // afterwards.
-                    for (Track = 1; Track <= midi.Tracks; Track++)
+                    for (int t = 1; t <= midi.Tracks; t++)
                     {
-                        sw.WriteLine(midi.ni[Track]);
-                        sw.WriteLine(midi.NumNotes[Track]);
-                        sw.WriteLine(midi.TrackSound[Track]);
-                        for (int n = 1; n <= midi.ni[Track]; n++)
+                        sw.WriteLine(midi.ni[t]);
+                        sw.WriteLine(midi.NumNotes[t]);
+                        sw.WriteLine(midi.TrackSound[t]);
+                        for (int n = 1; n <= midi.ni[t]; n++)
                         {
-                            sw.WriteLine(midi.Event[Track, n]);
-                            sw.WriteLine(midi.DeltaZeit[Track, n]);
-                            sw.WriteLine(midi.Ton[Track, n]);
-                            sw.WriteLine(midi.Velo[Track, n]);
+                            sw.WriteLine(midi.Event[t, n]);
+                            sw.WriteLine(midi.DeltaZeit[t, n]);
+                            sw.WriteLine(midi.Ton[t, n]);
+                            sw.WriteLine(midi.Velo[t, n]);
                         }
                     }
                 }
                 sw.Close();
             }
-            catch { }
+            catch (Exception ex) { MessageBox.Show(ex.Message, "Projekt speichern"); }
         }
 
         /// <summary>
@@ -791,97 +789,107 @@ namespace Synth
             int B2 = 0;
 
             StreamReader sr = new StreamReader(filename);
-            // This local shadows the FormatTyp field, so loading a project never changes the
-            // format that SaveProjekt writes next.
-            int FormatTyp = Convert.ToInt32(sr.ReadLine());
-            zeile = sr.ReadLine();
-            // Cuts the 4 characters from the first dot. For example, "song.mid" becomes "song",
-            // and a name with its first dot at index 0 or 1 is kept as is.
-            p = zeile.IndexOf('.');
-            if (p > 1)
-                midi.MidiFileName = zeile.Remove(p, 4);
-            else
-                midi.MidiFileName = zeile;
-
-            zeile = sr.ReadLine();
-            int.TryParse(zeile, out B2);
-            // A missing, unparsable or zero track count falls back to 16 sound blocks.
-            if (B2 == 0) B2 = 16;
-            Tempo = Convert.ToInt32(sr.ReadLine());
-            txTempo.Text = Tempo.ToString();
-            midi.Tempo = Tempo;
-            Copyright = sr.ReadLine();
-            txAutor.Text = Copyright;
-            for (i = 1; i <= B2; i++)
-                LoadSound(sr, i);
-
-            // Tracks past the saved count are reset, so settings from the previous song do not
-            // carry over.
-            for (i = B2 + 1; i <= 16; i++)
-                ResetTrack(i);
-
-            // Format 1 rebuilds the song from Personal\Keyboard\Midi\<name>.mid, so the MIDI file
-            // must still be there under the same name.
-            if (FormatTyp == 1)
+            try
             {
-                pfad = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Keyboard\\Midi\\" + midi.MidiFileName + ".mid";
-                midi.OpenMidi(pfad);
-
-                Ticks = midi.Ticks;
-                if (Ticks < 50) Ticks = 180;
-                if (Ticks > 400) Ticks = 180;
-
-                TesteTracks();
-                midi.InpTrack = 0;
-                midi.ResetMidiTrack(midi.InpTrack);
-                pfad = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\Keyboard\\Presets\\" + "P000.set";
-                Track = midi.InpTrack;
-                LoadSetting(pfad);
-                midi.SoundName[Track] = Soundname[Track] = "Keyboard";
-                makePiano();
-                midi.Tempo = Tempo;
-                Track = Von;
-            }
-            else
-            {
-                midi.ResetMidi();
-                midi.Ticks = Convert.ToInt32(sr.ReadLine());
-                midi.Tracks = Convert.ToInt32(sr.ReadLine());
-                for (Track = 1; Track <= midi.Tracks; Track++)
-                {
-                    midi.ni[Track] = Convert.ToInt32(sr.ReadLine());
-                    midi.NumNotes[Track] = Convert.ToInt32(sr.ReadLine());
-                    midi.TrackSound[Track] = Convert.ToInt32(sr.ReadLine());
-                    for (int n = 1; n <= midi.ni[Track]; n++)
-                    {
-                        midi.Event[Track, n] = Convert.ToInt32(sr.ReadLine());
-                        midi.DeltaZeit[Track, n] = Convert.ToInt32(sr.ReadLine());
-                        midi.Ton[Track, n] = Convert.ToInt32(sr.ReadLine());
-                        // The channel is not stored in the project, so each event's channel is set
-                        // from its track number: track 1..16 gives channel 0..15.
-                        midi.TonKanal[Track, n] = Track - 1;
-                        midi.Velo[Track, n] = Convert.ToInt32(sr.ReadLine());
-                    }
-                    midi.BestimmeStartDauerAll();
-                }
-
-                Ticks = midi.Ticks;
-                if (Ticks < 50) Ticks = 180;
-                if (Ticks > 400) Ticks = 180;
-
-                TesteTracks();
-                if (Bis <= 15)
-                    midi.InpTrack = Bis + 1;
+                // This local shadows the FormatTyp field, so loading a project never changes the
+                // format that SaveProjekt writes next.
+                int FormatTyp = Convert.ToInt32(sr.ReadLine());
+                zeile = sr.ReadLine();
+                // Cuts the 4 characters from the first dot. For example, "song.mid" becomes "song",
+                // and a name with its first dot at index 0 or 1 is kept as is.
+                p = zeile.IndexOf('.');
+                if (p > 1)
+                    midi.MidiFileName = zeile.Remove(p, 4);
                 else
-                    midi.InpTrack = 16;
+                    midi.MidiFileName = zeile;
 
-                if (midi.NumNotes[midi.InpTrack] == 0) midi.ResetMidiTrack(midi.InpTrack);
-                pfad = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\Keyboard\\Presets\\" + "P000.set";
-                Track = midi.InpTrack;
-                LoadSetting(pfad);
+                zeile = sr.ReadLine();
+                int.TryParse(zeile, out B2);
+                // A missing, unparsable or zero track count falls back to 16 sound blocks.
+                if (B2 == 0) B2 = 16;
+                Tempo = Convert.ToInt32(sr.ReadLine());
+                txTempo.Text = Tempo.ToString();
                 midi.Tempo = Tempo;
+                Copyright = sr.ReadLine();
+                txAutor.Text = Copyright;
+                for (i = 1; i <= B2; i++)
+                    LoadSound(sr, i);
+
+                // Tracks past the saved count are reset, so settings from the previous song do not
+                // carry over.
+                for (i = B2 + 1; i <= 16; i++)
+                    ResetTrack(i);
+
+                // Format 1 rebuilds the song from Personal\Keyboard\Midi\<name>.mid, so the MIDI file
+                // must still be there under the same name.
+                if (FormatTyp == 1)
+                {
+                    pfad = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Keyboard\\Midi\\" + midi.MidiFileName + ".mid";
+                    midi.OpenMidi(pfad);
+
+                    Ticks = midi.Ticks;
+                    if (Ticks < 50) Ticks = 180;
+                    if (Ticks > 400) Ticks = 180;
+
+                    TesteTracks();
+                    midi.InpTrack = 0;
+                    midi.ResetMidiTrack(midi.InpTrack);
+                    pfad = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\QuasaNo\\Keyboard\\Presets\\" + "P000.set";
+                    Track = midi.InpTrack;
+                    LoadSetting(pfad);
+                    midi.SoundName[Track] = Soundname[Track] = "Keyboard";
+                    makePiano();
+                    midi.Tempo = Tempo;
+                    Track = Von;
+                }
+                else
+                {
+                    midi.ResetMidi();
+                    midi.Ticks = Convert.ToInt32(sr.ReadLine());
+                    midi.Tracks = Convert.ToInt32(sr.ReadLine());
+                    for (Track = 1; Track <= midi.Tracks; Track++)
+                    {
+                        midi.ni[Track] = Convert.ToInt32(sr.ReadLine());
+                        midi.NumNotes[Track] = Convert.ToInt32(sr.ReadLine());
+                        midi.TrackSound[Track] = Convert.ToInt32(sr.ReadLine());
+                        for (int n = 1; n <= midi.ni[Track]; n++)
+                        {
+                            midi.Event[Track, n] = Convert.ToInt32(sr.ReadLine());
+                            midi.DeltaZeit[Track, n] = Convert.ToInt32(sr.ReadLine());
+                            midi.Ton[Track, n] = Convert.ToInt32(sr.ReadLine());
+                            // The channel is not stored in the project, so each event's channel is set
+                            // from its track number: track 1..16 gives channel 0..15.
+                            midi.TonKanal[Track, n] = Track - 1;
+                            midi.Velo[Track, n] = Convert.ToInt32(sr.ReadLine());
+                        }
+                        midi.BestimmeStartDauerAll();
+                    }
+
+                    Ticks = midi.Ticks;
+                    if (Ticks < 50) Ticks = 180;
+                    if (Ticks > 400) Ticks = 180;
+
+                    TesteTracks();
+                    if (Bis <= 15)
+                        midi.InpTrack = Bis + 1;
+                    else
+                        midi.InpTrack = 16;
+
+                    if (midi.NumNotes[midi.InpTrack] == 0) midi.ResetMidiTrack(midi.InpTrack);
+                    pfad = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\QuasaNo\\Keyboard\\Presets\\" + "P000.set";
+                    Track = midi.InpTrack;
+                    LoadSetting(pfad);
+                    midi.Tempo = Tempo;
+                }
+                sr.Close();
             }
-            sr.Close();
+            catch (Exception ex)
+            {
+                // A line that does not convert ends the load here, with the reader closed.
+                sr.Close();
+                MessageBox.Show(ex.Message, "Projekt laden");
+                return;
+            }
 
             // Tracks without notes lose their sound name unless it is "Keyboard", which format 1
             // gives to the input track.

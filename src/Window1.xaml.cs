@@ -158,7 +158,7 @@ namespace Synth
                 if (midi.NumNotes[i] > 0) Bis = i;
             }
             midi.Tracks = Bis;
-            if (Von > 16) return 0;
+            if (midi.NumNotes[Von] == 0) return 0;
             else return Bis - Von + 1;
         }
 
