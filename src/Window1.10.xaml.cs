@@ -137,7 +137,7 @@ namespace Synth {
 
 				float[] ReRawK = new float[Samples];
 				float[] LiRawK = new float[Samples];
-				for (i = k; i < Samples; i++)
+				for (i = 0; i < Samples; i++)
 				{
 					ReRawK[i] = ReRaw[i];
 					LiRawK[i] = LiRaw[i];
@@ -147,8 +147,8 @@ namespace Synth {
 				{
 					if (i % 8 == 0)
 						Faktor = (float)Math.Exp(mn * i);
-					ReRawK[i] = ReRawK[i] + Faktor * ReRaw[i - k];
-					LiRawK[i] = LiRawK[i] + Faktor * LiRaw[i - k];
+					ReRaw[i] = ReRaw[i] + Faktor * ReRawK[i - k];
+					LiRaw[i] = LiRaw[i] + Faktor * LiRawK[i - k];
 				}
 
 				SampleDauer = Samples;
@@ -173,7 +173,7 @@ namespace Synth {
 					for (j = 1; j < Count; j++)
                     {
 						Dampf = (float)(EchoAnteil[t] / j);
-						for (i = 0; i <= SampleDauer; i++)
+						for (i = 0; i <= SampleDauer && i + Zeit * j <= Samples; i++)
 							mono[i + Zeit * j] = mono[i + Zeit * j] + Dampf * kopie[i];
 					}
 					// The length grows by three spacings whatever Count is.
@@ -473,7 +473,7 @@ namespace Synth {
 				try
 				{
 					j = 0;
-					for (i = 0; i < SampleDauer; i++)
+					for (i = 0; i < Samples; i++)
 					{
 						ReOrginal[i] = ReRaw[i];
 						LiOrginal[i] = LiRaw[i];
@@ -857,6 +857,8 @@ namespace Synth {
 						// voices, divided by 3.
 						kopie[i] = puffer[i] = mono[i];
 					}
+					for (i = SampleDauer; i <= 88000; i++)
+						kopie[i] = 0;
 
 					// F1 cancels, so the ratio is 1 + 0.6 * Chor. F1 = 0 gives NaN.
 					Faktor = (float)(F1 * (1 + Chor[t] * 0.6) / F1);

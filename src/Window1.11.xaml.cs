@@ -172,9 +172,8 @@ namespace Synth {
 
 			/// <summary>
 			/// This uses the same operator layout as FMKlang, with these differences: every
-			/// operator is computed even at zero envelope, and loops stop before lange. Operators 1
-			/// to 3 pass Relativ itself rather than Relativ / lange to GetWave. Modulators enter
-			/// the phase without the M2 depth factor.
+			/// operator is computed even at zero envelope, and loops stop before lange. Modulators
+			/// enter the phase without the M2 depth factor.
 			/// </summary>
 			private void FMSample(int t, int SampleDauer, double F1, int n, int Position) {
 				Window1.p = 0;
@@ -214,7 +213,7 @@ namespace Synth {
 					A2 = (float)Window1.alpha[t, 3, (int)(alphastep * Window1.p)];
 					if (Window1.FM2[t, 3] == 0) {
 						for (a = 0; a < Window1.lange; a++) {
-							fm[3, a] = A2 * GetWave(h, M * a);
+							fm[3, a] = A2 * GetWave(h, M * a / Window1.lange);
 						}
 					} else {
 						for (a = 0; a < Window1.lange; a++) {
@@ -227,7 +226,7 @@ namespace Synth {
 					A = (float)Window1.alpha[t, 2, (int)(alphastep * Window1.p)];
 					if (Window1.FM2[t, 2] == 0) {
 						for (a = 0; a < Window1.lange; a++) {
-							fm[2, a] = A * GetWave(h, M * a);
+							fm[2, a] = A * GetWave(h, M * a / Window1.lange);
 						}
 					} else {
 						for (a = 0; a < Window1.lange; a++) {
@@ -240,7 +239,7 @@ namespace Synth {
 					V = (float)Window1.alpha[t, 1, (int)(alphastep * Window1.p)];
 					if (Window1.FM2[t, 1] == 0) {
 						for (a = 0; a < Window1.lange; a++) {
-							fm[1, a] = V * GetWave(h, M * a);
+							fm[1, a] = V * GetWave(h, M * a / Window1.lange);
 						}
 					} else {
 						for (a = 0; a < Window1.lange; a++) {

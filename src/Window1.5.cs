@@ -618,9 +618,8 @@ public partial class Window1 : System.Windows.Window
 
 	    for(i = 0;i < SampleDauer; i++)
 	    {
-	    // Only positive values set the peak here. A negative swing larger than the positive one
-	    // stays above the target after scaling.
 	    if (mono[i] > max) max = mono[i];
+	    if (-mono[i] > max) max = -mono[i];
 	    }
 	    if (max > 0)
 	      Amp = Master/max;

@@ -333,8 +333,7 @@ namespace Synth {
             /// into row 0.
             /// </summary>
             private void makeRing(int t, double F1, int n, int SampleDauer) {
-                lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
-                FDigital = (double)SamplesSecound / (double)lange;
+                lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); FDigital = (double)SamplesSecound / (double)lange; SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
                 double FH;
                 for (int i = 1; i <= 3; i++) {
                     // Each Tune step detunes by 3 %. For example, Tune 2 gives 1.06 × F1.

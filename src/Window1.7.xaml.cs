@@ -844,7 +844,7 @@ namespace Synth
 
                 case 12:
 
-                        TransientPuls(t, F1, n, SampleNum);
+                        TransientPuls(t, F, n, SampleNum);
                     
                 break;
 

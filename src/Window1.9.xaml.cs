@@ -52,10 +52,10 @@ namespace Synth {
 						// Above the threshold g = 1 - Kompressor the level grows as a square root,
 						// continuous at g. With g = 0.5, an input of 1.0 becomes about 0.71.
 						if (Window1.mono[n] > g) {
-							Window1.mono[n] = (float)(g * Math.Sqrt((double)Window1.mono[n] / g));
+							Window1.mono[n] = (float)Math.Sqrt(g * (double)Window1.mono[n]);
 						}
 						if (Window1.mono[n] < -g) {
-							Window1.mono[n] = (float)(-g * Math.Sqrt(-(double)Window1.mono[n] / g));
+							Window1.mono[n] = (float)-Math.Sqrt(-g * (double)Window1.mono[n]);
 						}
 					}
 				} catch {
@@ -483,6 +483,7 @@ namespace Synth {
 						y1 = y0;
 						Window1.ReRaw[i] = y0;
 					}
+					x1 = x2 = y1 = y2 = 0;
 					for (int i = 0; i < SampleDauer; i++) {
 						sample = Window1.LiRaw[i];
 						y0 = b0 * sample + b1 * x1 + b2 * x2 - a1 * y1 - a2 * y2;
@@ -1035,7 +1036,7 @@ namespace Synth {
 							int Veloc = (int)(feedbackTime * 8 * Window1.Shift2[t] * i / SampleDauer);
 							iter = Veloc;
 						}
-						Window1.mono[i] = Window1.mono[i] + (int)(0.7 * (Window1.mono[i - iter]));
+						Window1.mono[i] = Window1.mono[i] + (float)(0.7 * (Window1.mono[i - iter]));
 					}
 				} catch {
 					return;
