@@ -173,7 +173,7 @@ namespace Synth
         {
             int n;
             Dauer = NumSamples;
-            double skal = (double)Dauer / SampleRate;
+            double skal = (double)SampleRate / Dauer;
             double EnvEnd = (double)envelope[t, SampleRate - 10];             // Amplitude bei Envelope =10
             for (n = 0; n < Dauer; n++)
             {
@@ -358,7 +358,7 @@ namespace Synth
         {
             // Setting Value raises ValueChanged, which writes Frequenz and Pan back through the
             // slider scaling.
-            sliderFM.Value = (double) (int) (Frequenz[Track]);
+            sliderFM.Value = 5 * Frequenz[Track];
             sliderSym.Value = (double) (int)(Pan[Track] * 100.0);
             CalLFO(Track);
         }
@@ -420,7 +420,7 @@ namespace Synth
         private void canvas1_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
             MouseWeg(canvasLFO,Track, sender, e);
-            
+            Zeichne(canvasLFO, Track);
         }
 
         public void MouseWeg(Canvas canvas, int t, object sender, System.Windows.Input.MouseEventArgs e)
@@ -479,6 +479,7 @@ namespace Synth
         private void canvas1_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
            MouseWeg(canvasLFO, Track, sender, e);
+           Zeichne(canvasLFO, Track);
         }
     }
 
