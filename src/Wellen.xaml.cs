@@ -208,6 +208,7 @@ namespace Synth
 		  y2 = 1;
 		  // This is a positive half-sine over mid samples, then a negative one over Ns-mid
 		  // samples. Sample[64] is written here and then overwritten by the first copy.
+		  if (mid == 0) { mid = 1; }
 		  f = Math.PI / mid;
 		  f1 = Math.PI / (Ns - mid);
 
