@@ -310,13 +310,13 @@ namespace Synth
 
                 // Linear ADSR: rise to 1 over att, straight fall to sl over decl, hold at sl, then
                 // a straight release to 0 over the last rel steps. Steps that att + decl pushes
-                // past 10000 land in the spare room of the 12001-long array.
+                // past 10000 are left out.
                 if (ADSRTyp[Track, Ober] == 2)
                 {
                     if (att > 0)
                         for (i = 0; i < att; i++)
                             adsr[Track, Ober, i] = 1.0 * i / att;
-                    for (i = att; i <= att + decl; i++)
+                    for (i = att; i <= att + decl && i <= 10000; i++)
                         adsr[Track, Ober, i] = 1.0 - (i - att) * (1.0 - sl) / decl;
                     before = att + decl;
                     for (i = before; i < 10000; i++)
@@ -345,13 +345,13 @@ namespace Synth
 
 
                     // The shape is (1 - e^(i·(h1 - v3))) · e^(-i·h1): a rise at rate v3 less the
-                    // decay rate, damped by the decay. Only steps 0 to 1000 are computed, and v5
+                    // decay rate, damped by the decay. Steps 0 to 10000 are computed, and v5
                     // records the peak.
                     h1 = 3.0 / decl;
                     v3 = 2.2 / v2;
                     v4 = h1 - v3; // dm
 
-                    for (i = 0; i <= 1000; i++)
+                    for (i = 0; i <= 10000; i++)
                     {
                         v1 = i * v4;
                         h = -i * h1;
@@ -377,7 +377,7 @@ namespace Synth
                     if (att > 0)
                         for (i = 0; i <= att; i++)
                             adsr[Track, Ober, i] = 1.0 * i * i / att / att;
-                    for (i = att; i <= att + decl; i++)
+                    for (i = att; i <= att + decl && i <= 10000; i++)
                         adsr[Track, Ober, i] = 1.0 - (i - att) * (i - att) * (1.0 - sl) / decl / decl;
                     before = att + decl;
                     for (i = before; i < 10000; i++)
@@ -473,8 +473,8 @@ namespace Synth
             }
             catch ( Exception ex)
             {
-                // A failure leaves the curve partly rewritten, for example an index above 12000
-                // when att + decl is that large. The message lands in Info and the count in stop.
+                // A failure leaves the curve partly rewritten. The message lands in Info and the
+                // count in stop.
                 Info = ex.Message;
                 stop++;
             }
@@ -674,7 +674,7 @@ namespace Synth
                 v3 = 2.2 / v2;
                 v4 = h1 - v3; // dm
 
-                for (i = 0; i <= 1000; i++)
+                for (i = 0; i <= 10000; i++)
                 {
                     v1 = i * v4;
                     h = -i * h1;
@@ -1365,7 +1365,7 @@ namespace Synth
             {
                 for (int k = 0; k <= 16; k++)
                     for (i = 0; i <= 20; i++)
-                        Sym[t, i, k] = 0;
+                        Sym[t, i, k] = 0.5;
             }
             hatSym[t, Ober] = 0;
             if (Ober == 0)
