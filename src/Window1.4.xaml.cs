@@ -107,8 +107,8 @@ namespace Synth
         }
 
         /// <summary>
-        /// Renders every note of Track into one wave file. Any exception ends it silently, and no
-        /// file is written unless WaveSave is reached.
+        /// Renders every note of Track into one wave file. Any exception ends it with its message,
+        /// and no file is written unless WaveSave is reached.
         /// </summary>
         private void makeTrack(string SaveFileName, int Track)
         {
@@ -194,9 +194,9 @@ namespace Synth
                             // TonDauer is in milliseconds. beatLength 500 and Dauer 0.5 give 250
                             // ms, which is 11025 samples at 44100 per second.
                             length = ((long) (SamplesSecond * TonDauer)) / 1000L;
-                            // MaxPos moves to the end of a note only when that note starts past
-                            // the current MaxPos. MaxPos is the sample count passed to WaveSave.
-                            if (start > MaxPos)
+                            // MaxPos moves to the end of a note when that note ends past the
+                            // current MaxPos. MaxPos is the sample count passed to WaveSave.
+                            if (start + length > MaxPos)
                             {
                                 MaxPos = start + length;
                             }
@@ -212,8 +212,9 @@ namespace Synth
                     Waves.WaveSave(SaveFileName, MaxPos, samples);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
         }
 
