@@ -232,7 +232,7 @@ namespace Synth
                 dlg.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\Keyboard\Presets\";
                 dlg.Filter = "Preset (*.set)|*.set";
                 dlg.FileName = name;
-                dlg.ShowDialog();
+                if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.Cancel) return;
                 if (dlg.FileName.Length > 0)
                 {
                     // Path.Combine returns dlg.FileName unchanged when it is absolute, as it is
@@ -553,7 +553,7 @@ namespace Synth
                 // Example: 4000 events give dif = 100, so about 102 events per track per pass;
                 // tracks under 40 events get windows of 2.
                 dif = dif / 40;
-                if (anz == 0) return;
+                if (anz == 0) { RunAll = 0; Track = OldTrack; return; }
 
                 // The level is divided by the square root of the number of tracks with notes, so 4
                 // tracks get half of AmplitudenEinstellung. It is restored at the end.
@@ -986,7 +986,7 @@ namespace Synth
 
             try
             {
-                for (k = 0; k < MaxDauer; k++)
+                for (k = 0; k < 2 * MaxDauer; k++)
                 {
                     wav[k] = 0;
                 }

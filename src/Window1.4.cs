@@ -85,7 +85,7 @@ namespace Synth
            
             fileDlg.FileName = "Sample";
             
-            fileDlg.ShowDialog();
+            if (fileDlg.ShowDialog() == System.Windows.Forms.DialogResult.Cancel) return;
             if (fileDlg.FileName.Length > 0)
             {
                 // Renders a 440 Hz note at a fixed amplitude for export. Amplitude is then reset
@@ -120,7 +120,7 @@ namespace Synth
 
             fileDlg.FileName = "Sample";
 
-            fileDlg.ShowDialog();
+            if (fileDlg.ShowDialog() == System.Windows.Forms.DialogResult.Cancel) return;
             if (fileDlg.FileName.Length > 0)
             {
                 TonDauer = 2000;
@@ -218,7 +218,7 @@ namespace Synth
                         break;
 
                     case 404:
-                        if (Pan[Track, 1] > 0.95)
+                        if (Pan[t, 1] > 0.95)
                         {
                             Pan[t, 1] = 0.95;
                         }
@@ -241,7 +241,7 @@ namespace Synth
                         break;
 
                     case 405:
-                        if (Pan[Track, 1] > 0.95)
+                        if (Pan[t, 1] > 0.95)
                         {
                             Pan[t, 1] = 0.95;
                         }
@@ -830,7 +830,7 @@ namespace Synth
                 fileDlg.InitialDirectory = Laufwerk;
                 int Leer = 0;
                 ss = "";
-                fileDlg.ShowDialog();
+                if (fileDlg.ShowDialog() == System.Windows.Forms.DialogResult.Cancel) return;
                 if (fileDlg.FileName.Length > 0)
                 {
                     ss = fileDlg.SafeFileName;
