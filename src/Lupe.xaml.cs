@@ -277,6 +277,7 @@ namespace Synth
             {
                 if (Window1.ReRaw[i] > max) max = Window1.ReRaw[i];
             }
+            if (max == 0) max = 1;
 
             int sampPos = (int)(Start + (Mas * 800) *Position);
 

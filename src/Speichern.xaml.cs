@@ -12,8 +12,8 @@ namespace Synth
     public partial class Speichern : Window
     {
         /// <summary>
-        /// The timer is static and shared by all instances, and each constructor adds another Tick
-        /// handler.
+        /// The timer is static and shared by all instances. Each constructor adds its Tick handler,
+        /// and closing removes it.
         /// </summary>
         private static  DispatcherTimer SpeicherTimer = new DispatcherTimer();
 
@@ -58,6 +58,7 @@ namespace Synth
         {
             // Stops the shared timer so ticks end once this window is gone.
             SpeicherTimer.Stop();
+            SpeicherTimer.Tick -= new EventHandler(UpdateScreen);
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
