@@ -1030,7 +1030,7 @@ namespace Synth
         {
             string uePath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\MusicProd\\Midi\\" + Midiname;
             string Name = Midiname;
-            int t = Name.IndexOf('.');
+            int t = Name.LastIndexOf('.');
             if (t > 1) MidiFileName = Name.Remove(t, 4);
             MidiPath = uePath;
             Init();

@@ -153,8 +153,8 @@ namespace Synth
                             Name = Name.Substring(u + 1);
                         }
                     } while (u >= 0);
-                    u = Name.IndexOf('.');
-                    // Removes the first dot and the three characters after it, so "Piano.set"
+                    u = Name.LastIndexOf('.');
+                    // Removes the last dot and the three characters after it, so "Piano.set"
                     // becomes "Piano". A dot at position 0 or 1 is kept. Fewer than three
                     // characters after the dot throws, which ends the run.
                     if (u > 1)
@@ -1137,7 +1137,7 @@ namespace Synth
  
 
                     midi.ResetMidiTrack(midi.InpTrack);
-                    string Filepath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\Keyboard\Presets\P000.set";
+                    string Filepath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\QuasaNo\Keyboard\Presets\P000.set";
                     Track = midi.InpTrack;
                     LoadSetting(Filepath);
                     midi.SoundName[Track] = Soundname[Track] = "Keyboard";

@@ -566,7 +566,7 @@ namespace Synth {
                 var filedata = dlg.ShowDialog();
                 if (dlg.FileName.Length > 0) {
                     filename = dlg.SafeFileName;
-                    i = filename.IndexOf('.');
+                    i = filename.LastIndexOf('.');
                     // Remove(i, 4) drops ".wav", so "drum.wav" becomes "drum". When the dot is at
                     // index 0 or 1, WaveFileName keeps its previous value.
                     if (i > 1) WaveFileName = filename.Remove(i, 4);
@@ -621,7 +621,7 @@ namespace Synth {
                 var filedata = dlg.ShowDialog();
                 if (dlg.FileName.Length > 0) {
                     filename = dlg.SafeFileName;
-                    i = filename.IndexOf('.');
+                    i = filename.LastIndexOf('.');
                     if (i > 1) WaveFileName = filename.Remove(i, 4);
                     WavePath = folder + WaveFileName + ".wav";
                 }
@@ -649,7 +649,7 @@ namespace Synth {
             string filename = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\MusikLabor\\Wavetables\\" + name;
             Track = t;
             Wavefile[1, Track] = name;
-            int i = name.IndexOf('.'); 
+            int i = name.LastIndexOf('.'); 
             if (i > 0) Wavename[Track] = name.Remove(i); 
             WaveRead(filename);
             int m;

@@ -582,7 +582,7 @@ namespace Synth
             if (waveDialog.FileName.Length > 0)
             {
                 name = waveDialog.SafeFileName;
-                p2 = name.IndexOf('.');
+                p2 = name.LastIndexOf('.');
                 // Removes 4 characters from the dot, so "song.wav" becomes "song".
                 if (p2 > 1) txProject.Text = name.Remove(p2, 4);
                 // The chosen file is played, whatever folder it is in.
@@ -703,7 +703,7 @@ namespace Synth
             if (projektDialog.FileName.Length > 0)
             {
                 name = projektDialog.SafeFileName;
-                p2 = name.IndexOf('.');
+                p2 = name.LastIndexOf('.');
                 if (p2 > 1)
                     txProject.Text = name.Remove(p2, 4);
                 Song = txProject.Text;
@@ -795,9 +795,9 @@ namespace Synth
                 // format that SaveProjekt writes next.
                 int FormatTyp = Convert.ToInt32(sr.ReadLine());
                 zeile = sr.ReadLine();
-                // Cuts the 4 characters from the first dot. For example, "song.mid" becomes "song",
-                // and a name with its first dot at index 0 or 1 is kept as is.
-                p = zeile.IndexOf('.');
+                // Cuts ".mid". For example, "song.mid" becomes "song"; "my.song", as SaveProjekt
+                // writes it, and a name with ".mid" at index 0 or 1 are kept as they are.
+                p = zeile.LastIndexOf(".mid");
                 if (p > 1)
                     midi.MidiFileName = zeile.Remove(p, 4);
                 else

@@ -133,7 +133,7 @@ namespace Synth
                 Wave.Bank[b, t] = Bank[t, b];
                 // Cuts the extension, so Bass.wav becomes Bass. A name that starts with a dot has
                 // index 0 and is kept whole.
-                int aaa = WaveName[t, b].IndexOf('.');
+                int aaa = WaveName[t, b].LastIndexOf('.');
                 if (aaa > 0) WaveName[t, b] = WaveName[t, b].Remove(aaa);
                 Wave.Wavefile[b, t] = WaveName[t, b];
                 bb = Wave.GetSample(Wave.Bank[b, t], Wave.Wavefile[b, t]);
@@ -340,7 +340,7 @@ namespace Synth
                         Wave.Track = t;
                         if (Bank[t, b] == "") Bank[t, b] = "Basis";
                         Wave.Bank[b, t] = Bank[t, b];
-                        int aa = WaveName[t, b].IndexOf('.');
+                        int aa = WaveName[t, b].LastIndexOf('.');
                         if (aa > 0) WaveName[t, b] = WaveName[t, b].Remove(aa);
                         Wave.Wavefile[b, t] = WaveName[t, b];
                         Wave.GetSample(Wave.Bank[b, t], Wave.Wavefile[b, t]);
@@ -759,7 +759,7 @@ namespace Synth
                         // A non-empty bank is whatever this track held before loading.
                         if (Bank[t, b] == "") Bank[t, b] = "Basis";
                         Wave.Bank[b, t] = Bank[t, b];
-                        int aa = WaveName[t, b].IndexOf('.');
+                        int aa = WaveName[t, b].LastIndexOf('.');
                         if (aa > 0) WaveName[t, b] = WaveName[t, b].Remove(aa);
                         Wave.Wavefile[b, t] = WaveName[t, b];
                         Wave.GetSample(Wave.Bank[b, t], Wave.Wavefile[b, t]);

@@ -834,7 +834,7 @@ namespace Synth
                 if (fileDlg.FileName.Length > 0)
                 {
                     ss = fileDlg.SafeFileName;
-                    Leer = ss.IndexOf('.');
+                    Leer = ss.LastIndexOf('.');
                     // Remove(Leer, 4) drops the ".spk" extension. If the name has no dot past its
                     // second character, s stays empty.
                     if (Leer > 1)

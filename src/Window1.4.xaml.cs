@@ -485,7 +485,7 @@ namespace Synth
             }
             instrument = SoundNummer[Track] = dlg.Sound;
             midi.TrackSound[Track] = SoundNummer[Track];
-            string path = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\Keyboard\Presets\";
+            string path = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\QuasaNo\Keyboard\Presets\";
             string fileName = "";
             string str2 = "P000";
             index = instrument;
