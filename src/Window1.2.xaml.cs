@@ -469,12 +469,12 @@ namespace Synth
         {
 
             // Starte einen neuen Thread, der den entsprechenden Track ausblendet
-            Thread thr = new Thread(new ThreadStart(StopKanal));
-            // StopKanal waits 100 ms and then finds the channel from AlteNote and KanalOn.
+            Thread thr = new Thread(() => StopKanal(InNote));
+            // StopKanal waits 100 ms and then finds the channel from InNote and KanalOn.
             thr.Start();
         }
 
-        public static void StopKanal()
+        public static void StopKanal(int InNote)
         {
 
             // Stoppe den Keyboard-Track
@@ -493,9 +493,9 @@ namespace Synth
 
             for (k = 0; k <= 16; k++)
             {
-                // oldest starts at the current time, so only running channels holding AlteNote
+                // oldest starts at the current time, so only running channels holding InNote
                 // that began earlier qualify. The earliest of them wins.
-                if ((KanalOn[midi.InpTrack, k] == AlteNote) && (Begin[k] < oldest) && (Lauft[k] == 1))
+                if ((KanalOn[midi.InpTrack, k] == InNote) && (Begin[k] < oldest) && (Lauft[k] == 1))
                 {
                     oldest = Begin[k];
                     found = k;

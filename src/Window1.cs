@@ -536,7 +536,7 @@ long[] ZeitSum=new long [33];
 
   public void KeyNoteOff(int EvNr) {
       AlteNote = midi.Ton[midi.InpTrack, EvNr];  
-      StopPoly(AktuelleNote);
+      StopPoly(AlteNote);
   }
 
   private void LookForKeys(object sender, System.EventArgs e) {
