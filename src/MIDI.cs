@@ -307,6 +307,8 @@ namespace Synth
         }
         public void Dispose()
         {
+            Reset();
+            midiInClose(hMidiIn);
             GC.KeepAlive(callback);
             GC.SuppressFinalize(this);
         }

@@ -814,6 +814,7 @@ namespace Synth
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             // Exiting the process also ends any fade-out threads started by StopPoly.
+            midi.Dispose();
             Environment.Exit(0);
         }
 
