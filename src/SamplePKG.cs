@@ -324,6 +324,8 @@ namespace Synth
             string filename = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\MusikLabor\\" + Dir + "\\" + Filename + ".spk";
             FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
+            try
+            {
             // Clears the frequencies and loop points of all 8 slots. Sample data of slots beyond
             // the new count is left as it was.
             NumSam = 0;
@@ -393,8 +395,8 @@ namespace Synth
                     links[j, i] = br.ReadInt16();
                 }
             }
-
-            br.Close();
+            }
+            finally { br.Close(); }
             TimeSpan dr = DateTime.Now - d1;
             i = 2;
         }    
