@@ -334,7 +334,7 @@ namespace Synth
                         noten[j].X2 = (ausgabeT + xicht - Zeitposition) / msd * Breite / 16;
                         // This lowers midi.Oktave itself, not a local copy, so one low note
                         // changes the octave used by the mouse handlers and by the next redraw;
-                        // bQKey's label is not updated and there is no lower limit.
+                        // bQKey's label follows below, and there is no lower limit.
                         while (midi.Ton[Track, i] < ton1)
                         {
                             midi.Oktave--;
@@ -349,6 +349,7 @@ namespace Synth
                         can.Children.Add(noten[j]);
                     }
                 }
+                bQKey.Content = "Octave " + midi.Oktave;
                 // The grid is added after the notes, so its lines render on top of the note bars.
                 // If an exception occurs, the catch ends the redraw silently and the canvas keeps
                 // whatever was already added.
