@@ -178,6 +178,7 @@ namespace Synth
                             else EventNummer[InpTrack] = 1;
                             Event[InpTrack, EventNummer[InpTrack]] = raw;
                             Ton[InpTrack, EventNummer[InpTrack]] = MidiEvent.Ton(messageParameter1.ToInt32());
+                            TonKanal[InpTrack, EventNummer[InpTrack]] = (InpTrack - 1) & 15;
                             Velo[InpTrack, EventNummer[InpTrack]] = MidiEvent.Vel(messageParameter1.ToInt32());
                             AbsZeit[InpTrack, EventNummer[InpTrack]] = messageParameter2.ToInt32();
                             DeltaZeit[InpTrack, EventNummer[InpTrack]] = (Int32)(PosFaktor * (AbsZeit[InpTrack, EventNummer[InpTrack]] - AbsZeit[InpTrack, EventNummer[InpTrack] - 1]));
@@ -207,6 +208,7 @@ namespace Synth
                             else AbsZeit[InpTrack, EventNummer[InpTrack]] = messageParameter2.ToInt32();
                             Event[InpTrack, EventNummer[InpTrack]] = raw;
                             Ton[InpTrack, EventNummer[InpTrack]] = MidiEvent.Ton(messageParameter1.ToInt32());
+                            TonKanal[InpTrack, EventNummer[InpTrack]] = (InpTrack - 1) & 15;
                             Velo[InpTrack, EventNummer[InpTrack]] = MidiEvent.Vel(messageParameter1.ToInt32());
                             DeltaZeit[InpTrack, EventNummer[InpTrack]] = (Int32)(PosFaktor * (AbsZeit[InpTrack, EventNummer[InpTrack]] - AbsZeit[InpTrack, EventNummer[InpTrack] - 1]));
                             Start[InpTrack, EventNummer[InpTrack]] = tickFaktor * AbsZeit[InpTrack, EventNummer[InpTrack]];

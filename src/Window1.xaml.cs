@@ -66,6 +66,7 @@ namespace Synth
                 midi.NumNotes[midi.InpTrack] =(int) n / 2 + 1;
                 midi.Event[midi.InpTrack, n] = 144;
                 midi.Ton[midi.InpTrack, n] = AktuelleNote;
+                midi.TonKanal[midi.InpTrack, n] = (midi.InpTrack - 1) & 15;
                 midi.Velo[midi.InpTrack, n] = 120;
                 T = System.DateTime.Now - KeyAnfang;
                 midi.Start[midi.InpTrack, n] = ((double)T.Milliseconds + 1000 * T.Seconds + 60000 * T.Minutes) / Tf;
@@ -84,6 +85,7 @@ namespace Synth
                 midi.ni[midi.InpTrack] = n;
                 midi.Event[midi.InpTrack, n] = 128;
                 midi.Ton[midi.InpTrack, n] = AktuelleNote;
+                midi.TonKanal[midi.InpTrack, n] = (midi.InpTrack - 1) & 15;
                 midi.Velo[midi.InpTrack, n] = 0;
                 T = System.DateTime.Now - KeyAnfang + TZeit2;
                 midi.Start[midi.InpTrack, n] = ((double)T.Milliseconds + 1000 * T.Seconds + 60000 * T.Minutes) / Tf;
