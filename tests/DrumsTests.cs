@@ -27,9 +27,12 @@ namespace Synth.Tests
 
             Drums drums = new Drums();
             short[] re, li;
+            float[] mono;
             drums.GetStereo(880, out re, out li);
+            drums.GetMono(880, out mono);
 
             Assert.Equal(81, re[0]);
+            Assert.Equal(81, mono[0]);
             Assert.Equal(10, drums.GetIndex(110));
         }
 
