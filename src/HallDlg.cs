@@ -107,7 +107,7 @@ namespace Synth
         /// </summary>
         private void zeichneHall()
         {
-            int num;
+            int k;
             Canvas canvasHall = this.canvasHall;
             double actualHeight = canvasHall.ActualHeight;
             double actualWidth = canvasHall.ActualWidth;
@@ -117,41 +117,41 @@ namespace Synth
             Polyline polyline = new Polyline();
             Polyline polyline2 = new Polyline();
             Point point = new Point(0.0, 0.0);
-            double num2 = actualWidth / 200.0;
-            double num3 = -0.4 * actualHeight;
-            double num4 = actualHeight * 0.3;
-            double num5 = actualHeight * 0.7;
-            // LupenDauer is 0xac44 (44100) only for this makeKlang call, then restored to 0x3e8
-            // (1000).
-            Window1.LupenDauer = 0xac44;
+            double dx = actualWidth / 200.0;
+            double skal = -0.4 * actualHeight;
+            double mitte1 = actualHeight * 0.3;
+            double mitte2 = actualHeight * 0.7;
+            // LupenDauer is SamplesSecond (44100) only for this makeKlang call, then restored to
+            // 1000.
+            Window1.LupenDauer = Window1.SamplesSecond;
             Window1.makeKlang(this.t, 260.0, 1000.0, 1.0);
-            Window1.LupenDauer = 0x3e8;
-            float num6 = 0f;
-            float num7 = 0f;
-            float[] numArray = new float[0xc9];
-            float[] numArray2 = new float[0xc9];
-            float num8 = 0f;
-            num6 = 0f;
-            num7 = 0f;
+            Window1.LupenDauer = 1000;
+            float blockMax = 0f;
+            float maxWert = 0f;
+            float[] spitzenReRaw = new float[201];
+            float[] spitzenOsz = new float[201];
+            float maxOsz = 0f;
+            blockMax = 0f;
+            maxWert = 0f;
             // 101 blocks read indices 0..44439 of oszillator. A block with no positive sample
             // yields 0.
             for (int i = 0; i <= 100; i++)
             {
-                num6 = 0f;
-                for (num = 0; num < 440; num++)
+                blockMax = 0f;
+                for (k = 0; k < 440; k++)
                 {
-                    if (Window1.oszillator[(i * 440) + num] > num6)
+                    if (Window1.oszillator[(i * 440) + k] > blockMax)
                     {
-                        num6 = Window1.oszillator[(i * 440) + num];
+                        blockMax = Window1.oszillator[(i * 440) + k];
                     }
                 }
-                numArray2[i] = num6;
-                if (num6 > num7)
+                spitzenOsz[i] = blockMax;
+                if (blockMax > maxWert)
                 {
-                    num7 = num6;
+                    maxWert = blockMax;
                 }
             }
-            num8 = num7;
+            maxOsz = maxWert;
             if (Window1.Stil == 1)
             {
                 polyline.Stroke = Brushes.OrangeRed;
@@ -164,53 +164,53 @@ namespace Synth
             PointCollection points2 = new PointCollection();
             // The largest peak spans 0.3 of the height. Without a positive peak the scale stays
             // unnormalised.
-            if (num8 > 0f)
+            if (maxOsz > 0f)
             {
-                num3 = (-actualHeight * 0.3) / num8;
+                skal = (-actualHeight * 0.3) / maxOsz;
             }
             else
             {
-                num3 = -actualHeight * 0.3;
+                skal = -actualHeight * 0.3;
             }
-            int num10 = 0;
+            int vorzeichen = 0;
             // Both curves use width/160 per block, so the 101 points end at 62.5% of the width.
             // Width 480 gives 3 px per block, ending at 300 px.
-            num2 = actualWidth / 160.0;
-            for (num = 0; num <= 100; num++)
+            dx = actualWidth / 160.0;
+            for (k = 0; k <= 100; k++)
             {
-                double num9 = numArray2[num];
+                double spitze = spitzenOsz[k];
                 // The alternating sign zigzags between +peak and -peak, drawing a mirrored
                 // envelope. The first point lies above the baseline.
-                if (num10 == 1)
+                if (vorzeichen == 1)
                 {
-                    num10 = -1;
+                    vorzeichen = -1;
                 }
                 else
                 {
-                    num10 = 1;
+                    vorzeichen = 1;
                 }
-                point.X = num * num2;
-                point.Y = num4 + ((num3 * num9) * num10);
+                point.X = k * dx;
+                point.Y = mitte1 + ((skal * spitze) * vorzeichen);
                 points2.Add(point);
             }
             polyline.Points = points2;
-            num6 = 0f;
-            num7 = 0f;
+            blockMax = 0f;
+            maxWert = 0f;
             // 161 blocks, indices 0..70839 of ReRaw.
             for (int j = 0; j <= 160; j++)
             {
-                num6 = 0f;
-                for (num = 0; num < 440; num++)
+                blockMax = 0f;
+                for (k = 0; k < 440; k++)
                 {
-                    if (Window1.ReRaw[(j * 440) + num] > num6)
+                    if (Window1.ReRaw[(j * 440) + k] > blockMax)
                     {
-                        num6 = Window1.ReRaw[(j * 440) + num];
+                        blockMax = Window1.ReRaw[(j * 440) + k];
                     }
                 }
-                numArray[j] = num6;
-                if (num6 > num7)
+                spitzenReRaw[j] = blockMax;
+                if (blockMax > maxWert)
                 {
-                    num7 = num6;
+                    maxWert = blockMax;
                 }
             }
             if (Window1.Stil == 1)
@@ -227,22 +227,22 @@ namespace Synth
             PointCollection points3 = new PointCollection();
             // Reuses the oszillator normalisation divided by Amplitude, so this curve shows its
             // level relative to that peak.
-            num3 /= Window1.Amplitude;
-            num10 = 0;
-            num2 = actualWidth / 160.0;
-            for (num = 0; num <= 160; num++)
+            skal /= Window1.Amplitude;
+            vorzeichen = 0;
+            dx = actualWidth / 160.0;
+            for (k = 0; k <= 160; k++)
             {
-                double num11 = numArray[num];
-                if (num10 == 1)
+                double spitze = spitzenReRaw[k];
+                if (vorzeichen == 1)
                 {
-                    num10 = -1;
+                    vorzeichen = -1;
                 }
                 else
                 {
-                    num10 = 1;
+                    vorzeichen = 1;
                 }
-                point.X = num * num2;
-                point.Y = num5 + ((num3 * num11) * num10);
+                point.X = k * dx;
+                point.Y = mitte2 + ((skal * spitze) * vorzeichen);
                 points3.Add(point);
             }
             polyline2.Points = points3;
