@@ -94,7 +94,7 @@ namespace Synth
 
             // makeKlang runs with LupenDauer at 44100, and afterwards LupenDauer is set to 1000
             // whatever it was before.
-            Window1.LupenDauer = 44100;
+            Window1.LupenDauer = Window1.SamplesSecond;
             Window1.makeKlang(t, 260, 1000, 1);
             Window1.LupenDauer = 1000;
 

@@ -95,7 +95,7 @@ namespace Synth
             mid = h * 0.3;
             mid2 = h * 0.7;
             // makeKlang runs with LupenDauer at 44100; afterwards it is 1000 again.
-            Window1.LupenDauer = 44100;
+            Window1.LupenDauer = Window1.SamplesSecond;
             Window1.makeKlang(t, 260, 1000, 1);
             Window1.LupenDauer = 1000;
             float max = 0;
