@@ -83,13 +83,13 @@ namespace Synth
             double w = canvas1.ActualWidth;
 
             canvas1.ClipToBounds = true;
-            int tr;
+            int i0;
             double dy;
-            double dy2;
+            double dx;
             double mid;
             double mid2;
 
-            dy2 = (w / 200);
+            dx = (w / 200);
             dy = -0.4 * h;
             mid = h * 0.3;
             mid2 = h * 0.7;
@@ -98,11 +98,11 @@ namespace Synth
             Window1.makeKlang(t, 260, 1000, 1);
             Window1.LupenDauer = 1000;
             float max = 0;
-            tr = 1000;
+            i0 = 1000;
             max = 0;
             // Scans samples 1000 to 1400, the span the plot reads. Only the positive peak counts,
             // and ClipToBounds cuts anything drawn past the edge.
-            for (i = tr; i <= tr + 400; i++)
+            for (i = i0; i <= i0 + 400; i++)
 
             {
                 if (Window1.oszillator[i] > max)
@@ -126,22 +126,22 @@ namespace Synth
             {
                 dy = -h * 0.3;
             }
-            dy2 = w / 200;
+            dx = w / 200;
 
             // 201 points, one every second sample from 1000 to 1400. With w = 400 they are 2
             // pixels apart.
             for (i = 0; i <= 200; i++)
             {
-                my_point.X = i * dy2;
-                my_point.Y = mid + dy * Window1.oszillator[tr + i * 2];
+                my_point.X = i * dx;
+                my_point.Y = mid + dy * Window1.oszillator[i0 + i * 2];
 
                 myPointCollection.Add(my_point);
             }
 
             polyFilter.Points = myPointCollection;
             max = 0;
-            tr = 1000;
-            for (i = tr; i <= tr + 400; i++)
+            i0 = 1000;
+            for (i = i0; i <= i0 + 400; i++)
 
             {
                 // The absolute peak is used here, so both signs stay within 0.3 of the height
@@ -164,12 +164,12 @@ namespace Synth
             {
                 dy = -h * 0.3;
             }
-            dy2 = w / 200;
+            dx = w / 200;
 
             for (i = 0; i <= 200; i++)
             {
-                my_point.X = i * dy2;
-                my_point.Y = mid2 + dy * Window1.ReRaw[tr + i * 2];
+                my_point.X = i * dx;
+                my_point.Y = mid2 + dy * Window1.ReRaw[i0 + i * 2];
 
                 myPointCollection2.Add(my_point);
             }
