@@ -121,7 +121,7 @@ namespace Synth
             Point mausPos = e.GetPosition(canvas);
             double width = canvas.ActualWidth;
             double height = canvas.ActualHeight;
-            double values = 0;
+            double value = 0;
             int x;
             int dx = (int)(width / 40);
             // Adding half a step (width/40) before scaling rounds to the nearest of the 21 points
@@ -133,18 +133,18 @@ namespace Synth
            if (x >= 0 && x <= 20)
             {
                 // Height fraction measured from the bottom, clamped to 0..1.
-                values = (height - mausPos.Y) / height;
-                if (values > 1.0)
-                    values = 1.0;
-                if (values < 0.0)
-                    values = 0.0;
+                value = (height - mausPos.Y) / height;
+                if (value > 1.0)
+                    value = 1.0;
+                if (value < 0.0)
+                    value = 0.0;
                 // The curve lives in slot 15 of the track's Alpha table; Reset and zeichneAlpha
                 // use the same slot.
-                Window1.Alpha[t, 15, (int)x] = values;
+                Window1.Alpha[t, 15, x] = value;
                 // The last Bezier segment in zeichneAlpha ends at index 21, so the right edge also
                 // sets 21 to keep the curve flat there.
                 if (x == 20)
-                    Window1.Alpha[t, 15, (int)x + 1] = values;
+                    Window1.Alpha[t, 15, x + 1] = value;
                 Window1.CalAlpha(t, 15);
             }
         }
@@ -167,15 +167,15 @@ namespace Synth
 
         private void ZeichneExciter()
         {
-            Canvas canvasKeyboard = canvasExciter;
+            Canvas canvas = canvasExciter;
 
             try
             {
-                double Hohe = canvasKeyboard.ActualHeight;
-                double Breite = canvasKeyboard.ActualWidth;
+                double Hohe = canvas.ActualHeight;
+                double Breite = canvas.ActualWidth;
                 double Basis = Hohe / 3;
                 // -------------------------------------Clipping aktivieren------------------------------------
-                canvasKeyboard.ClipToBounds = true;
+                canvas.ClipToBounds = true;
 
                 Path Alpha = new Path();
                 zeichneAlpha(Breite, Hohe, out Alpha);
@@ -190,13 +190,13 @@ namespace Synth
                 zeichneSpectrum(Breite, Hohe, Basis, out Spectrum);
                 // Clearing only after all three shapes are built means an exception, which the
                 // catch swallows, leaves the previous drawing in place.
-                canvasKeyboard.Children.Clear();
+                canvas.Children.Clear();
 
-                canvasKeyboard.Children.Add(Alpha);
-                canvasKeyboard.Children.Add(Linie);
-                canvasKeyboard.Children.Add(Spectrum);
+                canvas.Children.Add(Alpha);
+                canvas.Children.Add(Linie);
+                canvas.Children.Add(Spectrum);
 
-                canvasKeyboard.UpdateLayout();
+                canvas.UpdateLayout();
             }
             catch { }
         }
