@@ -13,23 +13,23 @@ namespace Synth
             InitializeComponent();
             if (Window1.Stil == 0)
             {
-                System.Windows.Media.LinearGradientBrush a = new System.Windows.Media.LinearGradientBrush();
-                a.StartPoint = new System.Windows.Point(0, 0);
-                a.EndPoint = new System.Windows.Point(0, 1); //ohne das brauch man im fileevent die colorstops nicht weiter verändern
-                a.GradientStops.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Colors.DimGray, 0.0));
-                a.GradientStops.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Colors.Black, 0.90));
-                a.GradientStops.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Colors.Black, 0.98));
-                a.GradientStops.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Colors.DimGray, 1.0));
-                this.canvasFilter.Background = a;
+                System.Windows.Media.LinearGradientBrush brush = new System.Windows.Media.LinearGradientBrush();
+                brush.StartPoint = new System.Windows.Point(0, 0);
+                brush.EndPoint = new System.Windows.Point(0, 1); //ohne das brauch man im fileevent die colorstops nicht weiter verändern
+                brush.GradientStops.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Colors.DimGray, 0.0));
+                brush.GradientStops.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Colors.Black, 0.90));
+                brush.GradientStops.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Colors.Black, 0.98));
+                brush.GradientStops.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Colors.DimGray, 1.0));
+                this.canvasFilter.Background = brush;
             }
             else
             {
-                System.Windows.Media.LinearGradientBrush b = new System.Windows.Media.LinearGradientBrush();
-                b.StartPoint = new System.Windows.Point(0, 0);
-                b.EndPoint = new System.Windows.Point(0, 1); //ohne das brauch man im fileevent die colorstops nicht weiter verändern
-                b.GradientStops.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Colors.Yellow, 0.0));
-                b.GradientStops.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Colors.Gold, 1.0));
-                this.canvasFilter.Background = b;
+                System.Windows.Media.LinearGradientBrush brush2 = new System.Windows.Media.LinearGradientBrush();
+                brush2.StartPoint = new System.Windows.Point(0, 0);
+                brush2.EndPoint = new System.Windows.Point(0, 1); //ohne das brauch man im fileevent die colorstops nicht weiter verändern
+                brush2.GradientStops.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Colors.Yellow, 0.0));
+                brush2.GradientStops.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Colors.Gold, 1.0));
+                this.canvasFilter.Background = brush2;
             }
         }       
 
@@ -82,13 +82,13 @@ namespace Synth
                     // Both loops start at AlterIndex, where diff*0 leaves the base value
                     // unchanged, so every later step still reads the original start value.
                     for (i = AlterIndex; i <= index; i++)
-                    { Window1.Alpha[t,16, i] = (double)(Window1.Alpha[t,16, AlterIndex] + diff * (i - AlterIndex)); }
+                    { Window1.Alpha[t,16, i] = Window1.Alpha[t,16, AlterIndex] + diff * (i - AlterIndex); }
                 }
                 if (AlterIndex > index)
                 {
                     diff = (s - Window1.Alpha[t,16, AlterIndex]) / (index - AlterIndex);
                     for (i = AlterIndex; i >= index; i--)
-                    { Window1.Alpha[t,16, i] = (double)(Window1.Alpha[t,16, AlterIndex] + diff * (i - AlterIndex)); }
+                    { Window1.Alpha[t,16, i] = Window1.Alpha[t,16, AlterIndex] + diff * (i - AlterIndex); }
                 }
 
                 // AlterIndex keeps the last edited point across clicks, so a new click also draws
