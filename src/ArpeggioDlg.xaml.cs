@@ -439,7 +439,7 @@ namespace Synth
 			int n;
 			// With no selection SelectedIndex is -1, so n is 0, which hits the default case and
 			// leaves the ratios unchanged.
-			n = (int)this.listAkkord.SelectedIndex + 1;
+			n = this.listAkkord.SelectedIndex + 1;
 			//4er Akkorde
 			SetAkkord(n);
 		}
