@@ -1,7 +1,6 @@
 namespace Synth
 {
     using Microsoft.DirectX.DirectSound;
-    using System.CodeDom.Compiler;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Ink;

@@ -1,6 +1,5 @@
 namespace Synth
 {
-    using System.CodeDom.Compiler;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Media;
