@@ -73,7 +73,7 @@ namespace Synth
         private void Zeichne()
         {
             int i;
-            System.Windows.Shapes.Polyline polyFilter = new System.Windows.Shapes.Polyline();
+            System.Windows.Shapes.Polyline polyTon = new System.Windows.Shapes.Polyline();
             System.Windows.Shapes.Polyline polySignal = new System.Windows.Shapes.Polyline();
             System.Windows.Shapes.Line my_line = new System.Windows.Shapes.Line();
             System.Windows.Media.PointCollection my_collection = new PointCollection();
@@ -110,9 +110,9 @@ namespace Synth
                     max = Window1.oszillator[i];
                 }
             }
-            if (Window1.Stil == 1) polyFilter.Stroke = System.Windows.Media.Brushes.Blue;
-            else polyFilter.Stroke = System.Windows.Media.Brushes.Silver;
-            polyFilter.StrokeThickness = 1;
+            if (Window1.Stil == 1) polyTon.Stroke = System.Windows.Media.Brushes.Blue;
+            else polyTon.Stroke = System.Windows.Media.Brushes.Silver;
+            polyTon.StrokeThickness = 1;
 
             PointCollection myPointCollection = new PointCollection();
             // The peak lands 0.3 of the height above mid, negated because canvas Y grows downward.
@@ -138,7 +138,7 @@ namespace Synth
                 myPointCollection.Add(my_point);
             }
 
-            polyFilter.Points = myPointCollection;
+            polyTon.Points = myPointCollection;
             max = 0;
             i0 = 1000;
             for (i = i0; i <= i0 + 400; i++)
@@ -178,7 +178,7 @@ namespace Synth
 
             // Clearing first keeps repeated redraws from stacking old traces.
             canvas1.Children.Clear();
-            canvas1.Children.Add(polyFilter);
+            canvas1.Children.Add(polyTon);
             canvas1.Children.Add(polySignal);
 
             canvas1.UpdateLayout();
