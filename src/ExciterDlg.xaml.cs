@@ -39,7 +39,7 @@ namespace Synth
             Window1.Dauer = 500;
             Window1.makeKlang(t, 220, 500, 1);
             // Inclusive bound, so 22051 samples are copied, scaled by 5000 to int.
-            for (int i = 0, n = 22050; i <= n; i++)
+            for (int i = 0; i <= 22050; i++)
             {
                 Window1.Wave.fourier[i] = (int)(5000f * Window1.mono[i]);
             }
