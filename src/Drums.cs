@@ -372,7 +372,7 @@ namespace Synth
             textName.Text = SoundName;
             textCopyright.Text = Copyright;
         }
-        private void button2_Click(object sender, RoutedEventArgs e)
+        private void bAbbrechen_Click(object sender, RoutedEventArgs e)
         {
             Close();
         }
@@ -455,12 +455,12 @@ namespace Synth
             Ziel = listZiel.SelectedIndex + 1;
         }
         // -------------------------------------
-        private void button2_Click(object sender, RoutedEventArgs e)
+        private void bOktave_Click(object sender, RoutedEventArgs e)
         {
             // Cycles the octave shift through 0, 1, 2, -2, -1 and back to 0.
             if (Oktave < 2) Oktave++;
             else Oktave = -2;
-            button2.Content = "Oktave " + Oktave.ToString();
+            bOktave.Content = "Oktave " + Oktave.ToString();
         }
         // -------------------------------------
         private void bAkkord_Click(object sender, RoutedEventArgs e)
@@ -477,14 +477,14 @@ namespace Synth
             }
         }
 
-        private void button1_Click(object sender, RoutedEventArgs e)
+        private void bAlle_Click(object sender, RoutedEventArgs e)
         {
             // Closes without setting OK, so callers must check CopyAll separately.
             CopyAll = 1;
             Close();
         }
 
-        private void button4_Click(object sender, RoutedEventArgs e)
+        private void bOK_Click(object sender, RoutedEventArgs e)
         {
             OK = 1;
             Close();
