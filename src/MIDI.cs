@@ -39,19 +39,16 @@ namespace Synth
         {
             public static Int32 Ton(Int32 rawMessage)
             {
-                int ton = (rawMessage & 65280) >> 8;
-                return ton;
+                return (rawMessage & 0x0000ff00) >> 8;
             }
             public static Int32 Vel(Int32 rawMessage)
             {
-                int vel = (rawMessage & 16711680) >> 16;
-                return vel;
+                return (rawMessage & 0x00ff0000) >> 16;
             }
 
             public static Int32 FromRawMessage(Int32 rawMessage)
             {
-                Int32 val = rawMessage & 0x000000ff;
-                return val;
+                return rawMessage & 0x000000ff;
             }
         }
 
@@ -153,7 +150,6 @@ namespace Synth
         void Callback(IntPtr midiInHandle, MidiInMes message, IntPtr userData, IntPtr messageParameter1, IntPtr messageParameter2)
         {
             Int32 raw;
-            Int32 erkennung;
             double PosFaktor = ((double)Ticks * (double)Tempo / 60000.0);
             double tickFaktor = (double)Tempo / 60000.0;
             switch (message)
@@ -170,8 +166,7 @@ namespace Synth
                     if (raw >= 128 & raw < 144) { raw = 128; }
                     if (raw >= 144 & raw < 160) { raw = 144; if (MidiEvent.Vel(messageParameter1.ToInt32()) == 0) raw = 128; }
 
-                    erkennung = raw;
-                    switch (erkennung)
+                    switch (raw)
                     {
                         case 128:
                             if (EventNummer[InpTrack] < 10000) EventNummer[InpTrack]++;
