@@ -76,7 +76,7 @@ namespace Synth
 
         [DllImport("winmm.dll")]
   
-        public static extern IntPtr midiOutShortMsg(IntPtr handleMIDIOut, Int32 zpravaMIDI);
+        public static extern IntPtr midiOutShortMsg(IntPtr handleMIDIOut, Int32 messageMIDI);
 
 
         [DllImport("winmm.dll")]
@@ -3055,7 +3055,7 @@ namespace Synth
 
     public void StartMidi()
     {
-        if (midiOutGetDevCaps(-1, ref midiOutCaps, (uint)Marshal.SizeOf(midiOutCaps)) != -1)
+        if (midiOutGetDevCaps(MIDI_MAPPER, ref midiOutCaps, (uint)Marshal.SizeOf(midiOutCaps)) != -1)
         {
             CreateMidi();
         }
@@ -3070,7 +3070,7 @@ namespace Synth
     {
 		if (MidiOffen == false)
 		{
-            if (midiOutOpen(ref handleMidi, OutDevice, IntPtr.Zero, IntPtr.Zero, MMSYSERR_NOERROR) != MMSYSERR_NOERROR)
+            if (midiOutOpen(ref handleMidi, OutDevice, IntPtr.Zero, IntPtr.Zero, CALLBACK_NULL) != MMSYSERR_NOERROR)
             {
                 MessageBox.Show("Öffnen Fehler ","MIDI open");
                 return;
