@@ -1368,7 +1368,7 @@ namespace Synth
             FileStream StreamOut = new FileStream(FileName, FileMode.Create, FileAccess.Write);
             BinaryWriter bw = new BinaryWriter(StreamOut);
 
-            Int32 Header = 0;
+            Int32 x = 0;
             int t;
 
             if (FileName.Length == 0)
@@ -1398,10 +1398,10 @@ namespace Synth
                 z = 0;
                 if (Ntracks < t) Ntracks = (UInt16)t;
                 dt = 0; ws4 = 0; sb = 0; db = 0; ds = 0; z = 0;
-                for (Header = 1; Header <= ni[t]; Header++)
+                for (x = 1; x <= ni[t]; x++)
                 {
-                    dt += DeltaZeit[t, Header];
-                    if (Event[t, Header] == 144 || Event[t, Header] == 128)
+                    dt += DeltaZeit[t, x];
+                    if (Event[t, x] == 144 || Event[t, x] == 128)
                     {
                         Delta = dt - y;
                         z = 1;
@@ -1465,10 +1465,10 @@ namespace Synth
                     y = 0;
 
                     dt = 0; ws4 = 0; sb = 0; db = 0; ds = 0; z = 0;
-                    for (Header = 1; Header <= ni[t]; Header++)
+                    for (x = 1; x <= ni[t]; x++)
                     {
-                        dt += DeltaZeit[t, Header];
-                        if (Event[t, Header] == 144 || Event[t, Header] == 128)
+                        dt += DeltaZeit[t, x];
+                        if (Event[t, x] == 144 || Event[t, x] == 128)
                         {
                             Delta = dt - y;
                             y = dt;
@@ -1496,11 +1496,11 @@ namespace Synth
                                 StreamOut.WriteByte(lb);
                                 db++;
                             }
-                            B = (byte)(Event[t, Header] + TonKanal[t, Header]);
+                            B = (byte)(Event[t, x] + TonKanal[t, x]);
                             StreamOut.WriteByte(B);
-                            B = (byte)Ton[t, Header];
+                            B = (byte)Ton[t, x];
                             StreamOut.WriteByte(B);
-                            B = (byte)Velo[t, Header];
+                            B = (byte)Velo[t, x];
                             StreamOut.WriteByte(B);
 
                         }
@@ -1531,24 +1531,24 @@ namespace Synth
         TiefsteNote[Ziel] = TiefsteNote[Quelle];
         HochsteNote[Ziel] = HochsteNote[Quelle];
 
-        for (int Header = 1; Header <= ni[Quelle]; Header++)
+        for (int x = 1; x <= ni[Quelle]; x++)
         {
-            DeltaZeit[Ziel, Header] = DeltaZeit[Quelle,Header];
-            Event[Ziel, Header] = Event[Quelle, Header];
-            Ton[Ziel, Header] = Ton[Quelle, Header] + Oktave*12 + Akkord;
-            Velo[Ziel, Header] = Velo[Quelle, Header];
-            Start[Ziel, Header] = Start[Quelle, Header];
-            Dauer[Ziel, Header] = Dauer[Quelle, Header];
+            DeltaZeit[Ziel, x] = DeltaZeit[Quelle,x];
+            Event[Ziel, x] = Event[Quelle, x];
+            Ton[Ziel, x] = Ton[Quelle, x] + Oktave*12 + Akkord;
+            Velo[Ziel, x] = Velo[Quelle, x];
+            Start[Ziel, x] = Start[Quelle, x];
+            Dauer[Ziel, x] = Dauer[Quelle, x];
         }
     }
 
     public void TransponiereTrack(int t, int Tonschritte)
     {
-        for (int Header = 1; Header <= ni[t]; Header++)
+        for (int x = 1; x <= ni[t]; x++)
         {
-            if (Event[t, Header] == 144 || Event[t, Header] == 128)
+            if (Event[t, x] == 144 || Event[t, x] == 128)
             {
-                Ton[t, Header] = Ton[t, Header] + Tonschritte;
+                Ton[t, x] = Ton[t, x] + Tonschritte;
             }
         }
     }
@@ -1575,7 +1575,7 @@ namespace Synth
                 FileStream StreamOut = new FileStream(FileName, FileMode.Create, FileAccess.Write);
                 BinaryWriter bw = new BinaryWriter(StreamOut);
 
-                Int32 Header = 0;
+                Int32 x = 0;
                 int t;
 
                 if (FileName.Length == 0)
@@ -1609,16 +1609,16 @@ namespace Synth
                     ni[lastTrack + 1 + i] = ni[firstTrack+i];
                     NumNotes[lastTrack + 1 + i] = NumNotes[firstTrack+i];
                     TrackSound[lastTrack + 1 + i] = TrackSound[firstTrack+i];
-                    for(Header=1;Header <= ni[firstTrack+i];Header++)
+                    for(x=1;x <= ni[firstTrack+i];x++)
 	                {
                         if (lastTrack + 1 + i <= 16)
                         {
-                            DeltaZeit[lastTrack + i + 1, Header] = DeltaZeit[firstTrack + i, Header];
-                            Event[lastTrack + i + 1, Header] = Event[firstTrack + i, Header];
-                            Ton[lastTrack + i + 1, Header] = Ton[firstTrack + i, Header];
-                            Velo[lastTrack + i + 1, Header] = Velo[firstTrack + i, Header];
-                            Start[lastTrack + i + 1, Header] = Start[firstTrack + i, Header];
-                            Dauer[lastTrack + i + 1, Header] = Dauer[firstTrack + i, Header];
+                            DeltaZeit[lastTrack + i + 1, x] = DeltaZeit[firstTrack + i, x];
+                            Event[lastTrack + i + 1, x] = Event[firstTrack + i, x];
+                            Ton[lastTrack + i + 1, x] = Ton[firstTrack + i, x];
+                            Velo[lastTrack + i + 1, x] = Velo[firstTrack + i, x];
+                            Start[lastTrack + i + 1, x] = Start[firstTrack + i, x];
+                            Dauer[lastTrack + i + 1, x] = Dauer[firstTrack + i, x];
                         }
                     }
                 }
@@ -1638,10 +1638,10 @@ namespace Synth
                         if (Ntracks <= t) Ntracks = (UInt16)t;
                         dt = 0; ws4 = 0; sb = 0; db = 0; ds = 0;
                         z = 0;
-                        for (Header = 1; Header <= ni[t]; Header++)
+                        for (x = 1; x <= ni[t]; x++)
                         {
-                            dt += DeltaZeit[t, Header];
-                            if (Event[t, Header] == 144 || Event[t, Header] == 128)
+                            dt += DeltaZeit[t, x];
+                            if (Event[t, x] == 144 || Event[t, x] == 128)
                             {
                                 Delta = dt - y;
                                 z = 1;
@@ -1702,10 +1702,10 @@ namespace Synth
                         }
                         y = 0;
                         dt = 0; ws4 = 0; sb = 0; db = 0; ds = 0;
-                        for (Header = 1; Header <= ni[t]; Header++)
+                        for (x = 1; x <= ni[t]; x++)
                         {
-                            dt += DeltaZeit[t, Header];
-                            if (Event[t, Header] == 144 || Event[t, Header] == 128)
+                            dt += DeltaZeit[t, x];
+                            if (Event[t, x] == 144 || Event[t, x] == 128)
                             {
                                 Delta = dt - y;
                                 y = dt;
@@ -1733,11 +1733,11 @@ namespace Synth
                                     StreamOut.WriteByte(lb);
                                     db++;
                                 }
-                                B = (byte)(Event[t, Header] + ((t - 1) & 15));
+                                B = (byte)(Event[t, x] + ((t - 1) & 15));
                                 StreamOut.WriteByte(B);
-                                B = (byte)Ton[t, Header];
+                                B = (byte)Ton[t, x];
                                 StreamOut.WriteByte(B);
-                                B = (byte)Velo[t, Header];
+                                B = (byte)Velo[t, x];
                                 StreamOut.WriteByte(B);
                             }
                         }
