@@ -441,7 +441,7 @@ namespace Synth
         {
             int t, x;
             double Anfangsposition = 1000000.0;
-            double posPosFaktor = 60000.0 / (double)Tempo;
+            double msProViertel = 60000.0 / (double)Tempo;
             for (t = 1; t <= 16; t++)
             {
                 for (x = 1; x <= ni[t]; x++)
@@ -453,18 +453,18 @@ namespace Synth
                     }
                 }
             }
-            if (Anfangsposition < 1000000.0) return (posPosFaktor * Anfangsposition);
+            if (Anfangsposition < 1000000.0) return (msProViertel * Anfangsposition);
             return (0);
         }
 
         public int SucheErsteNote()
         {
             Taktlange = 240000.0 / (double)Tempo;
-            double posPosFaktor = 60000.0 / (double)Tempo;
+            double msProViertel = 60000.0 / (double)Tempo;
             int x;
             for (x = 0; x < ni[Track]; x++)
             {
-                if (posPosFaktor * Start[Track, x] >= Taktlange * TaktStart)
+                if (msProViertel * Start[Track, x] >= Taktlange * TaktStart)
                 {
                     Anfang = x;
                     break;
@@ -473,7 +473,7 @@ namespace Synth
             Ende = 0;
             for (x = Anfang; x <= ni[Track]; x++)
             {
-                if (posPosFaktor * Start[Track, x] >= Taktlange * (TaktStart + 4))
+                if (msProViertel * Start[Track, x] >= Taktlange * (TaktStart + 4))
                 {
                     Ende = x - 1;
                     break;
@@ -497,10 +497,10 @@ namespace Synth
         public void InsertTon(int t, int Tonnummer, double AbsZeit, double Delta)
         {
             int x, Position, Suchbeginn;
-            double posPosFaktor = 60000.0 / (double)Tempo;
-            double StartPos = AbsZeit / posPosFaktor;
-            if (Delta == 0) Delta = posPosFaktor;
-            double EndPos = (AbsZeit + Delta) / posPosFaktor;
+            double msProViertel = 60000.0 / (double)Tempo;
+            double StartPos = AbsZeit / msProViertel;
+            if (Delta == 0) Delta = msProViertel;
+            double EndPos = (AbsZeit + Delta) / msProViertel;
 
             // Note On einfügen
             Position = ni[t] + 1;
@@ -526,12 +526,12 @@ namespace Synth
             ni[t]++;
             Event[t, Position] = 144;
             Start[t, Position] = StartPos;
-            Begin[t, Position] = (Int32)(AbsZeit * Ticks / posPosFaktor);
+            Begin[t, Position] = (Int32)(AbsZeit * Ticks / msProViertel);
             if (Position > 1)
                 DeltaZeit[t, Position] = (Int32)Math.Round((Start[t, Position] - Start[t, Position - 1]) * Ticks);
             else
                 DeltaZeit[t, Position] = Begin[t, Position];
-            Dauer[t, Position] = Delta / posPosFaktor;
+            Dauer[t, Position] = Delta / msProViertel;
             Ton[t, Position] = Tonnummer;
             if (Position > 1) TonKanal[t, Position] = TonKanal[t, Position - 1];
             else TonKanal[t, Position] = (t - 1) & 15;
@@ -564,8 +564,8 @@ namespace Synth
             ni[t]++;
             Event[t, Position] = 128;
             DeltaZeit[t, Position] = (Int32)Math.Round((EndPos - Start[t, Position - 1]) * Ticks);
-            Start[t, Position] = (AbsZeit + Delta) / posPosFaktor;
-            Begin[t, Position] = (Int32)((AbsZeit + Delta) * Ticks / posPosFaktor);
+            Start[t, Position] = (AbsZeit + Delta) / msProViertel;
+            Begin[t, Position] = (Int32)((AbsZeit + Delta) * Ticks / msProViertel);
             Dauer[t, Position] = 0;
             Ton[t, Position] = Tonnummer;
             TonKanal[t, Position] = TonKanal[t, Position - 1];
@@ -579,7 +579,7 @@ namespace Synth
         {
             int x;
             int OffPosition = 0;
-            double posPosFaktor = 60000.0 / (double)Tempo;
+            double msProViertel = 60000.0 / (double)Tempo;
             MerkEvent = 0;
             MerkOff = 0;
 
@@ -587,8 +587,8 @@ namespace Synth
             for (x = 0; x <= ni[Track]; x++)
             {
                 if (Event[Track, x] == 144 && Ton[Track, x] == Tonnummer
-                    && posPosFaktor * (Start[Track, x] + Dauer[Track, x]) > AbsZeit
-                    && posPosFaktor * Start[Track, x] < AbsZeit)
+                    && msProViertel * (Start[Track, x] + Dauer[Track, x]) > AbsZeit
+                    && msProViertel * Start[Track, x] < AbsZeit)
                 {
                     MerkEvent = x;
                     break;
@@ -597,7 +597,7 @@ namespace Synth
             // passendes Note Off suchen
             for (x = MerkEvent + 1; x <= MerkEvent + 10 || x <= ni[Track]; x++)
             {
-                if (posPosFaktor * (Start[Track, x] + Dauer[Track, x]) > AbsZeit && Event[Track, x] == 128 && Ton[Track, x] == Tonnummer)
+                if (msProViertel * (Start[Track, x] + Dauer[Track, x]) > AbsZeit && Event[Track, x] == 128 && Ton[Track, x] == Tonnummer)
                 {
                     OffPosition = x;
                     MerkOff = x;
@@ -660,13 +660,13 @@ namespace Synth
 
         public void SuchEvent(int Tonnummer, double AbsZeit, int NeueNote)
         {
-            double posPosFaktor = 60000.0 / (double)Tempo;
+            double msProViertel = 60000.0 / (double)Tempo;
             MerkEvent = 0;
             MerkOff = 0;
             for (int x = 0; x <= ni[Track]; x++)
             {
                 if (Event[Track, x] == 144 && Ton[Track, x] == Tonnummer) MerkEvent = x;
-                if (posPosFaktor * Start[Track, x] > AbsZeit && Event[Track, x] == 128 && Ton[Track, x] == Tonnummer)
+                if (msProViertel * Start[Track, x] > AbsZeit && Event[Track, x] == 128 && Ton[Track, x] == Tonnummer)
                 {
                     MerkOff = x;
                     break;
@@ -1203,7 +1203,7 @@ namespace Synth
 		int x;
 		double MaxPos = 0;
 		
-		double posPosFaktor = 60000.0 / (double) Tempo;
+		double msProViertel = 60000.0 / (double) Tempo;
 		int k = 0;
 		for (k = 0;k <= 16;k++) 
 			{
@@ -1245,10 +1245,10 @@ namespace Synth
 
 			}
             Taktlange = 240000.0 / (double)Tempo;
-            MaxDauer = (Int32)(posPosFaktor * MaxPos);
+            MaxDauer = (Int32)(msProViertel * MaxPos);
             MaxTakte = (int)(MaxDauer / Taktlange);
 			if (MaxTakte < 4 )MaxTakte = 4; 
-            SumDauer = posPosFaktor * SumDauer;
+            SumDauer = msProViertel * SumDauer;
 	}
 
 	public void analysiereMidi(int t)
@@ -1287,9 +1287,9 @@ namespace Synth
 
         }
         if (Posi > MaxPosition) MaxPosition = Posi;
-        double posPosFaktor = 60000.0 / (double)Tempo;
+        double msProViertel = 60000.0 / (double)Tempo;
         Taktlange = 240000.0 / (double)Tempo;
-        MaxDauer = (Int32)(posPosFaktor * MaxPosition);
+        MaxDauer = (Int32)(msProViertel * MaxPosition);
         MaxTakte = (int)(MaxDauer / Taktlange);
 
 
