@@ -1335,7 +1335,7 @@ namespace Synth
             bw.Write(Frequentz); //Abtastfrequenz
             bw.Write(Frequentz * (Bit * Stereo / 8));
             bw.Write((Int16)(Bit * Stereo / 8));
-            bw.Write((Int16)Bit);
+            bw.Write(Bit);
             bw.Write(new char[] { 'd', 'a', 't', 'a' });
             bw.Write((Int32)Datablock);
 
@@ -1881,7 +1881,7 @@ namespace Synth
         for (x = 0; x <= ni[t]; x++)
         {
             Position += DeltaZeit[t, x];
-            Start[t, x] = (double)(Position) / (double)Ticks;
+            Start[t, x] = Position / Ticks;
         }
         NumTicks[t] = (Int32)Position;
 
@@ -1905,7 +1905,7 @@ namespace Synth
 					}
 				}
                 Position += Zusatz;
-                Dauer[t , x] = (double)(Position) / Ticks;
+                Dauer[t , x] = Position / Ticks;
 			}
 		}
 
@@ -1924,7 +1924,7 @@ namespace Synth
             for (x = 0; x <= ni[t]; x++)
             {
                 Position += DeltaZeit[t, x];
-                Start[t, x] = (double)(Position) / (double)Ticks;
+                Start[t, x] = Position / Ticks;
             }
             NumTicks[t] = (Int32)Position;
         }
@@ -1949,7 +1949,7 @@ namespace Synth
                             break;
                         }
                     }
-                    Dauer[t, x] = (double)(Position) / Ticks;
+                    Dauer[t, x] = Position / Ticks;
                 }
             }
         }
@@ -1971,7 +1971,7 @@ namespace Synth
 			for (x = 0; x <= ni[t]; x++)
 			{
 				Position += DeltaZeit[t , x];
-				Start[t , x] = (double)(Position) / (double)Ticks;
+				Start[t , x] = Position / Ticks;
 			}
 			NumTicks[t] = (Int32)Position;
 		}
@@ -1996,7 +1996,7 @@ namespace Synth
 							break;
 						}
 					}
-					Dauer[t , x] = (double)(Position) / Ticks;
+					Dauer[t , x] = Position / Ticks;
 				}
 			}
 		}
