@@ -180,7 +180,7 @@ namespace Synth {
         public void WaveSample(string spath) {
             string filepath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + spath;
             FileStream stream = new FileStream(filepath, FileMode.Open, FileAccess.Read);
-            BinaryReader raw_read = new BinaryReader((Stream)stream);
+            BinaryReader raw_read = new BinaryReader(stream);
 
             length = (int)stream.Length - 8;   // Länge der raw data in Bytes
             // Fixed offsets that hold only when the fmt chunk sits at byte 12.
@@ -234,7 +234,7 @@ namespace Synth {
 
             try {
                 FileStream stream = new FileStream(Filepath, FileMode.Open, FileAccess.Read);
-                BinaryReader raw_read = new BinaryReader((Stream)stream);
+                BinaryReader raw_read = new BinaryReader(stream);
 
                 length = (int)stream.Length - 8;  // Länge der raw data
 
@@ -360,7 +360,7 @@ namespace Synth {
 
             try {
                 FileStream stream = new FileStream(Filepath, FileMode.Open, FileAccess.Read);
-                BinaryReader raw_read = new BinaryReader((Stream)stream);
+                BinaryReader raw_read = new BinaryReader(stream);
 
                 length = (int)stream.Length - 8;  // Länge der raw data
 
@@ -1021,8 +1021,8 @@ namespace Synth {
 
                 // mel must be interleaved and hold 2*MaxPos values.
                 for (int i = 0; i < MaxPos; i++) {
-                    sw.Write((short)mel[2 * i]);
-                    sw.Write((short)mel[2 * i + 1]);
+                    sw.Write(mel[2 * i]);
+                    sw.Write(mel[2 * i + 1]);
 
                 }
                 sw.Close();
@@ -1122,9 +1122,9 @@ namespace Synth {
                 maxy = n << 1;
 
                 rad = (double)sign * (3.14159265358979323846 * 2.0 / (double)n);
-                wtemp = Math.Sin(0.5 * (double)rad);
+                wtemp = Math.Sin(0.5 * rad);
                 wdr = -2.0 * wtemp * wtemp;
-                wdi = Math.Sin((double)rad);
+                wdi = Math.Sin(rad);
                 wr = 1.0;
                 wi = 0.0;
 
@@ -1575,7 +1575,7 @@ namespace Synth {
                 int LockSize = ReadPosition - 1; //length
                 captureData = (short[])CapBuff.Read(0, typeof(short), LockFlag.None, LockSize);
                 // NumSamples is half the number of shorts read.
-                NumSamples = (int)captureData.Length / 2;
+                NumSamples = captureData.Length / 2;
 
 
                 Offset += captureData.Length;
@@ -1734,7 +1734,7 @@ namespace Synth {
             captureData = null;
             captureData = (short[])CapBuff.Read(Offset, typeof(short), LockFlag.None, LockSize);
             // Only the first half of the shorts read are copied.
-            ValidSamples = (int)captureData.Length / 2;
+            ValidSamples = captureData.Length / 2;
 
 
             Offset += captureData.Length;
@@ -1746,7 +1746,7 @@ namespace Synth {
             }
             // At 140000 samples TonIndex returns to 0 and recording stops.
             if (TonIndex + ValidSamples < 140000) {
-                TonIndex = TonIndex + (int)ValidSamples;
+                TonIndex = TonIndex + ValidSamples;
             }
             else {                                     //wird nach Verlassen der fkt übertragen
                 TonIndex = 0;
