@@ -794,25 +794,25 @@ namespace Synth {
             else x2 = 44100;
 
             // Only Frequenz uses t; the samples come from the track in Track.
-            int maxi = x1;
+            int imin = x1;
             int mini = Math.Abs(Sample[Track, x1]);
 
             // Scans 1.2 periods for the point closest to zero. With <= a tie moves loop1 to the
             // later index.
             for (int i = x1; i <= x1 + 1.2 * Schwingung; i++) {
-                if (Math.Abs(Sample[Track, i]) <= mini) { mini = Math.Abs(Sample[Track, i]); maxi = i; }
+                if (Math.Abs(Sample[Track, i]) <= mini) { mini = Math.Abs(Sample[Track, i]); imin = i; }
             }
-            loop1 = maxi;
+            loop1 = imin;
             // loop2 is searched 0.8 to 1.2 periods after loop1, for example loop1 + 80 .. loop1 +
             // 120 at 441 Hz. Strict < keeps the first minimum.
             x1 = (int)(loop1 + Schwingung * 0.8);
             x2 = (int)(loop1 + Schwingung * 1.2);
-            maxi = x1;
+            imin = x1;
             mini = Math.Abs(Sample[Track, x1]);
             for (int i = x1; i <= x2; i++) {
-                if (Math.Abs(Sample[Track, i]) < mini) { mini = Math.Abs(Sample[Track, i]); maxi = i; }
+                if (Math.Abs(Sample[Track, i]) < mini) { mini = Math.Abs(Sample[Track, i]); imin = i; }
             }
-            loop2 = maxi;
+            loop2 = imin;
 
         }
 
@@ -862,28 +862,28 @@ namespace Synth {
             if (x1 < 44070) x2 = x1 + 30;
             else x2 = 44100;
 
-            int maxi = x1;
+            int imin = x1;
             int mini = Math.Abs(Rechts[Track, x1]);
             for (int i = x1; i <= x1 + 1.2 * Schwingung; i++) {
                 if (Math.Abs(Rechts[Track, i]) <= mini) {
                     mini = Math.Abs(Rechts[Track, i]);
-                    maxi = i;
+                    imin = i;
                 }
             }
             // loop1/loop2 come from Rechts; loop3/loop4 from Links.
-            loop1 = maxi;
+            loop1 = imin;
 
             x1 = (int)(loop1 + Schwingung * 0.8);
             x2 = (int)(loop1 + Schwingung * 1.2);
-            maxi = x1;
+            imin = x1;
             mini = Math.Abs(Rechts[Track, x1]);
             for (int i = x1; i <= x2; i++) {
                 if (Math.Abs(Rechts[Track, i]) < mini) {
                     mini = Math.Abs(Rechts[Track, i]);
-                    maxi = i;
+                    imin = i;
                 }
             }
-            loop2 = maxi;
+            loop2 = imin;
 
             x1 = Startposition;
             if (Startposition > 20) x1 = Startposition - 20;
@@ -892,28 +892,28 @@ namespace Synth {
             if (x1 < 44070) x2 = x1 + 30;
             else x2 = 44100;
 
-            maxi = x1;
+            imin = x1;
             mini = Math.Abs(Links[Track, x1]);
             for (int i = x1; i <= x1 + 1.2 * Schwingung; i++) {
                 if (Math.Abs(Links[Track, i]) <= mini) {
                     mini = Math.Abs(Links[Track, i]);
-                    maxi = i;
+                    imin = i;
                 }
             }
-            loop3 = maxi;
+            loop3 = imin;
 
             // This window is anchored at loop1, the right channel's start, not at loop3.
             x1 = (int)(loop1 + Schwingung * 0.8);
             x2 = (int)(loop1 + Schwingung * 1.2);
-            maxi = x1;
+            imin = x1;
             mini = Math.Abs(Links[Track, x1]);
             for (int i = x1; i <= x2; i++) {
                 if (Math.Abs(Links[Track, i]) < mini) {
                     mini = Math.Abs(Links[Track, i]);
-                    maxi = i;
+                    imin = i;
                 }
             }
-            loop4 = maxi;
+            loop4 = imin;
 
         }
 
