@@ -39,19 +39,16 @@ namespace Synth
         {
             public static Int32 Ton(Int32 rawMessage)
             {
-                int ton = (rawMessage & 65280) >> 8;
-                return ton;
+                return (rawMessage & 0x0000ff00) >> 8;
             }
             public static Int32 Vel(Int32 rawMessage)
             {
-                int vel = (rawMessage & 16711680) >> 16;
-                return vel;
+                return (rawMessage & 0x00ff0000) >> 16;
             }
 
             public static Int32 FromRawMessage(Int32 rawMessage)
             {
-                Int32 val = rawMessage & 0x000000ff;
-                return val;
+                return rawMessage & 0x000000ff;
             }
         }
 
@@ -79,7 +76,7 @@ namespace Synth
 
         [DllImport("winmm.dll")]
   
-        public static extern IntPtr midiOutShortMsg(IntPtr handleMIDIOut, Int32 zpravaMIDI);
+        public static extern IntPtr midiOutShortMsg(IntPtr handleMIDIOut, Int32 messageMIDI);
 
 
         [DllImport("winmm.dll")]
@@ -153,7 +150,6 @@ namespace Synth
         void Callback(IntPtr midiInHandle, MidiInMes message, IntPtr userData, IntPtr messageParameter1, IntPtr messageParameter2)
         {
             Int32 raw;
-            Int32 erkennung;
             double PosFaktor = ((double)Ticks * (double)Tempo / 60000.0);
             double tickFaktor = (double)Tempo / 60000.0;
             switch (message)
@@ -170,8 +166,7 @@ namespace Synth
                     if (raw >= 128 & raw < 144) { raw = 128; }
                     if (raw >= 144 & raw < 160) { raw = 144; if (MidiEvent.Vel(messageParameter1.ToInt32()) == 0) raw = 128; }
 
-                    erkennung = raw;
-                    switch (erkennung)
+                    switch (raw)
                     {
                         case 128:
                             if (EventNummer[InpTrack] < 10000) EventNummer[InpTrack]++;
@@ -446,7 +441,7 @@ namespace Synth
         {
             int t, x;
             double Anfangsposition = 1000000.0;
-            double posPosFaktor = 60000.0 / (double)Tempo;
+            double msProViertel = 60000.0 / (double)Tempo;
             for (t = 1; t <= 16; t++)
             {
                 for (x = 1; x <= ni[t]; x++)
@@ -458,18 +453,18 @@ namespace Synth
                     }
                 }
             }
-            if (Anfangsposition < 1000000.0) return (posPosFaktor * Anfangsposition);
+            if (Anfangsposition < 1000000.0) return (msProViertel * Anfangsposition);
             return (0);
         }
 
         public int SucheErsteNote()
         {
             Taktlange = 240000.0 / (double)Tempo;
-            double posPosFaktor = 60000.0 / (double)Tempo;
+            double msProViertel = 60000.0 / (double)Tempo;
             int x;
             for (x = 0; x < ni[Track]; x++)
             {
-                if (posPosFaktor * Start[Track, x] >= Taktlange * TaktStart)
+                if (msProViertel * Start[Track, x] >= Taktlange * TaktStart)
                 {
                     Anfang = x;
                     break;
@@ -478,7 +473,7 @@ namespace Synth
             Ende = 0;
             for (x = Anfang; x <= ni[Track]; x++)
             {
-                if (posPosFaktor * Start[Track, x] >= Taktlange * (TaktStart + 4))
+                if (msProViertel * Start[Track, x] >= Taktlange * (TaktStart + 4))
                 {
                     Ende = x - 1;
                     break;
@@ -502,10 +497,10 @@ namespace Synth
         public void InsertTon(int t, int Tonnummer, double AbsZeit, double Delta)
         {
             int x, Position, Suchbeginn;
-            double posPosFaktor = 60000.0 / (double)Tempo;
-            double StartPos = AbsZeit / posPosFaktor;
-            if (Delta == 0) Delta = posPosFaktor;
-            double EndPos = (AbsZeit + Delta) / posPosFaktor;
+            double msProViertel = 60000.0 / (double)Tempo;
+            double StartPos = AbsZeit / msProViertel;
+            if (Delta == 0) Delta = msProViertel;
+            double EndPos = (AbsZeit + Delta) / msProViertel;
 
             // Note On einfügen
             Position = ni[t] + 1;
@@ -531,12 +526,12 @@ namespace Synth
             ni[t]++;
             Event[t, Position] = 144;
             Start[t, Position] = StartPos;
-            Begin[t, Position] = (Int32)(AbsZeit * Ticks / posPosFaktor);
+            Begin[t, Position] = (Int32)(AbsZeit * Ticks / msProViertel);
             if (Position > 1)
                 DeltaZeit[t, Position] = (Int32)Math.Round((Start[t, Position] - Start[t, Position - 1]) * Ticks);
             else
                 DeltaZeit[t, Position] = Begin[t, Position];
-            Dauer[t, Position] = Delta / posPosFaktor;
+            Dauer[t, Position] = Delta / msProViertel;
             Ton[t, Position] = Tonnummer;
             if (Position > 1) TonKanal[t, Position] = TonKanal[t, Position - 1];
             else TonKanal[t, Position] = (t - 1) & 15;
@@ -569,8 +564,8 @@ namespace Synth
             ni[t]++;
             Event[t, Position] = 128;
             DeltaZeit[t, Position] = (Int32)Math.Round((EndPos - Start[t, Position - 1]) * Ticks);
-            Start[t, Position] = (AbsZeit + Delta) / posPosFaktor;
-            Begin[t, Position] = (Int32)((AbsZeit + Delta) * Ticks / posPosFaktor);
+            Start[t, Position] = (AbsZeit + Delta) / msProViertel;
+            Begin[t, Position] = (Int32)((AbsZeit + Delta) * Ticks / msProViertel);
             Dauer[t, Position] = 0;
             Ton[t, Position] = Tonnummer;
             TonKanal[t, Position] = TonKanal[t, Position - 1];
@@ -584,7 +579,7 @@ namespace Synth
         {
             int x;
             int OffPosition = 0;
-            double posPosFaktor = 60000.0 / (double)Tempo;
+            double msProViertel = 60000.0 / (double)Tempo;
             MerkEvent = 0;
             MerkOff = 0;
 
@@ -592,8 +587,8 @@ namespace Synth
             for (x = 0; x <= ni[Track]; x++)
             {
                 if (Event[Track, x] == 144 && Ton[Track, x] == Tonnummer
-                    && posPosFaktor * (Start[Track, x] + Dauer[Track, x]) > AbsZeit
-                    && posPosFaktor * Start[Track, x] < AbsZeit)
+                    && msProViertel * (Start[Track, x] + Dauer[Track, x]) > AbsZeit
+                    && msProViertel * Start[Track, x] < AbsZeit)
                 {
                     MerkEvent = x;
                     break;
@@ -602,7 +597,7 @@ namespace Synth
             // passendes Note Off suchen
             for (x = MerkEvent + 1; x <= MerkEvent + 10 || x <= ni[Track]; x++)
             {
-                if (posPosFaktor * (Start[Track, x] + Dauer[Track, x]) > AbsZeit && Event[Track, x] == 128 && Ton[Track, x] == Tonnummer)
+                if (msProViertel * (Start[Track, x] + Dauer[Track, x]) > AbsZeit && Event[Track, x] == 128 && Ton[Track, x] == Tonnummer)
                 {
                     OffPosition = x;
                     MerkOff = x;
@@ -665,13 +660,13 @@ namespace Synth
 
         public void SuchEvent(int Tonnummer, double AbsZeit, int NeueNote)
         {
-            double posPosFaktor = 60000.0 / (double)Tempo;
+            double msProViertel = 60000.0 / (double)Tempo;
             MerkEvent = 0;
             MerkOff = 0;
             for (int x = 0; x <= ni[Track]; x++)
             {
                 if (Event[Track, x] == 144 && Ton[Track, x] == Tonnummer) MerkEvent = x;
-                if (posPosFaktor * Start[Track, x] > AbsZeit && Event[Track, x] == 128 && Ton[Track, x] == Tonnummer)
+                if (msProViertel * Start[Track, x] > AbsZeit && Event[Track, x] == 128 && Ton[Track, x] == Tonnummer)
                 {
                     MerkOff = x;
                     break;
@@ -1208,7 +1203,7 @@ namespace Synth
 		int x;
 		double MaxPos = 0;
 		
-		double posPosFaktor = 60000.0 / (double) Tempo;
+		double msProViertel = 60000.0 / (double) Tempo;
 		int k = 0;
 		for (k = 0;k <= 16;k++) 
 			{
@@ -1250,10 +1245,10 @@ namespace Synth
 
 			}
             Taktlange = 240000.0 / (double)Tempo;
-            MaxDauer = (Int32)(posPosFaktor * MaxPos);
+            MaxDauer = (Int32)(msProViertel * MaxPos);
             MaxTakte = (int)(MaxDauer / Taktlange);
 			if (MaxTakte < 4 )MaxTakte = 4; 
-            SumDauer = posPosFaktor * SumDauer;
+            SumDauer = msProViertel * SumDauer;
 	}
 
 	public void analysiereMidi(int t)
@@ -1292,9 +1287,9 @@ namespace Synth
 
         }
         if (Posi > MaxPosition) MaxPosition = Posi;
-        double posPosFaktor = 60000.0 / (double)Tempo;
+        double msProViertel = 60000.0 / (double)Tempo;
         Taktlange = 240000.0 / (double)Tempo;
-        MaxDauer = (Int32)(posPosFaktor * MaxPosition);
+        MaxDauer = (Int32)(msProViertel * MaxPosition);
         MaxTakte = (int)(MaxDauer / Taktlange);
 
 
@@ -1340,7 +1335,7 @@ namespace Synth
             bw.Write(Frequentz); //Abtastfrequenz
             bw.Write(Frequentz * (Bit * Stereo / 8));
             bw.Write((Int16)(Bit * Stereo / 8));
-            bw.Write((Int16)Bit);
+            bw.Write(Bit);
             bw.Write(new char[] { 'd', 'a', 't', 'a' });
             bw.Write((Int32)Datablock);
 
@@ -1373,7 +1368,7 @@ namespace Synth
             FileStream StreamOut = new FileStream(FileName, FileMode.Create, FileAccess.Write);
             BinaryWriter bw = new BinaryWriter(StreamOut);
 
-            Int32 Header = 0;
+            Int32 x = 0;
             int t;
 
             if (FileName.Length == 0)
@@ -1403,10 +1398,10 @@ namespace Synth
                 z = 0;
                 if (Ntracks < t) Ntracks = (UInt16)t;
                 dt = 0; ws4 = 0; sb = 0; db = 0; ds = 0; z = 0;
-                for (Header = 1; Header <= ni[t]; Header++)
+                for (x = 1; x <= ni[t]; x++)
                 {
-                    dt += DeltaZeit[t, Header];
-                    if (Event[t, Header] == 144 || Event[t, Header] == 128)
+                    dt += DeltaZeit[t, x];
+                    if (Event[t, x] == 144 || Event[t, x] == 128)
                     {
                         Delta = dt - y;
                         z = 1;
@@ -1470,10 +1465,10 @@ namespace Synth
                     y = 0;
 
                     dt = 0; ws4 = 0; sb = 0; db = 0; ds = 0; z = 0;
-                    for (Header = 1; Header <= ni[t]; Header++)
+                    for (x = 1; x <= ni[t]; x++)
                     {
-                        dt += DeltaZeit[t, Header];
-                        if (Event[t, Header] == 144 || Event[t, Header] == 128)
+                        dt += DeltaZeit[t, x];
+                        if (Event[t, x] == 144 || Event[t, x] == 128)
                         {
                             Delta = dt - y;
                             y = dt;
@@ -1501,11 +1496,11 @@ namespace Synth
                                 StreamOut.WriteByte(lb);
                                 db++;
                             }
-                            B = (byte)(Event[t, Header] + TonKanal[t, Header]);
+                            B = (byte)(Event[t, x] + TonKanal[t, x]);
                             StreamOut.WriteByte(B);
-                            B = (byte)Ton[t, Header];
+                            B = (byte)Ton[t, x];
                             StreamOut.WriteByte(B);
-                            B = (byte)Velo[t, Header];
+                            B = (byte)Velo[t, x];
                             StreamOut.WriteByte(B);
 
                         }
@@ -1536,24 +1531,24 @@ namespace Synth
         TiefsteNote[Ziel] = TiefsteNote[Quelle];
         HochsteNote[Ziel] = HochsteNote[Quelle];
 
-        for (int Header = 1; Header <= ni[Quelle]; Header++)
+        for (int x = 1; x <= ni[Quelle]; x++)
         {
-            DeltaZeit[Ziel, Header] = DeltaZeit[Quelle,Header];
-            Event[Ziel, Header] = Event[Quelle, Header];
-            Ton[Ziel, Header] = Ton[Quelle, Header] + Oktave*12 + Akkord;
-            Velo[Ziel, Header] = Velo[Quelle, Header];
-            Start[Ziel, Header] = Start[Quelle, Header];
-            Dauer[Ziel, Header] = Dauer[Quelle, Header];
+            DeltaZeit[Ziel, x] = DeltaZeit[Quelle,x];
+            Event[Ziel, x] = Event[Quelle, x];
+            Ton[Ziel, x] = Ton[Quelle, x] + Oktave*12 + Akkord;
+            Velo[Ziel, x] = Velo[Quelle, x];
+            Start[Ziel, x] = Start[Quelle, x];
+            Dauer[Ziel, x] = Dauer[Quelle, x];
         }
     }
 
     public void TransponiereTrack(int t, int Tonschritte)
     {
-        for (int Header = 1; Header <= ni[t]; Header++)
+        for (int x = 1; x <= ni[t]; x++)
         {
-            if (Event[t, Header] == 144 || Event[t, Header] == 128)
+            if (Event[t, x] == 144 || Event[t, x] == 128)
             {
-                Ton[t, Header] = Ton[t, Header] + Tonschritte;
+                Ton[t, x] = Ton[t, x] + Tonschritte;
             }
         }
     }
@@ -1580,7 +1575,7 @@ namespace Synth
                 FileStream StreamOut = new FileStream(FileName, FileMode.Create, FileAccess.Write);
                 BinaryWriter bw = new BinaryWriter(StreamOut);
 
-                Int32 Header = 0;
+                Int32 x = 0;
                 int t;
 
                 if (FileName.Length == 0)
@@ -1614,16 +1609,16 @@ namespace Synth
                     ni[lastTrack + 1 + i] = ni[firstTrack+i];
                     NumNotes[lastTrack + 1 + i] = NumNotes[firstTrack+i];
                     TrackSound[lastTrack + 1 + i] = TrackSound[firstTrack+i];
-                    for(Header=1;Header <= ni[firstTrack+i];Header++)
+                    for(x=1;x <= ni[firstTrack+i];x++)
 	                {
                         if (lastTrack + 1 + i <= 16)
                         {
-                            DeltaZeit[lastTrack + i + 1, Header] = DeltaZeit[firstTrack + i, Header];
-                            Event[lastTrack + i + 1, Header] = Event[firstTrack + i, Header];
-                            Ton[lastTrack + i + 1, Header] = Ton[firstTrack + i, Header];
-                            Velo[lastTrack + i + 1, Header] = Velo[firstTrack + i, Header];
-                            Start[lastTrack + i + 1, Header] = Start[firstTrack + i, Header];
-                            Dauer[lastTrack + i + 1, Header] = Dauer[firstTrack + i, Header];
+                            DeltaZeit[lastTrack + i + 1, x] = DeltaZeit[firstTrack + i, x];
+                            Event[lastTrack + i + 1, x] = Event[firstTrack + i, x];
+                            Ton[lastTrack + i + 1, x] = Ton[firstTrack + i, x];
+                            Velo[lastTrack + i + 1, x] = Velo[firstTrack + i, x];
+                            Start[lastTrack + i + 1, x] = Start[firstTrack + i, x];
+                            Dauer[lastTrack + i + 1, x] = Dauer[firstTrack + i, x];
                         }
                     }
                 }
@@ -1643,10 +1638,10 @@ namespace Synth
                         if (Ntracks <= t) Ntracks = (UInt16)t;
                         dt = 0; ws4 = 0; sb = 0; db = 0; ds = 0;
                         z = 0;
-                        for (Header = 1; Header <= ni[t]; Header++)
+                        for (x = 1; x <= ni[t]; x++)
                         {
-                            dt += DeltaZeit[t, Header];
-                            if (Event[t, Header] == 144 || Event[t, Header] == 128)
+                            dt += DeltaZeit[t, x];
+                            if (Event[t, x] == 144 || Event[t, x] == 128)
                             {
                                 Delta = dt - y;
                                 z = 1;
@@ -1707,10 +1702,10 @@ namespace Synth
                         }
                         y = 0;
                         dt = 0; ws4 = 0; sb = 0; db = 0; ds = 0;
-                        for (Header = 1; Header <= ni[t]; Header++)
+                        for (x = 1; x <= ni[t]; x++)
                         {
-                            dt += DeltaZeit[t, Header];
-                            if (Event[t, Header] == 144 || Event[t, Header] == 128)
+                            dt += DeltaZeit[t, x];
+                            if (Event[t, x] == 144 || Event[t, x] == 128)
                             {
                                 Delta = dt - y;
                                 y = dt;
@@ -1738,11 +1733,11 @@ namespace Synth
                                     StreamOut.WriteByte(lb);
                                     db++;
                                 }
-                                B = (byte)(Event[t, Header] + ((t - 1) & 15));
+                                B = (byte)(Event[t, x] + ((t - 1) & 15));
                                 StreamOut.WriteByte(B);
-                                B = (byte)Ton[t, Header];
+                                B = (byte)Ton[t, x];
                                 StreamOut.WriteByte(B);
-                                B = (byte)Velo[t, Header];
+                                B = (byte)Velo[t, x];
                                 StreamOut.WriteByte(B);
                             }
                         }
@@ -1886,7 +1881,7 @@ namespace Synth
         for (x = 0; x <= ni[t]; x++)
         {
             Position += DeltaZeit[t, x];
-            Start[t, x] = (double)(Position) / (double)Ticks;
+            Start[t, x] = Position / Ticks;
         }
         NumTicks[t] = (Int32)Position;
 
@@ -1910,7 +1905,7 @@ namespace Synth
 					}
 				}
                 Position += Zusatz;
-                Dauer[t , x] = (double)(Position) / Ticks;
+                Dauer[t , x] = Position / Ticks;
 			}
 		}
 
@@ -1929,7 +1924,7 @@ namespace Synth
             for (x = 0; x <= ni[t]; x++)
             {
                 Position += DeltaZeit[t, x];
-                Start[t, x] = (double)(Position) / (double)Ticks;
+                Start[t, x] = Position / Ticks;
             }
             NumTicks[t] = (Int32)Position;
         }
@@ -1954,7 +1949,7 @@ namespace Synth
                             break;
                         }
                     }
-                    Dauer[t, x] = (double)(Position) / Ticks;
+                    Dauer[t, x] = Position / Ticks;
                 }
             }
         }
@@ -1976,7 +1971,7 @@ namespace Synth
 			for (x = 0; x <= ni[t]; x++)
 			{
 				Position += DeltaZeit[t , x];
-				Start[t , x] = (double)(Position) / (double)Ticks;
+				Start[t , x] = Position / Ticks;
 			}
 			NumTicks[t] = (Int32)Position;
 		}
@@ -2001,7 +1996,7 @@ namespace Synth
 							break;
 						}
 					}
-					Dauer[t , x] = (double)(Position) / Ticks;
+					Dauer[t , x] = Position / Ticks;
 				}
 			}
 		}
@@ -3060,7 +3055,7 @@ namespace Synth
 
     public void StartMidi()
     {
-        if (midiOutGetDevCaps(-1, ref midiOutCaps, (uint)Marshal.SizeOf(midiOutCaps)) != -1)
+        if (midiOutGetDevCaps(MIDI_MAPPER, ref midiOutCaps, (uint)Marshal.SizeOf(midiOutCaps)) != -1)
         {
             CreateMidi();
         }
@@ -3075,7 +3070,7 @@ namespace Synth
     {
 		if (MidiOffen == false)
 		{
-            if (midiOutOpen(ref handleMidi, OutDevice, IntPtr.Zero, IntPtr.Zero, MMSYSERR_NOERROR) != MMSYSERR_NOERROR)
+            if (midiOutOpen(ref handleMidi, OutDevice, IntPtr.Zero, IntPtr.Zero, CALLBACK_NULL) != MMSYSERR_NOERROR)
             {
                 MessageBox.Show("Öffnen Fehler ","MIDI open");
                 return;

@@ -180,7 +180,7 @@ namespace Synth {
         public void WaveSample(string spath) {
             string filepath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + spath;
             FileStream stream = new FileStream(filepath, FileMode.Open, FileAccess.Read);
-            BinaryReader raw_read = new BinaryReader((Stream)stream);
+            BinaryReader raw_read = new BinaryReader(stream);
 
             length = (int)stream.Length - 8;   // Länge der raw data in Bytes
             // Fixed offsets that hold only when the fmt chunk sits at byte 12.
@@ -234,7 +234,7 @@ namespace Synth {
 
             try {
                 FileStream stream = new FileStream(Filepath, FileMode.Open, FileAccess.Read);
-                BinaryReader raw_read = new BinaryReader((Stream)stream);
+                BinaryReader raw_read = new BinaryReader(stream);
 
                 length = (int)stream.Length - 8;  // Länge der raw data
 
@@ -360,7 +360,7 @@ namespace Synth {
 
             try {
                 FileStream stream = new FileStream(Filepath, FileMode.Open, FileAccess.Read);
-                BinaryReader raw_read = new BinaryReader((Stream)stream);
+                BinaryReader raw_read = new BinaryReader(stream);
 
                 length = (int)stream.Length - 8;  // Länge der raw data
 
@@ -794,25 +794,25 @@ namespace Synth {
             else x2 = 44100;
 
             // Only Frequenz uses t; the samples come from the track in Track.
-            int maxi = x1;
+            int imin = x1;
             int mini = Math.Abs(Sample[Track, x1]);
 
             // Scans 1.2 periods for the point closest to zero. With <= a tie moves loop1 to the
             // later index.
             for (int i = x1; i <= x1 + 1.2 * Schwingung; i++) {
-                if (Math.Abs(Sample[Track, i]) <= mini) { mini = Math.Abs(Sample[Track, i]); maxi = i; }
+                if (Math.Abs(Sample[Track, i]) <= mini) { mini = Math.Abs(Sample[Track, i]); imin = i; }
             }
-            loop1 = maxi;
+            loop1 = imin;
             // loop2 is searched 0.8 to 1.2 periods after loop1, for example loop1 + 80 .. loop1 +
             // 120 at 441 Hz. Strict < keeps the first minimum.
             x1 = (int)(loop1 + Schwingung * 0.8);
             x2 = (int)(loop1 + Schwingung * 1.2);
-            maxi = x1;
+            imin = x1;
             mini = Math.Abs(Sample[Track, x1]);
             for (int i = x1; i <= x2; i++) {
-                if (Math.Abs(Sample[Track, i]) < mini) { mini = Math.Abs(Sample[Track, i]); maxi = i; }
+                if (Math.Abs(Sample[Track, i]) < mini) { mini = Math.Abs(Sample[Track, i]); imin = i; }
             }
-            loop2 = maxi;
+            loop2 = imin;
 
         }
 
@@ -862,28 +862,28 @@ namespace Synth {
             if (x1 < 44070) x2 = x1 + 30;
             else x2 = 44100;
 
-            int maxi = x1;
+            int imin = x1;
             int mini = Math.Abs(Rechts[Track, x1]);
             for (int i = x1; i <= x1 + 1.2 * Schwingung; i++) {
                 if (Math.Abs(Rechts[Track, i]) <= mini) {
                     mini = Math.Abs(Rechts[Track, i]);
-                    maxi = i;
+                    imin = i;
                 }
             }
             // loop1/loop2 come from Rechts; loop3/loop4 from Links.
-            loop1 = maxi;
+            loop1 = imin;
 
             x1 = (int)(loop1 + Schwingung * 0.8);
             x2 = (int)(loop1 + Schwingung * 1.2);
-            maxi = x1;
+            imin = x1;
             mini = Math.Abs(Rechts[Track, x1]);
             for (int i = x1; i <= x2; i++) {
                 if (Math.Abs(Rechts[Track, i]) < mini) {
                     mini = Math.Abs(Rechts[Track, i]);
-                    maxi = i;
+                    imin = i;
                 }
             }
-            loop2 = maxi;
+            loop2 = imin;
 
             x1 = Startposition;
             if (Startposition > 20) x1 = Startposition - 20;
@@ -892,28 +892,28 @@ namespace Synth {
             if (x1 < 44070) x2 = x1 + 30;
             else x2 = 44100;
 
-            maxi = x1;
+            imin = x1;
             mini = Math.Abs(Links[Track, x1]);
             for (int i = x1; i <= x1 + 1.2 * Schwingung; i++) {
                 if (Math.Abs(Links[Track, i]) <= mini) {
                     mini = Math.Abs(Links[Track, i]);
-                    maxi = i;
+                    imin = i;
                 }
             }
-            loop3 = maxi;
+            loop3 = imin;
 
             // This window is anchored at loop1, the right channel's start, not at loop3.
             x1 = (int)(loop1 + Schwingung * 0.8);
             x2 = (int)(loop1 + Schwingung * 1.2);
-            maxi = x1;
+            imin = x1;
             mini = Math.Abs(Links[Track, x1]);
             for (int i = x1; i <= x2; i++) {
                 if (Math.Abs(Links[Track, i]) < mini) {
                     mini = Math.Abs(Links[Track, i]);
-                    maxi = i;
+                    imin = i;
                 }
             }
-            loop4 = maxi;
+            loop4 = imin;
 
         }
 
@@ -1021,8 +1021,8 @@ namespace Synth {
 
                 // mel must be interleaved and hold 2*MaxPos values.
                 for (int i = 0; i < MaxPos; i++) {
-                    sw.Write((short)mel[2 * i]);
-                    sw.Write((short)mel[2 * i + 1]);
+                    sw.Write(mel[2 * i]);
+                    sw.Write(mel[2 * i + 1]);
 
                 }
                 sw.Close();
@@ -1122,9 +1122,9 @@ namespace Synth {
                 maxy = n << 1;
 
                 rad = (double)sign * (3.14159265358979323846 * 2.0 / (double)n);
-                wtemp = Math.Sin(0.5 * (double)rad);
+                wtemp = Math.Sin(0.5 * rad);
                 wdr = -2.0 * wtemp * wtemp;
-                wdi = Math.Sin((double)rad);
+                wdi = Math.Sin(rad);
                 wr = 1.0;
                 wi = 0.0;
 
@@ -1575,7 +1575,7 @@ namespace Synth {
                 int LockSize = ReadPosition - 1; //length
                 captureData = (short[])CapBuff.Read(0, typeof(short), LockFlag.None, LockSize);
                 // NumSamples is half the number of shorts read.
-                NumSamples = (int)captureData.Length / 2;
+                NumSamples = captureData.Length / 2;
 
 
                 Offset += captureData.Length;
@@ -1734,7 +1734,7 @@ namespace Synth {
             captureData = null;
             captureData = (short[])CapBuff.Read(Offset, typeof(short), LockFlag.None, LockSize);
             // Only the first half of the shorts read are copied.
-            ValidSamples = (int)captureData.Length / 2;
+            ValidSamples = captureData.Length / 2;
 
 
             Offset += captureData.Length;
@@ -1746,7 +1746,7 @@ namespace Synth {
             }
             // At 140000 samples TonIndex returns to 0 and recording stops.
             if (TonIndex + ValidSamples < 140000) {
-                TonIndex = TonIndex + (int)ValidSamples;
+                TonIndex = TonIndex + ValidSamples;
             }
             else {                                     //wird nach Verlassen der fkt übertragen
                 TonIndex = 0;
