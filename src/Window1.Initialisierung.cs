@@ -32,7 +32,7 @@ namespace Synth
 
             TastenEventNummer++;
             int n = TastenEventNummer;
-            TimeSpan T,TZeit2 = new TimeSpan(0, 0, 0, 0, (int)500);
+            TimeSpan T,TZeit2 = new TimeSpan(0, 0, 0, 0, 500);
             // Any exception ends the handler without notice, and events already written stay in
             // the arrays.
             try
@@ -63,7 +63,7 @@ namespace Synth
                 midi.ni[midi.InpTrack] = n;
                 // There are two events per note, so n = 1 gives 1 note, n = 3 gives 2 notes and n
                 // = 5 gives 3 notes.
-                midi.NumNotes[midi.InpTrack] =(int) n / 2 + 1;
+                midi.NumNotes[midi.InpTrack] = n / 2 + 1;
                 midi.Event[midi.InpTrack, n] = 144;
                 midi.Ton[midi.InpTrack, n] = AktuelleNote;
                 midi.TonKanal[midi.InpTrack, n] = (midi.InpTrack - 1) & 15;
@@ -483,18 +483,18 @@ namespace Synth
             for (t = 0; t <= Count; t++)
             {
                 LFO1.Track = t;
-                LFO1.Frequenz[t] = (double)sliderLFO1F.Value / 5.0;
-                LFO1.Pan[t] = (double)sliderLFO1S.Value / 100.0;
+                LFO1.Frequenz[t] = sliderLFO1F.Value / 5.0;
+                LFO1.Pan[t] = sliderLFO1S.Value / 100.0;
                 LFO1.Wellenform[t] = 1;
                 LFO1.CalLFO( t);
                 LFO2.Track = t;
-                LFO2.Frequenz[t] = (double)sliderLFO2F.Value / 5.0;
-                LFO2.Pan[t] = (double)sliderLFO2S.Value / 100.0;
+                LFO2.Frequenz[t] = sliderLFO2F.Value / 5.0;
+                LFO2.Pan[t] = sliderLFO2S.Value / 100.0;
                 LFO2.Wellenform[t] = 1;
                 LFO2.CalLFO( t);
                 LFO3.Track = t;
-                LFO3.Frequenz[t] = (double)sliderLFO3F.Value / 5.0;
-                LFO3.Pan[t] = (double)sliderLFO3S.Value / 100.0;
+                LFO3.Frequenz[t] = sliderLFO3F.Value / 5.0;
+                LFO3.Pan[t] = sliderLFO3S.Value / 100.0;
                 LFO3.Wellenform[t] = 1;
                 LFO3.CalLFO( t);
                 Oktav[t] = 1.0;

@@ -396,11 +396,11 @@ namespace Synth
             {
                 // With all overtones selected, the volume goes to slots 0 and 1 only; slider 75
                 // gives 0.75. Overtones 2 to 8 keep their own sliders.
-                Vol[Track, 0] = Vol[Track, 1] = (double)sliderVol.Value / 100.0;
+                Vol[Track, 0] = Vol[Track, 1] = sliderVol.Value / 100.0;
             }
             else
             {
-                Vol[Track, Oberton] = (double)sliderVol.Value / 100.0;
+                Vol[Track, Oberton] = sliderVol.Value / 100.0;
             }
             UpdateOsz();
         }
@@ -409,13 +409,13 @@ namespace Synth
         {
             // Slot Oberton is written first, so with Oberton 0 slot 0 holds the shared value too,
             // alongside slots 1 to 16.
-            FM[Track, Oberton] = (double)sliderFM.Value / 100.0;
+            FM[Track, Oberton] = sliderFM.Value / 100.0;
 
             if (Oberton == 0)
             {
                 for (int o = 1; o <= 16; o++)
                 {
-                    FM[Track, o] = (double)sliderFM.Value / 100.0;
+                    FM[Track, o] = sliderFM.Value / 100.0;
                 }
             }
             UpdateOsz();
@@ -423,7 +423,7 @@ namespace Synth
 
         private void sliderAM_ValueChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e)
         {
-            AM[Track, Oberton] = (double)sliderAM.Value / 100.0;
+            AM[Track, Oberton] = sliderAM.Value / 100.0;
             // Unlike FM, every AM change is followed by Adsr.Cal for the overtone it touched.
             Adsr.Cal(Track, Oberton);
 
@@ -431,7 +431,7 @@ namespace Synth
             {
                 for (int o = 1; o <= 16; o++)
                 {
-                    AM[Track, o] = (double)sliderAM.Value / 100.0;
+                    AM[Track, o] = sliderAM.Value / 100.0;
                     Adsr.Cal(Track, o);
                 }
             }
@@ -440,7 +440,7 @@ namespace Synth
 
         private void sliderSym_ValueChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e)
         {
-            double raw = (double)sliderSym.Value / 100.0;
+            double raw = sliderSym.Value / 100.0;
             Pan[Track, Oberton] = raw;
 
             if (Oberton == 0)
@@ -465,13 +465,13 @@ namespace Synth
 
         private void sliderSM_ValueChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e)
         {
-            SymMod[Track, Oberton] = (double)sliderSM.Value / 100.0;
+            SymMod[Track, Oberton] = sliderSM.Value / 100.0;
 
             if (Oberton == 0)
             {
                 for (int o = 1; o <= 16; o++)
                 {
-                    SymMod[Track, o] = (double)sliderSM.Value / 100.0;
+                    SymMod[Track, o] = sliderSM.Value / 100.0;
                 }
             }
             UpdateOsz();
@@ -479,7 +479,7 @@ namespace Synth
 
         private void sliderSch_ValueChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e)
         {
-            Schwebung[Track, Oberton] = (double)sliderSch.Value / 100.0;
+            Schwebung[Track, Oberton] = sliderSch.Value / 100.0;
 
             if (Oberton == 0)
             {
@@ -497,7 +497,7 @@ namespace Synth
         {
             // The slider is inverted around 1.0 at 50 steps per unit: 0 gives 1.0, 10 gives 0.8
             // and 50 gives 0.0.
-            Pitch[Track, Oberton] = 1.0 - (double)sliderPitch.Value / 50.0;
+            Pitch[Track, Oberton] = 1.0 - sliderPitch.Value / 50.0;
 
             if (Oberton == 0)
             {
@@ -522,8 +522,8 @@ namespace Synth
             // Slots 11 and 12 are pinned to 1.25 and 1.5 and share one volume from this slider.
             Relativ[Track, 11] = 1.25;
             Relativ[Track, 12] = 1.5;
-            Vol[Track, 11] = (double)sliderAkkord.Value / 100.0;
-            Vol[Track, 12] = (double)sliderAkkord.Value / 100.0;
+            Vol[Track, 11] = sliderAkkord.Value / 100.0;
+            Vol[Track, 12] = sliderAkkord.Value / 100.0;
             UpdateOsz();
         }
 
@@ -532,49 +532,49 @@ namespace Synth
         {
             // Each of these sliders addresses one fixed overtone and ignores the Oberton
             // selection.
-            Vol[Track, 2] = (double)sliderO2.Value / 100.0;
+            Vol[Track, 2] = sliderO2.Value / 100.0;
             UpdateOsz();
         }
 
 
         private void sliderO3_ValueChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e)
         {
-            Vol[Track, 3] = (double)sliderO3.Value / 100.0;
+            Vol[Track, 3] = sliderO3.Value / 100.0;
             UpdateOsz();
         }
 
 
         private void sliderO4_ValueChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e)
         {
-            Vol[Track, 4] = (double)sliderO4.Value / 100.0;
+            Vol[Track, 4] = sliderO4.Value / 100.0;
             UpdateOsz();
         }
 
 
         private void sliderO5_ValueChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e)
         {
-            Vol[Track, 5] = (double)sliderO5.Value / 100.0;
+            Vol[Track, 5] = sliderO5.Value / 100.0;
             UpdateOsz();
         }
 
 
         private void sliderO6_ValueChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e)
         {
-            Vol[Track, 6] = (double)sliderO6.Value / 100.0;
+            Vol[Track, 6] = sliderO6.Value / 100.0;
             UpdateOsz();
         }
 
 
         private void sliderO7_ValueChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e)
         {
-            Vol[Track, 7] = (double)sliderO7.Value / 100.0;
+            Vol[Track, 7] = sliderO7.Value / 100.0;
             UpdateOsz();
         }
 
 
         private void sliderO8_ValueChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e)
         {
-            Vol[Track, 8] = (double)sliderO8.Value / 100.0;
+            Vol[Track, 8] = sliderO8.Value / 100.0;
             UpdateOsz();
         }
 
@@ -651,7 +651,7 @@ namespace Synth
 
         private void sliderM_ValueChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e)
         {
-            Adsr.Master[Track] = (double)sliderMaster.Value / 100.0;
+            Adsr.Master[Track] = sliderMaster.Value / 100.0;
             UpDateADSR();
         }
 

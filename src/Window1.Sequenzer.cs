@@ -603,7 +603,7 @@ namespace Synth
             // The canvas spans four bars from TaktStart, and Taktlange is one 4/4 bar in ms. At
             // Tempo 120 a bar is 2000 ms, so with TaktStart 4 a click at mid-width gives 8000 +
             // 4000 = 12000 ms.
-            SeqZeit = midi.TaktStart * midi.Taktlange + midi.Taktlange * 4 * ((double)pos.X / Br);
+            SeqZeit = midi.TaktStart * midi.Taktlange + midi.Taktlange * 4 * (pos.X / Br);
         }
 
         private void canvasNoten_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
@@ -611,7 +611,7 @@ namespace Synth
             System.Windows.Point pos = e.GetPosition(canvasNoten);
             double H = canvasNoten.ActualHeight;
             double Br = canvasNoten.ActualWidth;
-            double SeqZeit2 = midi.TaktStart * midi.Taktlange + midi.Taktlange * 4 * ((double)pos.X / Br);
+            double SeqZeit2 = midi.TaktStart * midi.Taktlange + midi.Taktlange * 4 * (pos.X / Br);
             double TonDauer = SeqZeit2 - SeqZeit;
             // Notenlange 1, 2 and 4 replace the dragged length with that many beats. 0 keeps the
             // drag length, which is 0 for a click without movement.

@@ -978,7 +978,7 @@ namespace Synth
         {
             LFO1.Track = Track;
             // The slider value is divided by 5. For example, 10 gives 2.0.
-            LFO1.Frequenz[Track] = (double)sliderLFO1F.Value/5;
+            LFO1.Frequenz[Track] = sliderLFO1F.Value/5;
             LFO1.CalLFO(Track);
             LFO1.Zeichne(canvasLFO1, Track);
             UpdateOsz();
@@ -988,7 +988,7 @@ namespace Synth
         {
             LFO1.Track = Track;
             // The slider value is a percentage. For example, 50 gives 0.5.
-            LFO1.Pan[Track] = (double)(sliderLFO1S.Value / 100.0);
+            LFO1.Pan[Track] = sliderLFO1S.Value / 100.0;
             LFO1.CalLFO(Track);
             LFO1.Zeichne(canvasLFO1, Track);
             UpdateOsz();
@@ -998,7 +998,7 @@ namespace Synth
         private void sliderLFO2F_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             LFO2.Track = Track;
-            LFO2.Frequenz[Track] = (double)sliderLFO2F.Value/5;
+            LFO2.Frequenz[Track] = sliderLFO2F.Value/5;
             LFO2.CalLFO(Track);
             LFO2.Zeichne(canvasLFO2, Track);
             UpdateOsz();
@@ -1007,7 +1007,7 @@ namespace Synth
         private void sliderLFO2S_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             LFO2.Track = Track;
-            LFO2.Pan[Track] = (double) (sliderLFO2S.Value/100.0);
+            LFO2.Pan[Track] = sliderLFO2S.Value/100.0;
             LFO2.CalLFO(Track);
             LFO2.Zeichne(canvasLFO2, Track);
             UpdateOsz();
@@ -1016,7 +1016,7 @@ namespace Synth
         private void sliderLFO3F_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             LFO3.Track = Track;
-            LFO3.Frequenz[Track] = (double)(sliderLFO3F.Value/5);
+            LFO3.Frequenz[Track] = sliderLFO3F.Value/5;
             LFO3.CalLFO(Track);
             LFO3.Zeichne(canvasLFO3, Track);
             UpdateOsz();
@@ -1025,7 +1025,7 @@ namespace Synth
         private void sliderLFO3S_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             LFO3.Track = Track;
-            LFO3.Pan[Track] = (double)(sliderLFO3S.Value/100.0);
+            LFO3.Pan[Track] = sliderLFO3S.Value/100.0;
             LFO3.CalLFO(Track);
             LFO3.Zeichne(canvasLFO3, Track);
             UpdateOsz();
@@ -1153,8 +1153,8 @@ namespace Synth
             try
             {
                 int i;
-                double Tonhohe = (double)Monitor.ActualHeight;
-                double Breite = (double)Monitor.ActualWidth;
+                double Tonhohe = Monitor.ActualHeight;
+                double Breite = Monitor.ActualWidth;
                 Monitor.ClipToBounds = true;
 
                 Polyline osz = new Polyline();
@@ -1359,7 +1359,7 @@ namespace Synth
                 // The spectrum is drawn over 800 points spanning twelve times the fundamental.
                 // Each bin is 44100/32768 Hz wide. For example, Freq 440 gives MassTon about 4.90,
                 // so point 799 reads bin 3918, which is about 5275 Hz, close to 12 * 440.
-                MassTon = (double)Freq[1] * 12 / 800 * (32768.0 / 44100);
+                MassTon = Freq[1] * 12 / 800 * (32768.0 / 44100);
             }
 
             int ch = 1;
