@@ -28,8 +28,6 @@ namespace Synth
         /// </summary>
         void LookForMouse()
         {
-            const int Int1_Dauer = 1;
-
             TastenEventNummer++;
             int n = TastenEventNummer;
             TimeSpan T,TZeit2 = new TimeSpan(0, 0, 0, 0, 500);
@@ -70,7 +68,7 @@ namespace Synth
                 midi.Velo[midi.InpTrack, n] = 120;
                 T = System.DateTime.Now - KeyAnfang;
                 midi.Start[midi.InpTrack, n] = ((double)T.Milliseconds + 1000 * T.Seconds + 60000 * T.Minutes) / Tf;
-                midi.Dauer[midi.InpTrack, n] = Int1_Dauer;
+                midi.Dauer[midi.InpTrack, n] = 1;
                 // A previous mouse note that would end after this click ends here, so the events
                 // stay in time order.
                 if (n > 1 && midi.Start[midi.InpTrack, n - 1] > midi.Start[midi.InpTrack, n])
@@ -100,12 +98,10 @@ namespace Synth
                 if (Running == 0 && RunAll == 0)
                 {
                     Freq[1] = Note[AktuelleNote];
-                    const double Dauer = 500.0;
-                    TonDauer = Dauer;
+                    TonDauer = 500.0;
                     makeKlang(midi.InpTrack, Note[AktuelleNote], 500.0, 1.0);
-                    // The cast applies only to 500.0. At 44100 samples per second this gives 500 *
-                    // 44100 / 1000 = 22050 samples.
-                    Polyphon(Track, (int)500.0 * SamplesSecond / 1000);
+                    // At 44100 samples per second this gives 500 * 44100 / 1000 = 22050 samples.
+                    Polyphon(Track, 500 * SamplesSecond / 1000);
                 }
                 else
                 {
@@ -132,10 +128,8 @@ namespace Synth
             midi.EventNummer[midi.InpTrack] = 0;
             Adsr.Zeitfaktor[midi.InpTrack, 1] = 1;
             KeyAnfang = System.DateTime.Now;
-            const int Okt = 1;
-            Freq[Okt] = 440.0;
-            const double Dauer = 500;
-            TonDauer = Dauer;
+            Freq[1] = 440.0;
+            TonDauer = 500;
             Velocity = 1;
             makeKlang(midi.InpTrack, 440.0, 500.0, 1.0);
             KeyReadPosition = 0;
@@ -771,19 +765,17 @@ namespace Synth
 
         void TestTon()
         {
-            const int OkTon0 = 1;
-            Freq[OkTon0] = 440.0;
+            Freq[1] = 440.0;
             PlayTon();
         }
         void PlayTon()
         {
-            const int Okt = 1;
             double Dauer = 1000.0;
             // This local constant hides the Velocity field, so the field's value is not used here.
             const double Velocity = 1.0;
             try
             {
-                makeKlang(Track, Freq[Okt], Dauer, Velocity);
+                makeKlang(Track, Freq[1], Dauer, Velocity);
                 // The sound is always built, but it is played only when TestTonEin is 1.
                 if (TestTonEin != 1) return;
                 // 1000 ms gives SamplesSecond samples, which is 44100 at 44100 Hz.
