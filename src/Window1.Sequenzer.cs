@@ -307,7 +307,7 @@ namespace Synth
                 int ton1 = 30 + 12 * midi.Oktave;
                 double y0 = Hohe / 70;
                 double msd = 60000.0 / midi.Tempo;
-                double xicht;
+                double dauerT;
                 int j = 0;
                 int dicke = (int)(Hohe / 60);
                 for (i = 0; i <= midi.ni[Track]; i++)
@@ -320,7 +320,7 @@ namespace Synth
                         // at x = 2 / 16 * Breite, because the width shows 16 beats.
                         ausgabeT = msd * midi.Start[Track, i];
                         if (ausgabeT < Zeitposition) continue;
-                        xicht = msd * midi.Dauer[Track, i];
+                        dauerT = msd * midi.Dauer[Track, i];
                         // This break gives the right set of notes only if events are ordered by
                         // start. Drawing stops at the first note starting 16 beats or more after
                         // Zeitposition, or after 64 notes. j is raised before use, so noten[0]
@@ -331,7 +331,7 @@ namespace Synth
                         noten[j].Stroke = System.Windows.Media.Brushes.Chartreuse;
                         noten[j].StrokeThickness = dicke;
                         noten[j].X1 = (ausgabeT - Zeitposition) / msd * Breite / 16;
-                        noten[j].X2 = (ausgabeT + xicht - Zeitposition) / msd * Breite / 16;
+                        noten[j].X2 = (ausgabeT + dauerT - Zeitposition) / msd * Breite / 16;
                         // This lowers midi.Oktave itself, not a local copy, so one low note
                         // changes the octave used by the mouse handlers and by the next redraw;
                         // bQKey's label follows below, and there is no lower limit.
