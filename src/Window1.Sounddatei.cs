@@ -127,19 +127,19 @@ namespace Synth
             // FSample takes.
             if (Wellenform[t, 1] == 301)
             {
-                int bb = 0;
+                int geladen = 0;
                 Wave.Track = t;
                 if (Bank[t, b] == "") Bank[t, b] = "Basis";
                 Wave.Bank[b, t] = Bank[t, b];
                 // Cuts the extension, so Bass.wav becomes Bass. A name that starts with a dot has
                 // index 0 and is kept whole.
-                int aaa = WaveName[t, b].LastIndexOf('.');
-                if (aaa > 0) WaveName[t, b] = WaveName[t, b].Remove(aaa);
+                int punkt = WaveName[t, b].LastIndexOf('.');
+                if (punkt > 0) WaveName[t, b] = WaveName[t, b].Remove(punkt);
                 Wave.Wavefile[b, t] = WaveName[t, b];
-                bb = Wave.GetSample(Wave.Bank[b, t], Wave.Wavefile[b, t]);
-                if (bb != 1)
+                geladen = Wave.GetSample(Wave.Bank[b, t], Wave.Wavefile[b, t]);
+                if (geladen != 1)
                 {
-                    bb = Wave.GetSample("Basis", "Bassgitarre");
+                    geladen = Wave.GetSample("Basis", "Bassgitarre");
                 }
                 Wave.ShortFourieranalyse();
                 FSample[t] = Wave.Frequenz[t];
@@ -173,11 +173,11 @@ namespace Synth
                 }
                 else
                 {
-                    string AsQ = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal)
+                    string pfad = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal)
                         + "\\Keyboard\\Wavetables\\" + WaveName[t, 1];
 
                     Wave.Wavefile[1, t] = WaveName[t, 1];
-                    Wave.WaveRead(AsQ);
+                    Wave.WaveRead(pfad);
                     float f = 0;
 
                     for (a = 0; a < 402; a++)
@@ -300,24 +300,24 @@ namespace Synth
             // 035 Acoustic Kick is loaded in its place.
             if (Wellenform[t, 1] == 701)
             {
-                int bb = 0;
+                int geladen = 0;
                 Wave.Track = t;
                 Wave.Wavefile[1, t] = WaveName[t, 1];
-                bb = Wave.GetSample("Drums", Wave.Wavefile[1, t]);
-                if (bb != 1)
+                geladen = Wave.GetSample("Drums", Wave.Wavefile[1, t]);
+                if (geladen != 1)
                 {
-                    bb = Wave.GetSample("Drums", "035 Acoustic Kick");
+                    geladen = Wave.GetSample("Drums", "035 Acoustic Kick");
                 }
             }
             // Code 801 loads an instrument pack from bank and name slot 1. An empty result loads a
             // fixed pack instead and renames the sound to Demo Ersatz.
             if (Wellenform[t, 1] == 801)
             {
-                string sss = "";
-                sss = LoadPatPack(t, Bank[t, 1], WaveName[t, 1]);
-                if (sss.Length < 1)
+                string packName = "";
+                packName = LoadPatPack(t, Bank[t, 1], WaveName[t, 1]);
+                if (packName.Length < 1)
                 {
-                    sss = LoadPatPack(t, "Mono", "025 Stahl Gitarre");
+                    packName = LoadPatPack(t, "Mono", "025 Stahl Gitarre");
                     Soundname[t] = "Demo Ersatz";
                 }
                 // Oscillator 0's waveform is cleared whenever an instrument pack is used.
@@ -340,8 +340,8 @@ namespace Synth
                         Wave.Track = t;
                         if (Bank[t, b] == "") Bank[t, b] = "Basis";
                         Wave.Bank[b, t] = Bank[t, b];
-                        int aa = WaveName[t, b].LastIndexOf('.');
-                        if (aa > 0) WaveName[t, b] = WaveName[t, b].Remove(aa);
+                        int punkt = WaveName[t, b].LastIndexOf('.');
+                        if (punkt > 0) WaveName[t, b] = WaveName[t, b].Remove(punkt);
                         Wave.Wavefile[b, t] = WaveName[t, b];
                         Wave.GetSample(Wave.Bank[b, t], Wave.Wavefile[b, t]);
                         Wave.ShortFourieranalyse();
@@ -759,8 +759,8 @@ namespace Synth
                         // A non-empty bank is whatever this track held before loading.
                         if (Bank[t, b] == "") Bank[t, b] = "Basis";
                         Wave.Bank[b, t] = Bank[t, b];
-                        int aa = WaveName[t, b].LastIndexOf('.');
-                        if (aa > 0) WaveName[t, b] = WaveName[t, b].Remove(aa);
+                        int punkt = WaveName[t, b].LastIndexOf('.');
+                        if (punkt > 0) WaveName[t, b] = WaveName[t, b].Remove(punkt);
                         Wave.Wavefile[b, t] = WaveName[t, b];
                         Wave.GetSample(Wave.Bank[b, t], Wave.Wavefile[b, t]);
                         Wave.ShortFourieranalyse();
