@@ -570,7 +570,7 @@ namespace Synth
             // Tf is milliseconds per beat. For example, Tempo 120 gives 500 ms.
             Tf = 60000.0 / Tempo;
 
-            double Liveaccord = 0;
+            double Vorlaufzeit = 0;
             int inpTick = 0;
             Start = DateTime.Now;
 
@@ -598,12 +598,12 @@ namespace Synth
                 }
                 // This is the time in seconds up to the first note-on. For example, Tf 500 ms, 960
                 // ticks and 480 ticks per beat give 1.0 s.
-                Liveaccord = (Tf * inpTick) / midi.Ticks / 1000.0;
+                Vorlaufzeit = (Tf * inpTick) / midi.Ticks / 1000.0;
 
                 // Start is moved back by that time, so playback begins at the first note instead
                 // of waiting through the leading rest.
-                Start = DateTime.Now - TimeSpan.FromSeconds(Liveaccord);
-                TrackRecord = DateTime.Now - TimeSpan.FromSeconds(Liveaccord);
+                Start = DateTime.Now - TimeSpan.FromSeconds(Vorlaufzeit);
+                TrackRecord = DateTime.Now - TimeSpan.FromSeconds(Vorlaufzeit);
                 InitRecordTicks = inpTick;
 
                 // hier wird der Start des Aufnehmens gesetzt
