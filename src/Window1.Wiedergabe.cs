@@ -31,7 +31,7 @@ namespace Synth
         {
 
             int i, j;
-            int sr = 44100;
+            int sr = SamplesSecond;
              
             double am = AM[t,1];
 
@@ -214,7 +214,7 @@ namespace Synth
             // Klang lädt immer C4
             SampleStep = F / Wave.Frequenz[t];
 
-            int sd = (int)(44100 / SampleStep);
+            int sd = (int)(SamplesSecond / SampleStep);
             if (sd > 88200)
             {
                 sd = 88200;
@@ -275,7 +275,7 @@ namespace Synth
             if (max < 0) { max = 0; }
 
 
-            int sd = (int)(44100 / SampleStep);
+            int sd = (int)(SamplesSecond / SampleStep);
             if (sd > 44100)
             {
                 sd = 44100;
@@ -300,7 +300,7 @@ namespace Synth
             // schmaler machen durch Löschen 
             int Pos = 0;
             // Del is one period of F in samples.
-            int Del = (int)(44100 / F);
+            int Del = (int)(SamplesSecond / F);
             int oSource = 2000;
 
             for (i = 2000; i < max; i++)
@@ -1352,14 +1352,14 @@ namespace Synth
             }
 
             // This fallback step is used when Freq[1] is zero.
-            double MassTon = 122880.0 / 44100;
+            double MassTon = 122880.0 / SamplesSecond;
             delta = Breite / 800.0;
             if (Freq[1] != 0)
             {
                 // The spectrum is drawn over 800 points spanning twelve times the fundamental.
                 // Each bin is 44100/32768 Hz wide. For example, Freq 440 gives MassTon about 4.90,
                 // so point 799 reads bin 3918, which is about 5275 Hz, close to 12 * 440.
-                MassTon = Freq[1] * 12 / 800 * (32768.0 / 44100);
+                MassTon = Freq[1] * 12 / 800 * (32768.0 / SamplesSecond);
             }
 
             int ch = 1;
