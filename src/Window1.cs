@@ -540,7 +540,7 @@ long[] ZeitSum=new long [33];
   }
 
   private void LookForKeys(object sender, System.EventArgs e) {
-      int n,jj=0;
+      int n,ereignis=0;
     try {
           // Only events after EventReadPosition are new; they are handled in order up to n.
           n = midi.EventNummer[midi.InpTrack];
@@ -554,8 +554,8 @@ long[] ZeitSum=new long [33];
               // ni is set to n before the events are dispatched.
               midi.ni[midi.InpTrack] = n;               // golbale Eventnr
               for (int i = midi.EventReadPosition[midi.InpTrack] + 1; i <= n; i++) {
-                  jj = midi.Event[midi.InpTrack, i];
-                  switch (jj) {
+                  ereignis = midi.Event[midi.InpTrack, i];
+                  switch (ereignis) {
                       // 128 is note off and 144 is note on. A note on with velocity 0 counts as
                       // note off, as in MIDI.
                       case 128:
@@ -594,13 +594,13 @@ long[] ZeitSum=new long [33];
       int k = 0;
 
       int j;
-      int JJ = 1;
+      int Register = 1;
       // Picks the stored register whose base frequency is nearest. The thresholds are 1.5 times
-      // the bases 110, 220, 440, 880 and 1760. For example, 440 Hz gives JJ = 3 and Fak = 1.0,
-      // while 300 Hz gives JJ = 2 and Fak = 300/220 ≈ 1.36.
-      if (Freq > 165) JJ = 2; if (Freq > 330) JJ = 3; if (Freq > 660) JJ = 4; if (Freq > 1320) JJ = 5; if (Freq > 2640) JJ = 6;
+      // the bases 110, 220, 440, 880 and 1760. For example, 440 Hz gives Register = 3 and
+      // Fak = 1.0, while 300 Hz gives Register = 2 and Fak = 300/220 ≈ 1.36.
+      if (Freq > 165) Register = 2; if (Freq > 330) Register = 3; if (Freq > 660) Register = 4; if (Freq > 1320) Register = 5; if (Freq > 2640) Register = 6;
       double Fak = Freq / 110;
-      switch (JJ) {
+      switch (Register) {
           case 1: Fak = Freq / 110; break; case 2: Fak = Freq / 220; break; case 3: Fak = Freq / 440; break; case 4: Fak = Freq / 880; break;
           case 5: Fak = Freq / 1760; break; case 6: Fak = Freq / 3520; break;
       }
@@ -609,7 +609,7 @@ long[] ZeitSum=new long [33];
       for (Pos0 = 0; Pos0 <= 44100; Pos0++) {
           // Resamples by linear interpolation. Because Pos1 < 44100, Pos1 + 1 never passes index
           // 44100; samples past the source are zero.
-          Pos1 = (int)(Fak * Pos0); if (Pos1 < 44100) { pia[2 * Pos0] = pia[2 * Pos0 + 1] = (short)(piano[JJ, Pos1] + (piano[JJ, Pos1 + 1] - piano[JJ, Pos1]) * (Fak * Pos0 - Pos1)); }
+          Pos1 = (int)(Fak * Pos0); if (Pos1 < 44100) { pia[2 * Pos0] = pia[2 * Pos0 + 1] = (short)(piano[Register, Pos1] + (piano[Register, Pos1 + 1] - piano[Register, Pos1]) * (Fak * Pos0 - Pos1)); }
           else pia[2 * Pos0] = pia[2 * Pos0 + 1] = 0;
       }
 
