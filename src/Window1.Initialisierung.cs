@@ -355,10 +355,10 @@ namespace Synth
 
 
         /// <summary>
-        /// Returns the "Available Bytes" counter in bytes, despite the name. The caller compares it
+        /// Returns the "Available Bytes" counter in bytes. The caller compares it
         /// against 1000000000.
         /// </summary>
-        float GetFreeMemoryInMB()
+        float GetFreeMemoryInBytes()
         {
             PerformanceCounter ramCounter = new PerformanceCounter("Memory", "Available Bytes");
             float FreeRam = ramCounter.NextValue();
@@ -372,7 +372,7 @@ namespace Synth
         void InitWelle()
         {
             long b = System.GC.GetTotalMemory(true);
-            float FreeRam = GetFreeMemoryInMB();
+            float FreeRam = GetFreeMemoryInBytes();
 
             WaveFormat wf = new WaveFormat();
             wf.BitsPerSample = 16;
@@ -402,7 +402,7 @@ namespace Synth
             }
             try
             { 
-                FreeRam = GetFreeMemoryInMB();
+                FreeRam = GetFreeMemoryInBytes();
               
                 // Above 1e9 free bytes, melody holds 600 seconds (105,840,000 bytes at 44100 Hz)
                 // and wav holds 50,000,002 shorts. In every branch MaxDauer stays about half the
