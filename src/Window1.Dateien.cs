@@ -76,9 +76,9 @@ namespace Synth
             StopSynth();
             midi.LoadMidi();
             Song = txMIDI.Text = midi.MidiFileName;
-            string pfad = "", Pfad2;
+            string nummer = "", Pfad2;
             int i, t;
-            string TempName = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Keyboard\\Presets\\MIDI2\\";
+            string Dokumente = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Keyboard\\Presets\\MIDI2\\";
             string Program = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\QuasaNo\\Keyboard\\Presets\\";
 
             Pfad2 = "";
@@ -92,7 +92,7 @@ namespace Synth
 
                     try
                     {
-                        pfad = SoundNummer[Track].ToString();
+                        nummer = SoundNummer[Track].ToString();
                         // Pads the program to three digits, e.g. 5 becomes "P005", 42 becomes
                         // "P042" and 127 becomes "P127".
                         if (SoundNummer[Track] < 10) PresetName[Track] = "P00" + SoundNummer[Track].ToString();
@@ -106,7 +106,7 @@ namespace Synth
                             LoadSetting(Pfad2);
                         else
                         {
-                            Pfad2 = TempName + PresetName[Track] + ".set";
+                            Pfad2 = Dokumente + PresetName[Track] + ".set";
                             if (File.Exists(Pfad2))
                                 LoadSetting(Pfad2);
                             else
@@ -116,7 +116,7 @@ namespace Synth
                     }
                     catch
                     {
-                        MessageBox.Show("Preset " + pfad + " not found");
+                        MessageBox.Show("Preset " + nummer + " not found");
                     }
                 }
                 else
@@ -279,8 +279,8 @@ namespace Synth
             StopSynth();
             midi.LoadMidi(Midifile);
             Song = txMIDI.Text = midi.MidiFileName;
-            string pfad = "", Pfad2;
-            String TempName = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Keyboard\\Presets\\MIDI2\\";
+            string nummer = "", Pfad2;
+            String Dokumente = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Keyboard\\Presets\\MIDI2\\";
             string Program = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\QuasaNo\\Keyboard\\Presets\\";
 
             Pfad2 = "";
@@ -291,7 +291,7 @@ namespace Synth
 
                     try
                     {
-                        pfad = SoundNummer[Track].ToString();
+                        nummer = SoundNummer[Track].ToString();
                         if (SoundNummer[Track] < 10) PresetName[Track] = "P00" + SoundNummer[Track].ToString();
                         if (SoundNummer[Track] >= 10 && SoundNummer[Track] <= 99) PresetName[Track] = "P0" + SoundNummer[Track].ToString();
                         if (SoundNummer[Track] >= 100) PresetName[Track] = "P" + SoundNummer[Track].ToString();
@@ -301,7 +301,7 @@ namespace Synth
                             LoadSetting(Pfad2);
                         else
                         {
-                            Pfad2 = TempName + PresetName[Track] + ".set"; //Preset/MIDI2
+                            Pfad2 = Dokumente + PresetName[Track] + ".set"; //Preset/MIDI2
                             if (File.Exists(Pfad2))
                                 LoadSetting(Pfad2);
                             else
@@ -313,7 +313,7 @@ namespace Synth
                     }
                     catch
                     {
-                        MessageBox.Show("Preset " + pfad + " not found");
+                        MessageBox.Show("Preset " + nummer + " not found");
                     }
                 }
                 else
@@ -786,7 +786,7 @@ namespace Synth
             int i;
             String pfad;
             string zeile = "";
-            int B2 = 0;
+            int Trackzahl = 0;
 
             StreamReader sr = new StreamReader(filename);
             try
@@ -804,20 +804,20 @@ namespace Synth
                     midi.MidiFileName = zeile;
 
                 zeile = sr.ReadLine();
-                int.TryParse(zeile, out B2);
+                int.TryParse(zeile, out Trackzahl);
                 // A missing, unparsable or zero track count falls back to 16 sound blocks.
-                if (B2 == 0) B2 = 16;
+                if (Trackzahl == 0) Trackzahl = 16;
                 Tempo = Convert.ToInt32(sr.ReadLine());
                 txTempo.Text = Tempo.ToString();
                 midi.Tempo = Tempo;
                 Copyright = sr.ReadLine();
                 txAutor.Text = Copyright;
-                for (i = 1; i <= B2; i++)
+                for (i = 1; i <= Trackzahl; i++)
                     LoadSound(sr, i);
 
                 // Tracks past the saved count are reset, so settings from the previous song do not
                 // carry over.
-                for (i = B2 + 1; i <= 16; i++)
+                for (i = Trackzahl + 1; i <= 16; i++)
                     ResetTrack(i);
 
                 // Format 1 rebuilds the song from Personal\Keyboard\Midi\<name>.mid, so the MIDI file
