@@ -278,7 +278,7 @@ namespace Synth
 
                 // Values of 100 and up name a synthesis mode, and values below 100 mean additive.
                 // 401 and 402 only mark bO6 and leave the synthesis label as it was.
-                n = Wellenform[Track, 0]; ;
+                n = Wellenform[Track, 0];
                 switch (n)
                 {
                     case 101: bSynthese.Content = "FM Parallel"; bSynthese.BorderBrush = Brushes.Red; break;

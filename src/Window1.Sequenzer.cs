@@ -471,7 +471,7 @@ namespace Synth
             // This steps back four bars. Any value at or below 4 goes to 0, so this handler never
             // makes TaktStart negative.
             if (midi.TaktStart > 4) midi.TaktStart = midi.TaktStart - 4;
-            else (midi.TaktStart) = 0;
+            else midi.TaktStart = 0;
             Zeitposition = midi.TaktStart * midi.Taktlange;
             zeichneNoten();
         }

@@ -721,7 +721,7 @@ namespace Synth
 
                 }
             }
-            catch { };
+            catch { }
             // Codes below 100 on oscillator 0 are cleared to 0.
             if (Wellenform[t, 0] < 100) Wellenform[t, 0] = 0;
             LoadEffect1(sr, t);

@@ -309,7 +309,7 @@ namespace Synth
                 // Pos is reset every Del samples, so i - Pos cycles from 0 to Del - 1. The same
                 // stretch after source sample 2000 is therefore read over and over. For example, F
                 // 441 gives Del 100.
-                if ((i - Pos) % Del == 0) { Pos = i; } ;
+                if ((i - Pos) % Del == 0) { Pos = i; }
                 
                 Source = (int) (SampleStep * (i-Pos) + oSource);
                 if (Source < 200000)
@@ -1330,7 +1330,7 @@ namespace Synth
             // The largest peak fills 80% of the height. A zero peak uses a tiny fixed scale.
             if (Wave.MaxPeak != 0)
             {
-                h = (float)(Hohe * 0.8 / Wave.MaxPeak); ;
+                h = (float)(Hohe * 0.8 / Wave.MaxPeak);
             }
             else
             {

@@ -121,10 +121,10 @@ long[] ZeitSum=new long [33];
          groupObertone.Foreground = Farbe;
 
          groupADSR.Foreground = System.Windows.Media.Brushes.Yellow;
-         groupEffekte.Foreground = System.Windows.Media.Brushes.Yellow; ;
-         groupFiles.Foreground = System.Windows.Media.Brushes.Yellow; ;
+         groupEffekte.Foreground = System.Windows.Media.Brushes.Yellow;
+         groupFiles.Foreground = System.Windows.Media.Brushes.Yellow;
          groupTrack.Foreground = System.Windows.Media.Brushes.Yellow;
-         groupOber.Foreground = System.Windows.Media.Brushes.Yellow; ;
+         groupOber.Foreground = System.Windows.Media.Brushes.Yellow;
          groupCopyright.Foreground = System.Windows.Media.Brushes.Yellow;
          groupSet.Foreground = System.Windows.Media.Brushes.Yellow; 
        
