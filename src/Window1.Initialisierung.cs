@@ -361,8 +361,7 @@ namespace Synth
         float GetFreeMemoryInBytes()
         {
             PerformanceCounter ramCounter = new PerformanceCounter("Memory", "Available Bytes");
-            float FreeRam = ramCounter.NextValue();
-            return FreeRam;
+            return ramCounter.NextValue();
 
         }
         /// <summary>
