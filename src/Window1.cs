@@ -540,7 +540,7 @@ long[] ZeitSum=new long [33];
   }
 
   private void LookForKeys(object sender, System.EventArgs e) {
-      int n,ereignis=0;
+      int n,jj=0;
     try {
           // Only events after EventReadPosition are new; they are handled in order up to n.
           n = midi.EventNummer[midi.InpTrack];
@@ -554,8 +554,8 @@ long[] ZeitSum=new long [33];
               // ni is set to n before the events are dispatched.
               midi.ni[midi.InpTrack] = n;               // golbale Eventnr
               for (int i = midi.EventReadPosition[midi.InpTrack] + 1; i <= n; i++) {
-                  ereignis = midi.Event[midi.InpTrack, i];
-                  switch (ereignis) {
+                  jj = midi.Event[midi.InpTrack, i];
+                  switch (jj) {
                       // 128 is note off and 144 is note on. A note on with velocity 0 counts as
                       // note off, as in MIDI.
                       case 128:
