@@ -28,11 +28,9 @@ namespace Synth
         /// </summary>
         void LookForMouse()
         {
-            const int Int1_Dauer = 1;
-
             TastenEventNummer++;
             int n = TastenEventNummer;
-            TimeSpan T,TZeit2 = new TimeSpan(0, 0, 0, 0, (int)500);
+            TimeSpan T,TZeit2 = new TimeSpan(0, 0, 0, 0, 500);
             // Any exception ends the handler without notice, and events already written stay in
             // the arrays.
             try
@@ -63,14 +61,14 @@ namespace Synth
                 midi.ni[midi.InpTrack] = n;
                 // There are two events per note, so n = 1 gives 1 note, n = 3 gives 2 notes and n
                 // = 5 gives 3 notes.
-                midi.NumNotes[midi.InpTrack] =(int) n / 2 + 1;
+                midi.NumNotes[midi.InpTrack] = n / 2 + 1;
                 midi.Event[midi.InpTrack, n] = 144;
                 midi.Ton[midi.InpTrack, n] = AktuelleNote;
                 midi.TonKanal[midi.InpTrack, n] = (midi.InpTrack - 1) & 15;
                 midi.Velo[midi.InpTrack, n] = 120;
                 T = System.DateTime.Now - KeyAnfang;
                 midi.Start[midi.InpTrack, n] = ((double)T.Milliseconds + 1000 * T.Seconds + 60000 * T.Minutes) / Tf;
-                midi.Dauer[midi.InpTrack, n] = Int1_Dauer;
+                midi.Dauer[midi.InpTrack, n] = 1;
                 // A previous mouse note that would end after this click ends here, so the events
                 // stay in time order.
                 if (n > 1 && midi.Start[midi.InpTrack, n - 1] > midi.Start[midi.InpTrack, n])
@@ -100,12 +98,10 @@ namespace Synth
                 if (Running == 0 && RunAll == 0)
                 {
                     Freq[1] = Note[AktuelleNote];
-                    const double Dauer = 500.0;
-                    TonDauer = Dauer;
+                    TonDauer = 500.0;
                     makeKlang(midi.InpTrack, Note[AktuelleNote], 500.0, 1.0);
-                    // The cast applies only to 500.0. At 44100 samples per second this gives 500 *
-                    // 44100 / 1000 = 22050 samples.
-                    Polyphon(Track, (int)500.0 * SamplesSecond / 1000);
+                    // At 44100 samples per second this gives 500 * 44100 / 1000 = 22050 samples.
+                    Polyphon(Track, 500 * SamplesSecond / 1000);
                 }
                 else
                 {
@@ -132,10 +128,8 @@ namespace Synth
             midi.EventNummer[midi.InpTrack] = 0;
             Adsr.Zeitfaktor[midi.InpTrack, 1] = 1;
             KeyAnfang = System.DateTime.Now;
-            const int Okt = 1;
-            Freq[Okt] = 440.0;
-            const double Dauer = 500;
-            TonDauer = Dauer;
+            Freq[1] = 440.0;
+            TonDauer = 500;
             Velocity = 1;
             makeKlang(midi.InpTrack, 440.0, 500.0, 1.0);
             KeyReadPosition = 0;
@@ -284,7 +278,7 @@ namespace Synth
 
                 // Values of 100 and up name a synthesis mode, and values below 100 mean additive.
                 // 401 and 402 only mark bO6 and leave the synthesis label as it was.
-                n = Wellenform[Track, 0]; ;
+                n = Wellenform[Track, 0];
                 switch (n)
                 {
                     case 101: bSynthese.Content = "FM Parallel"; bSynthese.BorderBrush = Brushes.Red; break;
@@ -361,14 +355,13 @@ namespace Synth
 
 
         /// <summary>
-        /// Returns the "Available Bytes" counter in bytes, despite the name. The caller compares it
+        /// Returns the "Available Bytes" counter in bytes. The caller compares it
         /// against 1000000000.
         /// </summary>
-        float GetFreeMemoryInMB()
+        float GetFreeMemoryInBytes()
         {
             PerformanceCounter ramCounter = new PerformanceCounter("Memory", "Available Bytes");
-            float FreeRam = ramCounter.NextValue();
-            return FreeRam;
+            return ramCounter.NextValue();
 
         }
         /// <summary>
@@ -378,7 +371,7 @@ namespace Synth
         void InitWelle()
         {
             long b = System.GC.GetTotalMemory(true);
-            float FreeRam = GetFreeMemoryInMB();
+            float FreeRam = GetFreeMemoryInBytes();
 
             WaveFormat wf = new WaveFormat();
             wf.BitsPerSample = 16;
@@ -408,7 +401,7 @@ namespace Synth
             }
             try
             { 
-                FreeRam = GetFreeMemoryInMB();
+                FreeRam = GetFreeMemoryInBytes();
               
                 // Above 1e9 free bytes, melody holds 600 seconds (105,840,000 bytes at 44100 Hz)
                 // and wav holds 50,000,002 shorts. In every branch MaxDauer stays about half the
@@ -483,18 +476,18 @@ namespace Synth
             for (t = 0; t <= Count; t++)
             {
                 LFO1.Track = t;
-                LFO1.Frequenz[t] = (double)sliderLFO1F.Value / 5.0;
-                LFO1.Pan[t] = (double)sliderLFO1S.Value / 100.0;
+                LFO1.Frequenz[t] = sliderLFO1F.Value / 5.0;
+                LFO1.Pan[t] = sliderLFO1S.Value / 100.0;
                 LFO1.Wellenform[t] = 1;
                 LFO1.CalLFO( t);
                 LFO2.Track = t;
-                LFO2.Frequenz[t] = (double)sliderLFO2F.Value / 5.0;
-                LFO2.Pan[t] = (double)sliderLFO2S.Value / 100.0;
+                LFO2.Frequenz[t] = sliderLFO2F.Value / 5.0;
+                LFO2.Pan[t] = sliderLFO2S.Value / 100.0;
                 LFO2.Wellenform[t] = 1;
                 LFO2.CalLFO( t);
                 LFO3.Track = t;
-                LFO3.Frequenz[t] = (double)sliderLFO3F.Value / 5.0;
-                LFO3.Pan[t] = (double)sliderLFO3S.Value / 100.0;
+                LFO3.Frequenz[t] = sliderLFO3F.Value / 5.0;
+                LFO3.Pan[t] = sliderLFO3S.Value / 100.0;
                 LFO3.Wellenform[t] = 1;
                 LFO3.CalLFO( t);
                 Oktav[t] = 1.0;
@@ -771,19 +764,17 @@ namespace Synth
 
         void TestTon()
         {
-            const int OkTon0 = 1;
-            Freq[OkTon0] = 440.0;
+            Freq[1] = 440.0;
             PlayTon();
         }
         void PlayTon()
         {
-            const int Okt = 1;
             double Dauer = 1000.0;
             // This local constant hides the Velocity field, so the field's value is not used here.
             const double Velocity = 1.0;
             try
             {
-                makeKlang(Track, Freq[Okt], Dauer, Velocity);
+                makeKlang(Track, Freq[1], Dauer, Velocity);
                 // The sound is always built, but it is played only when TestTonEin is 1.
                 if (TestTonEin != 1) return;
                 // 1000 ms gives SamplesSecond samples, which is 44100 at 44100 Hz.

@@ -31,7 +31,7 @@ namespace Synth
         {
 
             int i, j;
-            int sr = 44100;
+            int sr = SamplesSecond;
              
             double am = AM[t,1];
 
@@ -214,7 +214,7 @@ namespace Synth
             // Klang lädt immer C4
             SampleStep = F / Wave.Frequenz[t];
 
-            int sd = (int)(44100 / SampleStep);
+            int sd = (int)(SamplesSecond / SampleStep);
             if (sd > 88200)
             {
                 sd = 88200;
@@ -275,7 +275,7 @@ namespace Synth
             if (max < 0) { max = 0; }
 
 
-            int sd = (int)(44100 / SampleStep);
+            int sd = (int)(SamplesSecond / SampleStep);
             if (sd > 44100)
             {
                 sd = 44100;
@@ -300,7 +300,7 @@ namespace Synth
             // schmaler machen durch Löschen 
             int Pos = 0;
             // Del is one period of F in samples.
-            int Del = (int)(44100 / F);
+            int Del = (int)(SamplesSecond / F);
             int oSource = 2000;
 
             for (i = 2000; i < max; i++)
@@ -309,7 +309,7 @@ namespace Synth
                 // Pos is reset every Del samples, so i - Pos cycles from 0 to Del - 1. The same
                 // stretch after source sample 2000 is therefore read over and over. For example, F
                 // 441 gives Del 100.
-                if ((i - Pos) % Del == 0) { Pos = i; } ;
+                if ((i - Pos) % Del == 0) { Pos = i; }
                 
                 Source = (int) (SampleStep * (i-Pos) + oSource);
                 if (Source < 200000)
@@ -570,7 +570,7 @@ namespace Synth
             // Tf is milliseconds per beat. For example, Tempo 120 gives 500 ms.
             Tf = 60000.0 / Tempo;
 
-            double Liveaccord = 0;
+            double Vorlaufzeit = 0;
             int inpTick = 0;
             Start = DateTime.Now;
 
@@ -598,12 +598,12 @@ namespace Synth
                 }
                 // This is the time in seconds up to the first note-on. For example, Tf 500 ms, 960
                 // ticks and 480 ticks per beat give 1.0 s.
-                Liveaccord = (Tf * inpTick) / midi.Ticks / 1000.0;
+                Vorlaufzeit = (Tf * inpTick) / midi.Ticks / 1000.0;
 
                 // Start is moved back by that time, so playback begins at the first note instead
                 // of waiting through the leading rest.
-                Start = DateTime.Now - TimeSpan.FromSeconds(Liveaccord);
-                TrackRecord = DateTime.Now - TimeSpan.FromSeconds(Liveaccord);
+                Start = DateTime.Now - TimeSpan.FromSeconds(Vorlaufzeit);
+                TrackRecord = DateTime.Now - TimeSpan.FromSeconds(Vorlaufzeit);
                 InitRecordTicks = inpTick;
 
                 // hier wird der Start des Aufnehmens gesetzt
@@ -978,7 +978,7 @@ namespace Synth
         {
             LFO1.Track = Track;
             // The slider value is divided by 5. For example, 10 gives 2.0.
-            LFO1.Frequenz[Track] = (double)sliderLFO1F.Value/5;
+            LFO1.Frequenz[Track] = sliderLFO1F.Value/5;
             LFO1.CalLFO(Track);
             LFO1.Zeichne(canvasLFO1, Track);
             UpdateOsz();
@@ -988,7 +988,7 @@ namespace Synth
         {
             LFO1.Track = Track;
             // The slider value is a percentage. For example, 50 gives 0.5.
-            LFO1.Pan[Track] = (double)(sliderLFO1S.Value / 100.0);
+            LFO1.Pan[Track] = sliderLFO1S.Value / 100.0;
             LFO1.CalLFO(Track);
             LFO1.Zeichne(canvasLFO1, Track);
             UpdateOsz();
@@ -998,7 +998,7 @@ namespace Synth
         private void sliderLFO2F_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             LFO2.Track = Track;
-            LFO2.Frequenz[Track] = (double)sliderLFO2F.Value/5;
+            LFO2.Frequenz[Track] = sliderLFO2F.Value/5;
             LFO2.CalLFO(Track);
             LFO2.Zeichne(canvasLFO2, Track);
             UpdateOsz();
@@ -1007,7 +1007,7 @@ namespace Synth
         private void sliderLFO2S_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             LFO2.Track = Track;
-            LFO2.Pan[Track] = (double) (sliderLFO2S.Value/100.0);
+            LFO2.Pan[Track] = sliderLFO2S.Value/100.0;
             LFO2.CalLFO(Track);
             LFO2.Zeichne(canvasLFO2, Track);
             UpdateOsz();
@@ -1016,7 +1016,7 @@ namespace Synth
         private void sliderLFO3F_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             LFO3.Track = Track;
-            LFO3.Frequenz[Track] = (double)(sliderLFO3F.Value/5);
+            LFO3.Frequenz[Track] = sliderLFO3F.Value/5;
             LFO3.CalLFO(Track);
             LFO3.Zeichne(canvasLFO3, Track);
             UpdateOsz();
@@ -1025,7 +1025,7 @@ namespace Synth
         private void sliderLFO3S_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             LFO3.Track = Track;
-            LFO3.Pan[Track] = (double)(sliderLFO3S.Value/100.0);
+            LFO3.Pan[Track] = sliderLFO3S.Value/100.0;
             LFO3.CalLFO(Track);
             LFO3.Zeichne(canvasLFO3, Track);
             UpdateOsz();
@@ -1153,8 +1153,8 @@ namespace Synth
             try
             {
                 int i;
-                double Tonhohe = (double)Monitor.ActualHeight;
-                double Breite = (double)Monitor.ActualWidth;
+                double Tonhohe = Monitor.ActualHeight;
+                double Breite = Monitor.ActualWidth;
                 Monitor.ClipToBounds = true;
 
                 Polyline osz = new Polyline();
@@ -1330,7 +1330,7 @@ namespace Synth
             // The largest peak fills 80% of the height. A zero peak uses a tiny fixed scale.
             if (Wave.MaxPeak != 0)
             {
-                h = (float)(Hohe * 0.8 / Wave.MaxPeak); ;
+                h = (float)(Hohe * 0.8 / Wave.MaxPeak);
             }
             else
             {
@@ -1352,14 +1352,14 @@ namespace Synth
             }
 
             // This fallback step is used when Freq[1] is zero.
-            double MassTon = 122880.0 / 44100;
+            double MassTon = 122880.0 / SamplesSecond;
             delta = Breite / 800.0;
             if (Freq[1] != 0)
             {
                 // The spectrum is drawn over 800 points spanning twelve times the fundamental.
                 // Each bin is 44100/32768 Hz wide. For example, Freq 440 gives MassTon about 4.90,
                 // so point 799 reads bin 3918, which is about 5275 Hz, close to 12 * 440.
-                MassTon = (double)Freq[1] * 12 / 800 * (32768.0 / 44100);
+                MassTon = Freq[1] * 12 / 800 * (32768.0 / SamplesSecond);
             }
 
             int ch = 1;

@@ -307,7 +307,7 @@ namespace Synth
                 int ton1 = 30 + 12 * midi.Oktave;
                 double y0 = Hohe / 70;
                 double msd = 60000.0 / midi.Tempo;
-                double xicht;
+                double dauerT;
                 int j = 0;
                 int dicke = (int)(Hohe / 60);
                 for (i = 0; i <= midi.ni[Track]; i++)
@@ -320,7 +320,7 @@ namespace Synth
                         // at x = 2 / 16 * Breite, because the width shows 16 beats.
                         ausgabeT = msd * midi.Start[Track, i];
                         if (ausgabeT < Zeitposition) continue;
-                        xicht = msd * midi.Dauer[Track, i];
+                        dauerT = msd * midi.Dauer[Track, i];
                         // This break gives the right set of notes only if events are ordered by
                         // start. Drawing stops at the first note starting 16 beats or more after
                         // Zeitposition, or after 64 notes. j is raised before use, so noten[0]
@@ -331,7 +331,7 @@ namespace Synth
                         noten[j].Stroke = System.Windows.Media.Brushes.Chartreuse;
                         noten[j].StrokeThickness = dicke;
                         noten[j].X1 = (ausgabeT - Zeitposition) / msd * Breite / 16;
-                        noten[j].X2 = (ausgabeT + xicht - Zeitposition) / msd * Breite / 16;
+                        noten[j].X2 = (ausgabeT + dauerT - Zeitposition) / msd * Breite / 16;
                         // This lowers midi.Oktave itself, not a local copy, so one low note
                         // changes the octave used by the mouse handlers and by the next redraw;
                         // bQKey's label follows below, and there is no lower limit.
@@ -471,7 +471,7 @@ namespace Synth
             // This steps back four bars. Any value at or below 4 goes to 0, so this handler never
             // makes TaktStart negative.
             if (midi.TaktStart > 4) midi.TaktStart = midi.TaktStart - 4;
-            else (midi.TaktStart) = 0;
+            else midi.TaktStart = 0;
             Zeitposition = midi.TaktStart * midi.Taktlange;
             zeichneNoten();
         }
@@ -603,7 +603,7 @@ namespace Synth
             // The canvas spans four bars from TaktStart, and Taktlange is one 4/4 bar in ms. At
             // Tempo 120 a bar is 2000 ms, so with TaktStart 4 a click at mid-width gives 8000 +
             // 4000 = 12000 ms.
-            SeqZeit = midi.TaktStart * midi.Taktlange + midi.Taktlange * 4 * ((double)pos.X / Br);
+            SeqZeit = midi.TaktStart * midi.Taktlange + midi.Taktlange * 4 * (pos.X / Br);
         }
 
         private void canvasNoten_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
@@ -611,7 +611,7 @@ namespace Synth
             System.Windows.Point pos = e.GetPosition(canvasNoten);
             double H = canvasNoten.ActualHeight;
             double Br = canvasNoten.ActualWidth;
-            double SeqZeit2 = midi.TaktStart * midi.Taktlange + midi.Taktlange * 4 * ((double)pos.X / Br);
+            double SeqZeit2 = midi.TaktStart * midi.Taktlange + midi.Taktlange * 4 * (pos.X / Br);
             double TonDauer = SeqZeit2 - SeqZeit;
             // Notenlange 1, 2 and 4 replace the dragged length with that many beats. 0 keeps the
             // drag length, which is 0 for a click without movement.
