@@ -610,37 +610,37 @@ namespace Synth
             
             string a = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\Keyboard\Mono\" + @"\" + Name + ".spk";
 
-            var writer = new FileStream(a, FileMode.Create, FileAccess.Write);
-            var reader = new BinaryWriter(writer);
+            var stream = new FileStream(a, FileMode.Create, FileAccess.Write);
+            var writer = new BinaryWriter(stream);
 
             int vSPKFormat = 10;
-            reader.Write(vSPKFormat);
+            writer.Write(vSPKFormat);
 
-            reader.Write(GMNr);
+            writer.Write(GMNr);
             int vsize = 4;
-            reader.Write(vsize);
+            writer.Write(vsize);
             
             for (Y = 0; Y < vsize; Y++)
             {
                
-                reader.Write(Freq[Y]);
+                writer.Write(Freq[Y]);
                 // Loop points are written as zero because the rendered notes carry none.
-                reader.Write(0);        //Loopanfang
-                reader.Write(0);        //Loopende
+                writer.Write(0);        //Loopanfang
+                writer.Write(0);        //Loopende
                 
             }
             for (Y = 0; Y < vsize; Y++)
             {
                 for (int i = 0; i < 88200; i++)
                 {
-                    reader.Write(Y2[Y,i]);
+                    writer.Write(Y2[Y,i]);
                 }
             }
             string S;
             S = Copy + "                    ";
             S = S.Substring(0, 20);
-            reader.Write(S.ToCharArray());
-            reader.Close();
+            writer.Write(S.ToCharArray());
+            writer.Close();
         }
 
         void SaveSamplePack(string Filename,int GMNr, string Name, string Copy)
@@ -648,24 +648,24 @@ namespace Synth
             int Y;
             string a = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\Keyboard\Mono\" + @"\" + Filename + ".spk";
 
-            var writer = new FileStream(a, FileMode.Create, FileAccess.Write);
-            var reader = new BinaryWriter(writer);
+            var stream = new FileStream(a, FileMode.Create, FileAccess.Write);
+            var writer = new BinaryWriter(stream);
 
             int vSPKFormat = 10;
-            reader.Write(vSPKFormat);
-            reader.Write(GMNr);
+            writer.Write(vSPKFormat);
+            writer.Write(GMNr);
 
             int vsize = 4;
-            reader.Write(vsize);
+            writer.Write(vsize);
 
             for (Y = 0; Y < vsize; Y++)
             {
 
                 // Same layout as makeMonoPack, but with the track's loaded frequencies, loop
                 // points and samples.
-                reader.Write(FSam[Track, Y]);
-                reader.Write(LoopAnfang[Track, Y]);        //Loopanfang
-                reader.Write(LoopEnde[Track, Y]);        //Loopende
+                writer.Write(FSam[Track, Y]);
+                writer.Write(LoopAnfang[Track, Y]);        //Loopanfang
+                writer.Write(LoopEnde[Track, Y]);        //Loopende
 
             }
 
@@ -673,14 +673,14 @@ namespace Synth
             {
                 for (int i = 0; i < 88200; i++)
                 {
-                    reader.Write(spk[Track,Y,i]);
+                    writer.Write(spk[Track,Y,i]);
                 }
             }
             string S;
             S = Copy + "                    ";
             S = S.Substring(0, 20);
-            reader.Write(S.ToCharArray());
-            reader.Close();
+            writer.Write(S.ToCharArray());
+            writer.Close();
         }
 
         static void SpeichereSPK()
@@ -743,11 +743,11 @@ namespace Synth
                 int y;
                 string a = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\Keyboard\Mono\" + WName + ".spk";
 
-                var reader = new FileStream(a, FileMode.Open, FileAccess.Read);
-                var writer = new BinaryReader(reader);
+                var stream = new FileStream(a, FileMode.Open, FileAccess.Read);
+                var reader = new BinaryReader(stream);
 
                 int vSPKFormat = 0;
-                vSPKFormat = writer.ReadInt32();
+                vSPKFormat = reader.ReadInt32();
                 if (vSPKFormat != 10)
                 {
                     return "Formatfehler";
@@ -763,28 +763,28 @@ namespace Synth
                 Wellenform[Track, 1] = 801;
                 Wellenform[Track, 0] = 0;
                 // GMNr is skipped. The count is capped at 16.
-                writer.ReadInt32();
-                NumSam[Track] = writer.ReadInt32();
+                reader.ReadInt32();
+                NumSam[Track] = reader.ReadInt32();
                 if (NumSam[Track] > 16)
                 {
                     NumSam[Track] = 16;
                 }
                 for (y = 0; y < NumSam[Track]; y++)
                 {
-                    FSam[Track, y] = writer.ReadDouble();
-                    LoopAnfang[Track, y] = writer.ReadInt32();
-                    LoopEnde[Track, y] = writer.ReadInt32();
+                    FSam[Track, y] = reader.ReadDouble();
+                    LoopAnfang[Track, y] = reader.ReadInt32();
+                    LoopEnde[Track, y] = reader.ReadInt32();
                 }
                 for (y = 0; y < NumSam[Track]; y++)
                 {
                     for (i = 0; i < 88200; i++)
                     {
-                        spk[Track, y, i] = writer.ReadInt16();
+                        spk[Track, y, i] = reader.ReadInt16();
                     }
                 }
                 try
                 {
-                   string q = System.Text.Encoding.ASCII.GetString(writer.ReadBytes(20));
+                   string q = System.Text.Encoding.ASCII.GetString(reader.ReadBytes(20));
                     int i3 = q.IndexOf(' ');
                    if (i3 >= 0)
                    {
@@ -796,7 +796,7 @@ namespace Synth
                 {
                 }
                 
-                writer.Close();
+                reader.Close();
             }
             catch
             {
@@ -807,7 +807,7 @@ namespace Synth
             // Only reached after a successful read. mono takes the second sample of the pack.
             for (i = 0; i < 88200; i++)
             {
-                mono[i] = (int)spk[Track,1,i];               
+                mono[i] = spk[Track,1,i];               
             }
             return WName;
         }
