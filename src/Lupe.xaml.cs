@@ -44,13 +44,13 @@ namespace Synth
         }
 
         /// <summary>
-        /// Draws the right (red) and left output channels over 800 points. Here bmp_w holds the
-        /// canvas height and bmp_h its width.
+        /// Draws the right (red) and left output channels over 800 points. Here hohe holds the
+        /// canvas height and breite its width.
         /// </summary>
         private void zeichneWave()
         {
             canvasWave.Background = Brushes.DarkGreen;
-            double bmp_w, bmp_h;
+            double hohe, breite;
             double factor_w;
             double factor_h;
             Polyline l = new Polyline();
@@ -60,15 +60,15 @@ namespace Synth
             Point p = new Point();
             int i;
             float offset_l, offset_r;
-            bmp_w = canvasWave.ActualHeight;
-            bmp_h = canvasWave.ActualWidth;
+            hohe = canvasWave.ActualHeight;
+            breite = canvasWave.ActualWidth;
             canvasWave.ClipToBounds = true;
-            factor_w = (double)bmp_h / 800;
+            factor_w = breite / 800;
             // With Amplitude 10000 and YScala 1, a sample of 10000 moves the trace by 40% of the
             // canvas height.
-            factor_h = (double) bmp_w * 0.4 * YScala / (double) Amplitude;
-            offset_l = (float)(0.6 * bmp_w);
-            offset_r = (float)(0.4 * bmp_w);
+            factor_h = hohe * 0.4 * YScala / (double) Amplitude;
+            offset_l = (float)(0.6 * hohe);
+            offset_r = (float)(0.4 * hohe);
             int faktor = 1;
             // This value feeds only the label. For example, Start 1000, Mas 2 and Position 0.5
             // give 1800.
@@ -79,7 +79,7 @@ namespace Synth
             SampleInfo.Text = "Sample = " + SampPos;
             SampleInfo.Foreground = Brushes.Gold;
             Canvas.SetTop(SampleInfo, 0);
-            Canvas.SetLeft(SampleInfo, bmp_h * 0.8);
+            Canvas.SetLeft(SampleInfo, breite * 0.8);
 
             faktor = (int)sliderScale.Value;
             if (faktor < 1) faktor = 1;
@@ -126,7 +126,7 @@ namespace Synth
             try
             {
                 canvasEnv.Background = Brushes.DarkGreen;
-                double bmp_w, bmp_h;
+                double hohe, breite;
                 double factor_w;
                 double factor_h;
                 Polyline p = new Polyline();
@@ -136,34 +136,34 @@ namespace Synth
                 Point pe = new Point();
                 float offset_e;
                 int i;
-                bmp_w = canvasEnv.ActualHeight;
-                bmp_h = canvasEnv.ActualWidth;
+                hohe = canvasEnv.ActualHeight;
+                breite = canvasEnv.ActualWidth;
                 canvasEnv.ClipToBounds = true;
-                factor_w = (double)bmp_h / 200;
+                factor_w = breite / 200;
                 factor_h = -1;
-                offset_e = (float)(0.5 * bmp_w);
+                offset_e = (float)(0.5 * hohe);
 
                 TextBlock SampleInfo = new TextBlock();
                 SampleInfo.FontSize = 12;
                 SampleInfo.Text = "Sample = " + Start;
                 SampleInfo.Foreground = Brushes.Gold;
                 Canvas.SetTop(SampleInfo, 0);
-                Canvas.SetLeft(SampleInfo, bmp_h * 0.8);
+                Canvas.SetLeft(SampleInfo, breite * 0.8);
 
                 l.Stroke = Brushes.Blue;
                 l.StrokeThickness = 2;
 
                 // Start is mapped against 88200 samples across the width, so Start 44100 lands at
                 // mid-width.
-                l.X1 = ((double) Start * (double) bmp_h) / 88200;
+                l.X1 = ((double) Start * breite) / 88200;
                 l.X2 = l.X1;
                 l.Y1 = 0;
-                l.Y2 = bmp_w;
+                l.Y2 = hohe;
 
                 int[] ENV = new int[401];
                 int ei;
                 float amax, eMax = 0f;
-                factor_w = (double)bmp_h / 400.0;
+                factor_w = breite / 400.0;
 
                 for (ei = 0; ei < 400; ei++)
                 {
@@ -184,14 +184,14 @@ namespace Synth
                 // division by zero.
                 if (eMax > 0)
                 {
-                    factor_h = (double)bmp_w * 0.98 / eMax;
+                    factor_h = hohe * 0.98 / eMax;
                 } else factor_h = 0;
 
-                factor_w = (double)bmp_h / 400;
+                factor_w = breite / 400;
                 for (i = 1; i < 400; i++)
                 {
                     pe.X = (double)i * factor_w;
-                    pe.Y = (double)bmp_w - (float)factor_h * ENV[i];
+                    pe.Y = hohe - (float)factor_h * ENV[i];
                     pc_e.Add(pe);
                 }
                 p.Points = pc_e;
@@ -252,11 +252,11 @@ namespace Synth
         {
             canvasLupe.Background = Brushes.DarkGreen;
             int i;
-            double bmp_w, bmp_h;
+            double hohe, breite;
             double factor_w;
             double factor_h;
-            bmp_w = canvasLupe.ActualHeight;
-            bmp_h = canvasLupe.ActualWidth;
+            hohe = canvasLupe.ActualHeight;
+            breite = canvasLupe.ActualWidth;
             canvasLupe.ClipToBounds = true;
             Polyline signal = new Polyline();
             Polyline effect = new Polyline();
@@ -265,10 +265,10 @@ namespace Synth
             Point p = new Point();
             float offset_o, offset_e;
 
-            factor_w = (double)bmp_h / 800;
-            factor_h = -(double)bmp_w * 0.4 / Amplitude;
-            offset_o = (float)(0.7 * bmp_w);
-            offset_e = (float)(0.25 * bmp_w);
+            factor_w = breite / 800;
+            factor_h = -hohe * 0.4 / Amplitude;
+            offset_e = (float)(0.7 * hohe);
+            offset_o = (float)(0.25 * hohe);
 
             // The effect trace is scaled by the largest right-channel value among the first
             // NumSamples samples.
@@ -285,45 +285,45 @@ namespace Synth
             Message.FontSize = 14;
             Message.Text = Frequenz.ToString("f2") + " Hz";
             Message.Foreground = Brushes.Gold;
-            Canvas.SetTop(Message, bmp_w / 40);
-            Canvas.SetLeft(Message, bmp_h * 0.45);
+            Canvas.SetTop(Message, hohe / 40);
+            Canvas.SetLeft(Message, breite * 0.45);
 
             TextBlock SampleInfo = new TextBlock();
             SampleInfo.FontSize = 12;
             SampleInfo.Text = "Sample = " + sampPos;
             SampleInfo.Foreground = Brushes.Gold;
             Canvas.SetTop(SampleInfo, 0);
-            Canvas.SetLeft(SampleInfo, bmp_h * 0.8);
+            Canvas.SetLeft(SampleInfo, breite * 0.8);
 
             signal.Stroke = Brushes.Red;
             signal.StrokeThickness = 2;
             // This replaces the earlier scale. An oscillator value of 1 deflects 24% of the height
             // times YScala.
-            factor_h = -(double)bmp_w * 0.24 * YScala;
+            factor_h = -hohe * 0.24 * YScala;
             if (Start < 0) Start = 0;
             for (i = 1; i <= 800; i++)
             {
                 p.X = i * factor_w;
-                p.Y = offset_e - (float)(factor_h * Window1.oszillator[Start + Mas * i]);
+                p.Y = offset_o - (float)(factor_h * Window1.oszillator[Start + Mas * i]);
                 pc_o.Add(p);
             }
             signal.Points = pc_o;
 
             l.X1 = 0;
             l.X2 = 800 * factor_w;
-            l.Y1 = offset_e;
-            l.Y2 = offset_e;
+            l.Y1 = offset_o;
+            l.Y2 = offset_o;
             l.StrokeThickness = 1;
             l.Stroke = Brushes.Black;
 
             effect.Stroke = Brushes.GreenYellow;
             effect.StrokeThickness = 2;
             PointCollection pc_e = new PointCollection();
-            factor_h = -(double)bmp_w * 0.24 * YScala / max;
+            factor_h = -hohe * 0.24 * YScala / max;
             for (i = 1; i <= 800; i++)
             {
                 p.X = i * factor_w;
-                p.Y = offset_o - (float)(factor_h * Window1.effect[Start + Mas * i]);
+                p.Y = offset_e - (float)(factor_h * Window1.effect[Start + Mas * i]);
                 pc_e.Add(p);
             }
             effect.Points = pc_e;
@@ -349,12 +349,12 @@ namespace Synth
 
         private void canvasEnv_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            double bmp_h = canvasEnv.ActualWidth;
+            double breite = canvasEnv.ActualWidth;
             Point p = e.GetPosition(canvasEnv);
             // Click x as a fraction of the width; three quarters gives Start 66150. Only the
             // envelope is redrawn here, and the other canvases pick up the new Start on their next
             // redraw.
-            double faktor = (double) p.X / bmp_h;
+            double faktor = p.X / breite;
             Start = (int) (faktor * 88200);
             if (Start > Window1.Samples - 1 - Mas * 800) Start = Window1.Samples - 1 - Mas * 800;
             zeichneEnv();
@@ -362,10 +362,10 @@ namespace Synth
 
         private void canvasWave_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            double bmp_h = canvasEnv.ActualWidth;
+            double breite = canvasEnv.ActualWidth;
             Point p = e.GetPosition(canvasEnv);
             // This moves only the sample label. The traces stay where they are.
-            Position = (double)p.X / bmp_h;
+            Position = p.X / breite;
             zeichneWave();
         }
 
