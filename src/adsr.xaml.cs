@@ -1893,10 +1893,10 @@ namespace Synth
 
         }
 
-        private void sliderM_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        private void sliderMaster_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             // Master
-            this.Master[this.Track] = ((double)this.sliderMaster.Value) / 100.0;
+            this.Master[this.Track] = this.sliderMaster.Value / 100.0;
             // Cal does not read Master. The new value takes effect in CalMoog and in type 5 of
             // CalAlt.
             this.Cal(this.Track,this.Oberton);
@@ -1953,14 +1953,14 @@ namespace Synth
             {
                 Hard[Track] = 2;
                 for (i = 2; i <= 8; i++)
-                    Attack[Track, i] = (int)(Attack[Track, 1] / i);
+                    Attack[Track, i] = Attack[Track, 1] / i;
                 bAHard.Background = System.Windows.Media.Brushes.Red;
             }
             else
             {
                 Hard[Track] = 1;
                 for (i = 2; i <= 8; i++)
-                    Attack[Track, i] = (int)(Attack[Track, 1]);
+                    Attack[Track, i] = Attack[Track, 1];
                 bAHard.Background = System.Windows.Media.Brushes.Gainsboro;
             }
             // The current overtone then takes the slider value, and Cal runs for overtones 2 to 8.
