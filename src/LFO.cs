@@ -50,11 +50,11 @@ namespace Synth
                 // Track is 16 after this loop.
                 Reset(n);
                 Wellenform[n] = 1;
-                Frequenz[n] = (double)  7.0;
-                Pan[n] = (double) 0.5;
+                Frequenz[n] = 7.0;
+                Pan[n] = 0.5;
                 for (int i=0; i<9; i++)
                 {
-                    Envelope[n,i] = (double) 1.0;
+                    Envelope[n,i] = 1.0;
                 }
                 AlterIndex[n] = -1;
             }
@@ -138,13 +138,13 @@ namespace Synth
         private void sliderFM_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             // The 0 to 100 slider gives 0 to 20 Hz.
-            Frequenz[Track] = (double) sliderFM.Value / 5;
+            Frequenz[Track] = sliderFM.Value / 5;
             LFOUpdate();
         }
 
         private void sliderSym_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            Pan[Track] = (double)sliderSym.Value / 100;
+            Pan[Track] = sliderSym.Value / 100;
             LFOUpdate();
         }
 
@@ -165,7 +165,7 @@ namespace Synth
         {
             for (int i = 0; i < Samples; i++)
             {
-                 sample[t, i] = (double)(envelope[t, i] * wave[t, i]);
+                 sample[t, i] = envelope[t, i] * wave[t, i];
             }
         }
 
@@ -174,14 +174,14 @@ namespace Synth
             int n;
             Dauer = NumSamples;
             double skal = (double)SampleRate / Dauer;
-            double EnvEnd = (double)envelope[t, SampleRate - 10];             // Amplitude bei Envelope =10
+            double EnvEnd = envelope[t, SampleRate - 10];             // Amplitude bei Envelope =10
             for (n = 0; n < Dauer; n++)
             {
-                 sample[t, n] = (double)(envelope[t, (int)(n*skal)] * wave[t, n]);
+                 sample[t, n] = envelope[t, (int)(n*skal)] * wave[t, n];
             }
             for (n = Dauer; n < Samples; n++)
             {
-                sample[t, n] = (double)(EnvEnd * wave[t, n]);
+                sample[t, n] = EnvEnd * wave[t, n];
             }
             
         }
@@ -215,11 +215,11 @@ namespace Synth
                         r = (double)((n % p )) / p;
                         if (r <= Pan[t])
                         {
-                            wave[t, n] = (double)1.0;
+                            wave[t, n] = 1.0;
                         }
                         else
                         {
-                            wave[t, n] = (double)-1.0;
+                            wave[t, n] = -1.0;
                         }
                         
                     }
@@ -237,7 +237,7 @@ namespace Synth
                     {
                         r = (double)((n % p));
                         if (r < m) y = -1.0 + r * k1;
-                        else y = 1.0 - (r - (double)m) * k2;
+                        else y = 1.0 - (r - m) * k2;
 
                         wave[t, n] = (float)y;
                     }
@@ -297,7 +297,7 @@ namespace Synth
 
             double xSkal = Breite / 200.0;
             double ySkalBas = -0.35 * Hohe;
-            double yOffBas = (double) 0.6 * Hohe;
+            double yOffBas = 0.6 * Hohe;
 
             TextBlock FrequenzText = new TextBlock();
             FrequenzText.FontSize = Window1.Size12;
@@ -305,7 +305,7 @@ namespace Synth
             if (Window1.Stil == 1) FrequenzText.Foreground = Brushes.Red;
             else FrequenzText.Foreground = Brushes.White;
             Canvas.SetTop(FrequenzText, Hohe/40);
-            Canvas.SetLeft(FrequenzText, (double) 0.45*Breite);
+            Canvas.SetLeft(FrequenzText, 0.45*Breite);
 
             double skal = SampleRate / Breite;
 
@@ -367,7 +367,7 @@ namespace Synth
         {
             for (int i = 0; i <= 20; i++)
             {
-                Envelope[t, i] = (double)1.0;
+                Envelope[t, i] = 1.0;
             }
             CalLFO(t);
         }
@@ -405,19 +405,19 @@ namespace Synth
                 // unread.
                 if (v != 1) return;
 
-                Wellenform[t] = (int)(Convert.ToInt32(sr.ReadLine()));
-                Frequenz[t] = (double)Convert.ToDouble(sr.ReadLine());
-                Pan[t] = (double)Convert.ToDouble(sr.ReadLine());
+                Wellenform[t] = Convert.ToInt32(sr.ReadLine());
+                Frequenz[t] = Convert.ToDouble(sr.ReadLine());
+                Pan[t] = Convert.ToDouble(sr.ReadLine());
   
                 for (int n = 0; n <= 20; n++)
                 {
-                    Envelope[t, n] = (double)Convert.ToDouble(sr.ReadLine());
+                    Envelope[t, n] = Convert.ToDouble(sr.ReadLine());
                 }
             }
             catch { }
         }
 
-        private void canvas1_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
+        private void canvasLFO_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
             MouseWeg(canvasLFO,Track, sender, e);
             Zeichne(canvasLFO, Track);
@@ -436,7 +436,7 @@ namespace Synth
 
             if (e.LeftButton == MouseButtonState.Pressed)
             {
-                Index = (int)(20.0 * (double)(Pos.X + bo) / Breite);
+                Index = (int)(20.0 * (Pos.X + bo) / Breite);
                 if (Index >= 0 && Index <= 20)
                 {
                     // The top edge gives 1 and the bottom edge gives 0.
@@ -451,24 +451,24 @@ namespace Synth
                     // reads never changes.
                     if (AlterIndex[t] < Index)
                     {
-                        double steigung = ((double)    yval - Envelope[t,AlterIndex[t]]) / (Index - (int)AlterIndex[t]);
+                        double steigung = (yval - Envelope[t,AlterIndex[t]]) / (Index - AlterIndex[t]);
                         for (int j = AlterIndex[t]; j <= Index; j++)
                         {
-                            Envelope[t, j] = Envelope[t, (int)AlterIndex[t]] + steigung * (j - AlterIndex[t]);
+                            Envelope[t, j] = Envelope[t, AlterIndex[t]] + steigung * (j - AlterIndex[t]);
                         }
                     }
  
                     if (AlterIndex[t] > Index)
                     {
-                        double steigung = ((double)yval - Envelope[t,AlterIndex[t]]) / (Index - AlterIndex[t]);
+                        double steigung = (yval - Envelope[t,AlterIndex[t]]) / (Index - AlterIndex[t]);
                         for (int j = AlterIndex[t]; j >= Index; j--)
                         {
-                            Envelope[t, j] = Envelope[t, AlterIndex[t]] + (double)steigung * (j - AlterIndex[t]);
+                            Envelope[t, j] = Envelope[t, AlterIndex[t]] + steigung * (j - AlterIndex[t]);
                         }
                     }
                     if (AlterIndex[t] == Index)
                     {
-                        Envelope[t, Index] = (double) yval;
+                        Envelope[t, Index] = yval;
                     }
                     CalLFO(t);
                     AlterIndex[t] = Index;
@@ -476,7 +476,7 @@ namespace Synth
             }
         }
 
-        private void canvas1_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void canvasLFO_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
            MouseWeg(canvasLFO, Track, sender, e);
            Zeichne(canvasLFO, Track);
