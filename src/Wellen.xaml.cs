@@ -326,10 +326,10 @@ namespace Synth
 	  canvas.UpdateLayout();
 	}
 
-	private void slider1_ValueChanged(object sender, RoutedPropertyChangedEventArgs<Double> e)
+	private void sliderPan_ValueChanged(object sender, RoutedPropertyChangedEventArgs<Double> e)
 	{
 	  // The slider runs from 0 to 100, giving PAN 0.0 to 1.0.
-	  PAN = slider1.Value / 100.0;
+	  PAN = sliderPan.Value / 100.0;
 	  CalWelle(Wellenform, PAN);
 	  zeichneWelle(canvasWelle);
 	}
