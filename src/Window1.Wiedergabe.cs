@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using System.Threading;
 using Microsoft.DirectX;
 using Microsoft.DirectX.DirectSound;
-using System.Threading;
 
 
 namespace Synth
@@ -394,7 +393,7 @@ namespace Synth
             float Ampl = 0;
             double AutoGain = Auto[Track];
             makeKlang(Track, 660, 1000, 1);
-            Ampl = (float)0;
+            Ampl = 0;
             for (j = 0; j < n; j++)
             {
                 if (mono[j] > Ampl) Ampl = mono[j];
@@ -576,9 +575,9 @@ namespace Synth
                         {
                             von[i] = bis[i] + 1;
                             bis[i] = von[i] + 1 + dif;
-                            if (bis[i] >= midi.ni[i]) bis[i] = (int)midi.ni[i];
+                            if (bis[i] >= midi.ni[i]) bis[i] = midi.ni[i];
 
-                            if (n == 40) bis[i] = (int)midi.ni[i];
+                            if (n == 40) bis[i] = midi.ni[i];
 
                             for (j = von[i]; j <= bis[i]; j++)
                             {
@@ -604,7 +603,7 @@ namespace Synth
                                         Velocity = (double)midi.Velo[i, j] / 127;
 
                                         Klang.makeKlang(i, Note[midi.Ton[i, j]], TonDauer, Velocity);
-                                        z = (long)(th * (double)midi.Start[i, j]);
+                                        z = (long)(th * midi.Start[i, j]);
                                         if ((z + t0) > MaxPos) MaxPos = z + t0;
                                         for (ww = 0; ww < t0; ww++)
                                         {
@@ -790,7 +789,7 @@ namespace Synth
             }
             catch
             {
-                dim= (int)6500000;
+                dim= 6500000;
                 AW = new short[13000002];
             }
 
@@ -809,7 +808,7 @@ namespace Synth
 
                 for(i = 1; i <= midi.Tracks; i++)
             {
-                if (midi.NumTicks[i] > u) u = (int)midi.NumTicks[i];
+                if (midi.NumTicks[i] > u) u = midi.NumTicks[i];
 
                 midiInfo = midiInfo + "Track " + i.ToString() + "\tTicks " + midi.NumTicks[i].ToString() + "\n";
             }
@@ -870,7 +869,7 @@ namespace Synth
                                           t00 = (int)(TonDauer * 44.1);
                                           if (t00 > Samples)
                                               t00 = Samples;
-                                          Velocity = (double)midi.Velo[i, j] / (double)127;
+                                          Velocity = (double)midi.Velo[i, j] / 127;
                                       
                                                Klang.makeMelodyKlang(i, Freq[1], TonDauer, Velocity);
                                           z = (long)(th * midi.Start[i, j]);
@@ -963,7 +962,7 @@ namespace Synth
 
             for (i = 1; i <= midi.Tracks; i++)
             {
-                if (midi.NumTicks[i] > u) u = (int)midi.NumTicks[i];
+                if (midi.NumTicks[i] > u) u = midi.NumTicks[i];
 
                 midiInfo = midiInfo + "Track " + i.ToString() + "\tTicks " + midi.NumTicks[i].ToString() + "\n";
             }
@@ -1024,7 +1023,7 @@ namespace Synth
                                     t00 = (int)(TonDauer * 44.1);
                                     if (t00 > Samples)
                                         t00 = Samples;
-                                    Velocity = (double)midi.Velo[i, j] / (double)127;
+                                    Velocity = (double)midi.Velo[i, j] / 127;
 
                                     Klang.makeMelodyKlang(i, Freq[1], TonDauer, Velocity);
                                     z = (long)(th * midi.Start[i, j]);
