@@ -27,7 +27,7 @@ namespace Synth
             {
                 CopyTrack track = new CopyTrack();
                 int index = 1;
-                while (index <= 0x10)
+                while (index <= 16)
                 {
                     track.Num[index] = midi.NumNotes[index];
                     track.Instrument[index] = midi.GetInstrument(midi.TrackSound[index]);
@@ -37,9 +37,9 @@ namespace Synth
                 track.Quelle = Track;
                 int target = Bis;
                 // The dialog covers tracks 1..16 only, so a range end above 16 is capped.
-                if (target > 0x10)
+                if (target > 16)
                 {
-                    target = 0x10;
+                    target = 16;
                 }
                 track.Ziel = target;
                 track.ShowDialog();
@@ -293,7 +293,7 @@ namespace Synth
                         Adsr.CalSym(t, overtone);
                         overtone++;
                     }
-                    while (overtone <= 0x10);
+                    while (overtone <= 16);
                 }
                 Adsr.Zeichne(canvas, t, n);
                 // Stored only after drawing, so the next mouse event draws its line from this
@@ -353,7 +353,7 @@ namespace Synth
                         Adsr.CalSym(t, overtone);
                         overtone++;
                     }
-                    while (overtone <= 0x10);
+                    while (overtone <= 16);
                 }
                 Adsr.Zeichne(canvas, t, n);
                 AlterIndex[t, n] = index;
@@ -408,7 +408,7 @@ namespace Synth
                 dlg.Instrument[index] = midi.Instrument[index];
                 index++;
             }
-            while (index <= 0x7f);
+            while (index <= 127);
             dlg.ShowDialog();
             int sound = dlg.Sound;
             if (sound >= 0)
@@ -432,7 +432,7 @@ namespace Synth
                 {
                     str2 = "P00" + index.ToString();
                 }
-                if ((index >= 10) && (index <= 0x63))
+                if ((index >= 10) && (index <= 99))
                 {
                     str2 = "P0" + index.ToString();
                 }
@@ -476,7 +476,7 @@ namespace Synth
                 dlg.Instrument[index] = midi.Instrument[index];
                 index++;
             }
-            while (index <= 0x7f);
+            while (index <= 127);
             dlg.ShowDialog();
             int sound = dlg.Sound;
             if (sound < 0)
@@ -493,7 +493,7 @@ namespace Synth
             {
                 str2 = "P00" + index.ToString();
             }
-            if ((index >= 10) && (index <= 0x63))
+            if ((index >= 10) && (index <= 99))
             {
                 str2 = "P0" + index.ToString();
             }
@@ -887,7 +887,7 @@ namespace Synth
             // period of 200 entries, 10 cycles in all.
             double step = (2.0 * Math.PI * FMMFreq[Track, n]) / 1000.0;
             double amplitude = FMMAmp[Track, n];
-            for (i = 0; i <= 0x7d0; i++)
+            for (i = 0; i <= 2000; i++)
             {
                 FMMod[Track, n, i] = amplitude * Math.Sin(step * i);
             }
@@ -1046,7 +1046,7 @@ namespace Synth
         {
             TonDauer = 300.0;
             int sampleCount = (300 * SamplesSecond) / 1000;
-            for (int note = 0x24; note <= 0x4b; note++)
+            for (int note = 36; note <= 75; note++)
             {
                 Freq[1] = Note[note];
                 makeKlang(Track, Note[note], 300.0, 1.0);
