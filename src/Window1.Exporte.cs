@@ -499,25 +499,25 @@ namespace Synth
         {
             int Y, y;
             double[] Freq = new double[17];
-            double[] m1 = new double[17];
-            double[] m2 = new double[17];
-            double[] m3 = new double[17];
-            double m5;
+            double[] merkAM = new double[17];
+            double[] merkFM = new double[17];
+            double[] merkSchwebung = new double[17];
+            double merkDelayMod;
          
-            short[,] Y2 = new short[4,88201];
+            short[,] Noten = new short[4,88201];
 
             // Modulation ausmachen
             for (y = 0; y <= 16; y++)
             {
-                m1[y] = AM[Track, y];
-                m2[y] = FM[Track, y];
-                m3[y] = Schwebung[Track, y];
+                merkAM[y] = AM[Track, y];
+                merkFM[y] = FM[Track, y];
+                merkSchwebung[y] = Schwebung[Track, y];
                 AM[Track, y] = 0;
                 FM[Track, y] = 0;
                 Schwebung[Track, y] = 0;
             }
 
-            m5 = DelayMod[Track];
+            merkDelayMod = DelayMod[Track];
             DelayMod[Track] = 0;
 
             Freq[0] = 130.8130;
@@ -540,7 +540,7 @@ namespace Synth
                  Klang.makeKlang(Track, Freq[Y], TonDauer, 1);
                  for (int i = 0; i < 88200; i++)
                  {
-                     Y2[Y, i] = (short)mono[i];
+                     Noten[Y, i] = (short)mono[i];
                  }
             }
 
@@ -560,9 +560,9 @@ namespace Synth
                     e = 0;
                     for (i = 0; i < (88200 / 50); i++)
                     {
-                        if (Y2[Y, i1 * (88200 / 50) + i] > e)
+                        if (Noten[Y, i1 * (88200 / 50) + i] > e)
                         {
-                            e = Y2[Y, i1 * (88200 / 50) + i];
+                            e = Noten[Y, i1 * (88200 / 50) + i];
                         }
                     }
 
@@ -585,15 +585,15 @@ namespace Synth
                     }
                 }
 
-                int cuttonne = cut - 2000;
+                int fadeStart = cut - 2000;
                 // A 2000-sample linear fade up to the cut, then silence after it.
-                for (i = cuttonne; i <= cut; i++)
+                for (i = fadeStart; i <= cut; i++)
                 {
-                    Y2[Y,i] = (short)((1 - (float)(i - cuttonne) / 2000) * (Y2[Y,i]));
+                    Noten[Y,i] = (short)((1 - (float)(i - fadeStart) / 2000) * (Noten[Y,i]));
                 }
                 for (i = cut; i < 88200; i++)
                 {
-                    Y2[Y,i] = 0;
+                    Noten[Y,i] = 0;
                 }
             }
             
@@ -601,12 +601,12 @@ namespace Synth
 
             for (y = 0; y <= 16; y++)
             {
-                AM[Track, y] = m1[y];
-                FM[Track, y] = m2[y];
-                Schwebung[Track, y] = m3[y];                
+                AM[Track, y] = merkAM[y];
+                FM[Track, y] = merkFM[y];
+                Schwebung[Track, y] = merkSchwebung[y];                
             }
 
-            DelayMod[Track] = m5;
+            DelayMod[Track] = merkDelayMod;
             
             string a = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\Keyboard\Mono\" + @"\" + Name + ".spk";
 
@@ -633,7 +633,7 @@ namespace Synth
             {
                 for (int i = 0; i < 88200; i++)
                 {
-                    writer.Write(Y2[Y,i]);
+                    writer.Write(Noten[Y,i]);
                 }
             }
             string S;
@@ -828,18 +828,18 @@ namespace Synth
                 fileDlg.Filter = "Pat (*.spk)|*.spk";
                 fileDlg.Title = "Pat File laden";
                 fileDlg.InitialDirectory = Laufwerk;
-                int Leer = 0;
+                int Punkt = 0;
                 ss = "";
                 if (fileDlg.ShowDialog() == System.Windows.Forms.DialogResult.Cancel) return;
                 if (fileDlg.FileName.Length > 0)
                 {
                     ss = fileDlg.SafeFileName;
-                    Leer = ss.LastIndexOf('.');
-                    // Remove(Leer, 4) drops the ".spk" extension. If the name has no dot past its
+                    Punkt = ss.LastIndexOf('.');
+                    // Remove(Punkt, 4) drops the ".spk" extension. If the name has no dot past its
                     // second character, s stays empty.
-                    if (Leer > 1)
+                    if (Punkt > 1)
                     {
-                        s = ss.Remove(Leer, 4);
+                        s = ss.Remove(Punkt, 4);
                     }
 
                     ResetTrack(Track);
