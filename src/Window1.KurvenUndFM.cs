@@ -25,33 +25,33 @@ namespace Synth
         {
             try
             {
-                CopyTrack track = new CopyTrack();
+                CopyTrack dlg = new CopyTrack();
                 int index = 1;
                 while (index <= 16)
                 {
-                    track.Num[index] = midi.NumNotes[index];
-                    track.Instrument[index] = midi.GetInstrument(midi.TrackSound[index]);
+                    dlg.Num[index] = midi.NumNotes[index];
+                    dlg.Instrument[index] = midi.GetInstrument(midi.TrackSound[index]);
                     index++;
                 }
-                track.Visibility = Visibility.Visible;
-                track.Quelle = Track;
+                dlg.Visibility = Visibility.Visible;
+                dlg.Quelle = Track;
                 int target = Bis;
                 // The dialog covers tracks 1..16 only, so a range end above 16 is capped.
                 if (target > 16)
                 {
                     target = 16;
                 }
-                track.Ziel = target;
-                track.ShowDialog();
-                if (track.CopyAll == 1)
+                dlg.Ziel = target;
+                dlg.ShowDialog();
+                if (dlg.CopyAll == 1)
                 {
                     midi.SaveMidiDoppel();
                     // Extends the range by its own length: Von 1 and Bis 4 give Bis 8.
                     Bis = ((Bis + Bis) - Von) + 1;
                 }
-                else if (track.OK == 1)
+                else if (dlg.OK == 1)
                 {
-                    midi.CopyTrack(track.Quelle, track.Ziel, track.Oktave, track.Akkord);
+                    midi.CopyTrack(dlg.Quelle, dlg.Ziel, dlg.Oktave, dlg.Akkord);
                     midi.SaveMidiDlg();
                     // Reloads from the saved file, so the window shows the result of the copy.
                     this.LoadMidifile(midi.MidiPath);
@@ -424,23 +424,23 @@ namespace Synth
                     path = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\Keyboard\Presets\MIDI2\";
                 }
                 string fileName = "";
-                string str2 = "P000";
+                string presetName = "P000";
                 index = selected;
                 // Preset names always have three digits: 5 gives P005, 42 gives P042 and 120 gives
                 // P120.
                 if (index < 10)
                 {
-                    str2 = "P00" + index.ToString();
+                    presetName = "P00" + index.ToString();
                 }
                 if ((index >= 10) && (index <= 99))
                 {
-                    str2 = "P0" + index.ToString();
+                    presetName = "P0" + index.ToString();
                 }
                 if (index >= 100)
                 {
-                    str2 = "P" + index.ToString();
+                    presetName = "P" + index.ToString();
                 }
-                fileName = path + str2 + ".set";
+                fileName = path + presetName + ".set";
                 // The track is reset before the preset loads, and the selection is written again
                 // after LoadSet, so SoundNummer and TrackSound always end up holding the chosen
                 // sound.
@@ -487,21 +487,21 @@ namespace Synth
             midi.TrackSound[Track] = SoundNummer[Track];
             string path = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\QuasaNo\Keyboard\Presets\";
             string fileName = "";
-            string str2 = "P000";
+            string presetName = "P000";
             index = instrument;
             if (index < 10)
             {
-                str2 = "P00" + index.ToString();
+                presetName = "P00" + index.ToString();
             }
             if ((index >= 10) && (index <= 99))
             {
-                str2 = "P0" + index.ToString();
+                presetName = "P0" + index.ToString();
             }
             if (index >= 100)
             {
-                str2 = "P" + index.ToString();
+                presetName = "P" + index.ToString();
             }
-            fileName = path + str2 + ".set";
+            fileName = path + presetName + ".set";
             LoadSet(fileName);
             SoundNummer[Track] = instrument;
             midi.TrackSound[Track] = SoundNummer[Track];
@@ -542,14 +542,14 @@ namespace Synth
         /// </summary>
         public static void MouseAlpha(Canvas canvas, int t, int n, object sender, MouseEventArgs e)
         {
-            int translationPos;
+            int margin;
             System.Windows.Point position = e.GetPosition(canvas);
             double actualWidth = canvas.ActualWidth;
             double actualHeight = canvas.ActualHeight;
             double r = 0.0;
             int index = 0;
-            translationPos = (int) (actualWidth / 40.0);
-            index = (int) ((20.0 * (position.X + translationPos)) / actualWidth);
+            margin = (int) (actualWidth / 40.0);
+            index = (int) ((20.0 * (position.X + margin)) / actualWidth);
             double slope = 0.0;
             if (e.LeftButton == MouseButtonState.Pressed && index>=0 && index<=20)
             {
