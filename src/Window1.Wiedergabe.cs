@@ -331,7 +331,7 @@ namespace Synth
 
             {
                 int i;
-                string Instrument = "";
+                string name = "";
                 double mi, ma;
                 int j;
                 string names = "";
@@ -347,10 +347,10 @@ namespace Synth
                     {
 
 
-                        if (i < 10) Instrument = "P00" + i.ToString();
-                        if (i >= 10 && i <= 99) Instrument = "P0" + i.ToString();
-                        if (i >= 100) Instrument = "P" + i.ToString();
-                        Filepath = MidiPreset + Instrument + ".set";
+                        if (i < 10) name = "P00" + i.ToString();
+                        if (i >= 10 && i <= 99) name = "P0" + i.ToString();
+                        if (i >= 100) name = "P" + i.ToString();
+                        Filepath = MidiPreset + name + ".set";
                         Track = 1; 
                         LoadSetting(Filepath);
                         Freq[1] = 440;
@@ -366,9 +366,9 @@ namespace Synth
                             if (mono[j] > ma) ma = mono[j];
                             if (mono[j] < mi) mi = mono[j];
                         }
-                        names = names + Instrument + " ma = " + ma.ToString("f1") + "   mi = " + mi.ToString("f1") + "\n";
+                        names = names + name + " ma = " + ma.ToString("f1") + "   mi = " + mi.ToString("f1") + "\n";
 
-                        Filepath = MidiPresets + Instrument + ".set";
+                        Filepath = MidiPresets + name + ".set";
                         UpdateSet(Filepath);
                     }
                     System.Windows.MessageBox.Show(names);
@@ -491,7 +491,7 @@ namespace Synth
         /// </summary>
         public static void PlayMelody()
         {
-            int Richtig=0;
+            int Fehler=0;
             try
             {
                 RunAll = 1;
@@ -657,7 +657,7 @@ namespace Synth
                         catch (Exception exmidi)
                         {
                             System.Windows.MessageBox.Show(exmidi.Message, "Keyboard");
-                            Richtig++;
+                            Fehler++;
                         }
                         try
                         {
