@@ -288,8 +288,8 @@ namespace Synth
             Breite = canvas.ActualWidth;
             canvas.ClipToBounds = true;
   
-            Polyline loes = new Polyline();
-            Polyline loes2 = new Polyline();
+            Polyline sampleLinie = new Polyline();
+            Polyline envelopeLinie = new Polyline();
 
             PointCollection Pc = new PointCollection();
             Point Q = new Point();
@@ -310,9 +310,9 @@ namespace Synth
             double skal = SampleRate / Breite;
 
 
-            if(Window1.Stil==1) loes.Stroke = Brushes.Blue;            
-            else loes.Stroke = Brushes.Silver;            
-            loes.StrokeThickness = 2.0;
+            if(Window1.Stil==1) sampleLinie.Stroke = Brushes.Blue;            
+            else sampleLinie.Stroke = Brushes.Silver;            
+            sampleLinie.StrokeThickness = 2.0;
 
             // Integer division gives 220, so the 200 points read samples 220 to 44000 and only the
             // first second is drawn.
@@ -324,11 +324,11 @@ namespace Synth
                 Q.Y = yOffBas + ySkalBas * sample[t,(int) (n * skal)];
                 Pc.Add(Q);
             }
-            loes.Points = Pc;
+            sampleLinie.Points = Pc;
 
-            if (Window1.Stil == 1) loes2.Stroke = Brushes.Red;
-            else loes2.Stroke = Brushes.White;
-            loes2.StrokeThickness = 2.0;
+            if (Window1.Stil == 1) envelopeLinie.Stroke = Brushes.Red;
+            else envelopeLinie.Stroke = Brushes.White;
+            envelopeLinie.StrokeThickness = 2.0;
 
             PointCollection Pc2 = new PointCollection();
             ySkalBas = -1.0 * Hohe - 2.0;
@@ -340,11 +340,11 @@ namespace Synth
                 Q.Y = Hohe + ySkalBas*envelope[t, (int)(n * skal)];
                 Pc2.Add(Q);
             }
-            loes2.Points = Pc2;
+            envelopeLinie.Points = Pc2;
 
             canvas.Children.Clear();
-            canvas.Children.Add(loes);
-            canvas.Children.Add(loes2);
+            canvas.Children.Add(sampleLinie);
+            canvas.Children.Add(envelopeLinie);
             canvas.Children.Add(FrequenzText);
             canvas.UpdateLayout();
         }
