@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using System.Threading;
 using Microsoft.DirectX;
 using Microsoft.DirectX.DirectSound;
-using System.Threading;
 
 
 namespace Synth
@@ -332,7 +331,7 @@ namespace Synth
 
             {
                 int i;
-                string Instrument = "";
+                string name = "";
                 double mi, ma;
                 int j;
                 string names = "";
@@ -348,10 +347,10 @@ namespace Synth
                     {
 
 
-                        if (i < 10) Instrument = "P00" + i.ToString();
-                        if (i >= 10 && i <= 99) Instrument = "P0" + i.ToString();
-                        if (i >= 100) Instrument = "P" + i.ToString();
-                        Filepath = MidiPreset + Instrument + ".set";
+                        if (i < 10) name = "P00" + i.ToString();
+                        if (i >= 10 && i <= 99) name = "P0" + i.ToString();
+                        if (i >= 100) name = "P" + i.ToString();
+                        Filepath = MidiPreset + name + ".set";
                         Track = 1; 
                         LoadSetting(Filepath);
                         Freq[1] = 440;
@@ -367,9 +366,9 @@ namespace Synth
                             if (mono[j] > ma) ma = mono[j];
                             if (mono[j] < mi) mi = mono[j];
                         }
-                        names = names + Instrument + " ma = " + ma.ToString("f1") + "   mi = " + mi.ToString("f1") + "\n";
+                        names = names + name + " ma = " + ma.ToString("f1") + "   mi = " + mi.ToString("f1") + "\n";
 
-                        Filepath = MidiPresets + Instrument + ".set";
+                        Filepath = MidiPresets + name + ".set";
                         UpdateSet(Filepath);
                     }
                     System.Windows.MessageBox.Show(names);
@@ -394,7 +393,7 @@ namespace Synth
             float Ampl = 0;
             double AutoGain = Auto[Track];
             makeKlang(Track, 660, 1000, 1);
-            Ampl = (float)0;
+            Ampl = 0;
             for (j = 0; j < n; j++)
             {
                 if (mono[j] > Ampl) Ampl = mono[j];
@@ -492,7 +491,7 @@ namespace Synth
         /// </summary>
         public static void PlayMelody()
         {
-            int Richtig=0;
+            int Fehler=0;
             try
             {
                 RunAll = 1;
@@ -576,9 +575,9 @@ namespace Synth
                         {
                             von[i] = bis[i] + 1;
                             bis[i] = von[i] + 1 + dif;
-                            if (bis[i] >= midi.ni[i]) bis[i] = (int)midi.ni[i];
+                            if (bis[i] >= midi.ni[i]) bis[i] = midi.ni[i];
 
-                            if (n == 40) bis[i] = (int)midi.ni[i];
+                            if (n == 40) bis[i] = midi.ni[i];
 
                             for (j = von[i]; j <= bis[i]; j++)
                             {
@@ -604,7 +603,7 @@ namespace Synth
                                         Velocity = (double)midi.Velo[i, j] / 127;
 
                                         Klang.makeKlang(i, Note[midi.Ton[i, j]], TonDauer, Velocity);
-                                        z = (long)(th * (double)midi.Start[i, j]);
+                                        z = (long)(th * midi.Start[i, j]);
                                         if ((z + t0) > MaxPos) MaxPos = z + t0;
                                         for (ww = 0; ww < t0; ww++)
                                         {
@@ -658,7 +657,7 @@ namespace Synth
                         catch (Exception exmidi)
                         {
                             System.Windows.MessageBox.Show(exmidi.Message, "Keyboard");
-                            Richtig++;
+                            Fehler++;
                         }
                         try
                         {
@@ -790,7 +789,7 @@ namespace Synth
             }
             catch
             {
-                dim= (int)6500000;
+                dim= 6500000;
                 AW = new short[13000002];
             }
 
@@ -809,7 +808,7 @@ namespace Synth
 
                 for(i = 1; i <= midi.Tracks; i++)
             {
-                if (midi.NumTicks[i] > u) u = (int)midi.NumTicks[i];
+                if (midi.NumTicks[i] > u) u = midi.NumTicks[i];
 
                 midiInfo = midiInfo + "Track " + i.ToString() + "\tTicks " + midi.NumTicks[i].ToString() + "\n";
             }
@@ -870,7 +869,7 @@ namespace Synth
                                           t00 = (int)(TonDauer * 44.1);
                                           if (t00 > Samples)
                                               t00 = Samples;
-                                          Velocity = (double)midi.Velo[i, j] / (double)127;
+                                          Velocity = (double)midi.Velo[i, j] / 127;
                                       
                                                Klang.makeMelodyKlang(i, Freq[1], TonDauer, Velocity);
                                           z = (long)(th * midi.Start[i, j]);
@@ -963,7 +962,7 @@ namespace Synth
 
             for (i = 1; i <= midi.Tracks; i++)
             {
-                if (midi.NumTicks[i] > u) u = (int)midi.NumTicks[i];
+                if (midi.NumTicks[i] > u) u = midi.NumTicks[i];
 
                 midiInfo = midiInfo + "Track " + i.ToString() + "\tTicks " + midi.NumTicks[i].ToString() + "\n";
             }
@@ -1024,7 +1023,7 @@ namespace Synth
                                     t00 = (int)(TonDauer * 44.1);
                                     if (t00 > Samples)
                                         t00 = Samples;
-                                    Velocity = (double)midi.Velo[i, j] / (double)127;
+                                    Velocity = (double)midi.Velo[i, j] / 127;
 
                                     Klang.makeMelodyKlang(i, Freq[1], TonDauer, Velocity);
                                     z = (long)(th * midi.Start[i, j]);
