@@ -463,7 +463,7 @@ namespace Synth
 
         public partial class MakeKlang
         {
-            // MakeKlang.NumSamples (Window1.12.xaml.cs) hides Window1.NumSamples. The arrays below are
+            // MakeKlang.NumSamples (Window1.MakeKlang.Wellenformen.cs) hides Window1.NumSamples. The arrays below are
             // sized from it, not from the outer 132300.
             private float[] rechts = new float[NumSamples];
             private float[] links = new float[NumSamples];
