@@ -421,7 +421,7 @@ namespace Synth {
 				float HM2 = 1f;
 
 				float HM1 = lange / 200f;
-				float fridge;
+				float diff;
 
 				float um = (float)(Window1.SamplesSecond / 110f / lange);
 
@@ -493,8 +493,8 @@ namespace Synth {
 					for (a = 0; a <= lange; a++) {
 						j = (int)(um * a);
 						if (j < 398) {
-							fridge = Window1.Wavetable[t, 1, j + 1] - Window1.Wavetable[t, 1, j];
-							pm[a] = Window1.Wavetable[t, 1, j] + fridge * (um * a - j);
+							diff = Window1.Wavetable[t, 1, j + 1] - Window1.Wavetable[t, 1, j];
+							pm[a] = Window1.Wavetable[t, 1, j] + diff * (um * a - j);
 						}
 						else
 							pm[a] = 0f;
@@ -592,7 +592,7 @@ namespace Synth {
 				// This scales the damping step by period length: lange 200 gives 1, and lange 50
 				// gives 0.5.
 				float HM2 = (float)Math.Sqrt(lange / 200d);
-				float fridge;
+				float diff;
 
 				float um = (float)(Window1.SamplesSecond / 110f / lange);
 
@@ -669,8 +669,8 @@ namespace Synth {
 					for (a = 0; a <= lange; a++) {
 						j = (int)(um * a);
 						if (j < 398) {
-							fridge = Window1.Wavetable[t, 1, j + 1] - Window1.Wavetable[t, 1, j];
-							pm[a] = Window1.Wavetable[t, 1, j] + fridge * (um * a - j);
+							diff = Window1.Wavetable[t, 1, j + 1] - Window1.Wavetable[t, 1, j];
+							pm[a] = Window1.Wavetable[t, 1, j] + diff * (um * a - j);
 						} else
 							pm[a] = 0f;
 					}
@@ -809,7 +809,7 @@ namespace Synth {
 
 				int i, a;
 				int index;
-				float fridge;
+				float diff;
 
 
 				// hilf is the table step per output sample. Over one period it runs to
@@ -821,8 +821,8 @@ namespace Synth {
 				for (a = 0; a <= Window1.lange; a++) {
 					index = (int)(hilf * a);
 					if (index <= 401) {
-						fridge = Window1.Wavetable[t, 1, index + 1] - Window1.Wavetable[t, 1, index];
-						Window1.sample[n, a] = Window1.Wavetable[t, 1, index] + fridge * (hilf * a - index);
+						diff = Window1.Wavetable[t, 1, index + 1] - Window1.Wavetable[t, 1, index];
+						Window1.sample[n, a] = Window1.Wavetable[t, 1, index] + diff * (hilf * a - index);
 					} else
 						Window1.sample[n, a] = 0f;
 				}
@@ -854,7 +854,7 @@ namespace Synth {
 
 				int a, j;
 				int index;
-				float x, fridge;
+				float x, diff;
 
 				int x2;
 
@@ -865,11 +865,11 @@ namespace Synth {
 				for (a = 0; a < Window1.lange; a++) {
 					index = (int)(hilf * a);
 
-					fridge = Window1.Wavetable[t, 1, index + 1] - Window1.Wavetable[t, 1, index];
-					Window1.Wtb[1, a] = Window1.Wavetable[t, 1, index] + fridge * (hilf * a - index);
+					diff = Window1.Wavetable[t, 1, index + 1] - Window1.Wavetable[t, 1, index];
+					Window1.Wtb[1, a] = Window1.Wavetable[t, 1, index] + diff * (hilf * a - index);
 
-					fridge = Window1.Wavetable[t, 2, index + 1] - Window1.Wavetable[t, 2, index];
-					Window1.Wtb[2, a] = Window1.Wavetable[t, 2, index] + fridge * (hilf * a - index);
+					diff = Window1.Wavetable[t, 2, index + 1] - Window1.Wavetable[t, 2, index];
+					Window1.Wtb[2, a] = Window1.Wavetable[t, 2, index] + diff * (hilf * a - index);
 				}
 
 				for (j = 0; j < num1; j++) {
