@@ -353,26 +353,26 @@ namespace Synth {
 
 				// This picks the recording nearest to F1, skipping entries at 30 Hz or below.
 				// nearest starts at 10000 and is truncated to whole hertz, so on equal truncated
-				// distance the earlier entry wins. If nothing qualifies, Najd stays 0, and the
+				// distance the earlier entry wins. If nothing qualifies, nearestIndex stays 0, and the
 				// note is skipped only when entry 0 is below 20 Hz.
 				int nearest = 10000;
-				int Najd = 0;
+				int nearestIndex = 0;
 				for (a = 0; a < Window1.NumSam[t]; a++) {
 					if (Math.Abs(F1 - Window1.FSam[t, a]) < nearest && (Window1.FSam[t, a] > 30d)) {
 						nearest = (int)Math.Abs(F1 - Window1.FSam[t, a]);
-						Najd = a;
+						nearestIndex = a;
 						index++;
 					}
 				}
-				if (Window1.FSam[t, Najd] < 20) {
+				if (Window1.FSam[t, nearestIndex] < 20) {
 					return;
 				}
-				xx = F1 * Window1.Relativ[t, n] / Window1.FSam[t, Najd];
+				xx = F1 * Window1.Relativ[t, n] / Window1.FSam[t, nearestIndex];
 				for (a = 0; a <= SampleDauer; a++) {
 					index = (int)(xx * a);
 					// Each read also takes index + 1, so a recording needs more than 88000 values.
 					if (index < 88000)
-						Window1.sample[n, a] = (float)(amp * (Window1.spk[t, Najd, index] + ((Window1.spk[t, Najd, index + 1] - Window1.spk[t, Najd, index]) * ((xx * a) - index))));
+						Window1.sample[n, a] = (float)(amp * (Window1.spk[t, nearestIndex, index] + ((Window1.spk[t, nearestIndex, index + 1] - Window1.spk[t, nearestIndex, index]) * ((xx * a) - index))));
 					else
 						Window1.sample[n, a] = 0f;
 				}
