@@ -596,7 +596,7 @@ namespace Synth {
 
 				float um = (float)(Window1.SamplesSecond / 110f / lange);
 
-				float factor = 0f;
+				float spitz = 0f;
 				float faktdas = 1f;
 				float rel;
 				// dx maps a position within SampleDauer to an adsr index from 0 to 9999.
@@ -694,24 +694,24 @@ namespace Synth {
 				for (a = 0; a < Window1.Samples; a++) {
 					Window1.sample[n, a] = 0f;
 				}
-				// faktdas is the gain applied on each pass. After a pass, factor holds that pass's
-				// peak, and faktdas moves toward rel / factor so the peak follows the adsr value.
+				// faktdas is the gain applied on each pass. After a pass, spitz holds that pass's
+				// peak, and faktdas moves toward rel / spitz so the peak follows the adsr value.
 				// The pre-roll weights the old gain 3 to 1; the main loop weights it 2 to 1. On
-				// the first pass factor is 0, so the gain stays 1; an rel of 0 or less also keeps
+				// the first pass spitz is 0, so the gain stays 1; an rel of 0 or less also keeps
 				// the gain.
-				factor = 0f;
+				spitz = 0f;
 				faktdas = 1f;
 				for (k = 0; k <= Window1.Vorlauf[t]; k++) {
 					rel = (float)Window1.Adsr.adsr[t, 1, (int)(dx * k * lange)];
 
 					pm[0] = pm[lange] + faktor * (pm[lange] - pm[0]);
-					if ((rel > 0) && (factor > 0)) {
-						faktdas = (3 * faktdas + rel / factor) / 4;
+					if ((rel > 0) && (spitz > 0)) {
+						faktdas = (3 * faktdas + rel / spitz) / 4;
 					}
-					factor = 0;
+					spitz = 0;
 					for (a = 1; a <= lange; a++) {
 						pm[a] = faktdas * (pm[a - 1] + faktor * (pm[a] - pm[a - 1]));
-						if (Math.Abs(pm[a]) > factor) factor = Math.Abs(pm[a]);
+						if (Math.Abs(pm[a]) > spitz) spitz = Math.Abs(pm[a]);
 					}
 				}
 				// Any exception ends the render early and keeps what was written; the tail is
@@ -728,13 +728,13 @@ namespace Synth {
 						pm[0] = pm[lange] + faktor * (pm[lange] - pm[0]);
 						rel = (float)Window1.Adsr.adsr[t, 1, (int)(dx * k * lange)];
 						pm[0] = pm[lange] + faktor * (pm[lange] - pm[0]);
-						if ((rel > 0) && (factor > 0)) {
-							faktdas = (2 * faktdas + rel / factor) / 3;
+						if ((rel > 0) && (spitz > 0)) {
+							faktdas = (2 * faktdas + rel / spitz) / 3;
 						}
-						factor = 0;
+						spitz = 0;
 						for (a = 1; a <= lange; a++) {
 							pm[a] = faktdas * (pm[a - 1] + faktor * (pm[a] - pm[a - 1]));
-							if (Math.Abs(pm[a]) > factor) factor = Math.Abs(pm[a]);
+							if (Math.Abs(pm[a]) > spitz) spitz = Math.Abs(pm[a]);
 							Window1.sample[n, k * lange + a] = pm[a];
 						}
 					}
