@@ -140,7 +140,7 @@ namespace Synth {
 					float xs = 2f;
 					double fo = 20.0;
 					double fm = fo;
-					double pw = 6.283185307179586 * fm / Window1.SamplesSecond;
+					double pw = Window1.P2 * fm / Window1.SamplesSecond;
 					float cos1 = (float)Math.Cos(pw);
 					float a2 = (float)((Math.Sin(pw)) / xs);
 					float b0 = (1f + cos1) / 2f / (1f + a2);
@@ -185,7 +185,7 @@ namespace Synth {
 					fo = fp * 0.9 * Window1.HMod[t];
 					fenv = fp * Window1.HEnv[t];
 
-					double pw = 6.283185307179586 * fm / Window1.SamplesSecond;
+					double pw = Window1.P2 * fm / Window1.SamplesSecond;
 					float cos1 = (float)Math.Cos(pw);
 					float a2 = (float)((Math.Sin(pw)) / xs);
 					float b0 = (1f + cos1) / 2f / (1f + a2);
@@ -205,7 +205,7 @@ namespace Synth {
 							// The cutoff is recomputed every 512 samples. Until n reaches 512 it
 							// stays at fp, with no LFO or envelope applied.
 							fm = fp + fo * Window1.LFO3.sample[t, n] + fenv * Window1.alpha[t, 6, (int)(alphafaktor2 * n)];
-							pw = 6.283185307179586 * fm / Window1.SamplesSecond;
+							pw = Window1.P2 * fm / Window1.SamplesSecond;
 							cos1 = (float)Math.Cos(pw);
 							a2 = (float)((Math.Sin(pw)) / xs);
 							b0 = (1f + cos1) / 2f / (1f + a2);
@@ -243,7 +243,7 @@ namespace Synth {
 					fo = Window1.TMod[t];
 					fenv = Window1.TEnv[t];
 
-					double pw = 6.283185307179586 * fm / Window1.SamplesSecond;
+					double pw = Window1.P2 * fm / Window1.SamplesSecond;
 					float cos1 = (float)Math.Cos(pw);
 					float a2 = (float)(Math.Sin(pw) / xs);
 					float b0;
@@ -313,7 +313,7 @@ namespace Synth {
 					fenv = fo * Window1.TEnv[t];
 
 					fm = fo;
-					double pw = 6.283185307179586 * fo / Window1.SamplesSecond;
+					double pw = Window1.P2 * fo / Window1.SamplesSecond;
 					float cos1 = (float)Math.Cos(pw);
 					float a2 = (float)(Math.Sin(pw) / xs);
 					float b0 = (1f - cos1) / 2f / (1f + a2);
@@ -331,7 +331,7 @@ namespace Synth {
 							// Cutoff = fo * (1 + 0.9 * TMod * LFO) plus fenv times the envelope,
 							// where fenv = fo * TEnv.
 							fm = fo + fo * 0.9 * Window1.TMod[t] * Window1.LFO3.sample[t, n] + fenv * Window1.alpha[t, 6, (int)(alphafaktor2 * n)];
-							pw = 6.283185307179586 * fm / Window1.SamplesSecond;
+							pw = Window1.P2 * fm / Window1.SamplesSecond;
 							cos1 = (float)Math.Cos(pw);
 							a2 = (float)((Math.Sin(pw)) / xs);
 							b0 = (1f - cos1) / 2f / (1f + a2);
@@ -354,7 +354,7 @@ namespace Synth {
 					float Q = 5;
 					// The centre is 4000 Hz at WFrequenz = 1, and Q is fixed at 5.
 					double Qval = 4000 * Window1.WFrequenz[t];
-					double pw = 6.283185307179586 * Qval / Window1.SamplesSecond;
+					double pw = Window1.P2 * Qval / Window1.SamplesSecond;
 
 					float cos1 = (float)Math.Cos(pw);
 					float sin1 = (float)Math.Sin(pw);
@@ -384,11 +384,11 @@ namespace Synth {
 					}
 					for (int n = 2; n < SampleDauer; n++) {
 						if (n % 512 == 0) {
-							fm = Math.Sin(wven * n + 6.283185307179586 * Window1.WPhase[t]);
+							fm = Math.Sin(wven * n + Window1.P2 * Window1.WPhase[t]);
 							// Writes the shared field Window1.Frequenz, which keeps the last swept
 							// value after this method returns.
 							Window1.Frequenz = Qval + (1.0 + tiefe * fm * Window1.alpha[t, 8, (int)(alphafaktor2 * n)]);
-							pw = 6.283185307179586 * Window1.Frequenz / Window1.SamplesSecond;
+							pw = Window1.P2 * Window1.Frequenz / Window1.SamplesSecond;
 							cos1 = (float)Math.Cos(pw);
 							sin1 = (float)Math.Sin(pw);
 							alpha = sin1 / Q;
