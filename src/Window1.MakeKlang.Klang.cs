@@ -688,7 +688,7 @@ public partial class Window1 : System.Windows.Window
                     if (Freq[1] == 0) return;
                     Modulator = (int)VorfilterQuelle[t];
 
-                    double AlphaFaktor = 0.95;
+                    double HuellTiefe = 0.95;
                     double ModulierteMenge = 0.95 * VorfilterModulation[t];         // CutoffModulation
                     ModQuelle = (int)VorfilterModQuelle[t];
                     
@@ -700,19 +700,19 @@ public partial class Window1 : System.Windows.Window
                     // (0..999), 3 velocity, and above 3 the alpha table of that number.
                     if (Modulator > 3)
                     {
-                        Mod = (1 + ModulierteMenge * LFO3.sample[t, 0]) * (1 - AlphaFaktor * alpha[t,Modulator,0]);
+                        Mod = (1 + ModulierteMenge * LFO3.sample[t, 0]) * (1 - HuellTiefe * alpha[t,Modulator,0]);
                     }
                     else
                     {
                         if (Modulator == 1)
                         {
                             Xf = (double)(9999)/SampleDauer;
-                            Mod = (1 + ModulierteMenge * LFO3.sample[t, 0]) * (1 - AlphaFaktor * Adsr.adsr[t, 1, 0]);
+                            Mod = (1 + ModulierteMenge * LFO3.sample[t, 0]) * (1 - HuellTiefe * Adsr.adsr[t, 1, 0]);
                         }
                         if (Modulator == 2)
                         {
                             Xf = (double)(999) / SampleDauer;
-                            Mod = (1 + ModulierteMenge * LFO3.sample[t, 0]) * (1 - AlphaFaktor * Adsr.sym[t, 1, 0]);
+                            Mod = (1 + ModulierteMenge * LFO3.sample[t, 0]) * (1 - HuellTiefe * Adsr.sym[t, 1, 0]);
                         }
                         if (Modulator == 0)
                         {
@@ -742,17 +742,17 @@ public partial class Window1 : System.Windows.Window
                                     if (Modulator > 3)
                                     {
                                         Xf = Alphafaktor / SampleDauer;
-                                        Mod = (1 + ModulierteMenge * LFO3.sample[t, i]) * (1 - AlphaFaktor * alpha[t,Modulator,(int)(Xf*i)]);
+                                        Mod = (1 + ModulierteMenge * LFO3.sample[t, i]) * (1 - HuellTiefe * alpha[t,Modulator,(int)(Xf*i)]);
                                     }
                                     else
                                     {
                                         if (Modulator == 1)
                                         {
-                                            Mod = (1 + ModulierteMenge * LFO3.sample[t, i]) * (1 - AlphaFaktor * Adsr.adsr[t, 1, (int)(Xf*i)]);
+                                            Mod = (1 + ModulierteMenge * LFO3.sample[t, i]) * (1 - HuellTiefe * Adsr.adsr[t, 1, (int)(Xf*i)]);
                                         }
                                         if (Modulator == 2)
                                         {
-                                            Mod = (1 + ModulierteMenge * LFO3.sample[t, i]) * (1 - AlphaFaktor * Adsr.sym[t, 1, (int)(Xf * i)]);
+                                            Mod = (1 + ModulierteMenge * LFO3.sample[t, i]) * (1 - HuellTiefe * Adsr.sym[t, 1, (int)(Xf * i)]);
                                         }
                                         if (Modulator == 0)
                                         {
