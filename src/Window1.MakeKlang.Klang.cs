@@ -124,15 +124,15 @@ public partial class Window1 : System.Windows.Window
 		    // Attack length in samples for the linear ramp. The envelope table is read at Xf*z, so
 		    // dividing by Xf turns table steps back into samples. With Xf 0.1134 and Attack 0.5,
 		    // the ramp covers 44 samples.
-		    Attack20 = (float)(10 * Adsr.Attack[t,a]/Xf);
-		    Attack   = (int)Attack20;
+		    AttackLange = (float)(10 * Adsr.Attack[t,a]/Xf);
+		    Attack   = (int)AttackLange;
 
-		    if ((float)Attack20 > 0)
+		    if ((float)AttackLange > 0)
 		    {
 		     // The ramp ends on the envelope value at the end of the attack, so z*Sannstieg joins
 		     // the table without a jump.
-		     Cutoff20 = (float)Adsr.adsr[t,a,(int)(Xf*Attack20)];
-		     Sannstieg = Cutoff20/Attack20;
+		     AttackPegel = (float)Adsr.adsr[t,a,(int)(Xf*AttackLange)];
+		     Sannstieg = AttackPegel/AttackLange;
 		     for (z =0; z < Attack; z++)
 		     {
                      mono[z+sv] += (float)(A * (1 + AMod * LFO2.sample[t,z]) * z*Sannstieg *  sample[a,z]);
@@ -350,13 +350,13 @@ public partial class Window1 : System.Windows.Window
 		    AMod = AM[t,a];
 		    sv = (int)(SampleDauer * PM[t,a]/2); 
 
-    		    	Attack20 = (float)(10 * Adsr.Attack[t,a]/Xf);	     
-		     Attack   = (int)Attack20;
+    		    	AttackLange = (float)(10 * Adsr.Attack[t,a]/Xf);	     
+		     Attack   = (int)AttackLange;
 
-		    if ((float)Attack20 > 0)
+		    if ((float)AttackLange > 0)
 		    {
-		     Cutoff20 = (float)Adsr.adsr[t,a,(int)(Xf*Attack20)];
-		     Sannstieg = Cutoff20/Attack20;
+		     AttackPegel = (float)Adsr.adsr[t,a,(int)(Xf*AttackLange)];
+		     Sannstieg = AttackPegel/AttackLange;
 		     for (z =0; z < Attack; z++)
 		     {
                      mono[z+sv] += (float)(A * (1 + AMod * LFO2.sample[t,z]) * z*Sannstieg * sample[a,z]);
@@ -397,13 +397,13 @@ public partial class Window1 : System.Windows.Window
 
 		    	// In combined mode this variant also ramps the attack, with half the factor used
 		    	// for single partials, and shifts the start by sv.
-		    	Attack20 = (float)(5 * Adsr.Attack[t,a]/Xf);	     
-		     Attack   = (int)Attack20;
+		    	AttackLange = (float)(5 * Adsr.Attack[t,a]/Xf);	     
+		     Attack   = (int)AttackLange;
 
-		    if ((float)Attack20 > 0)
+		    if ((float)AttackLange > 0)
 		    {
-		     Cutoff20 = (float)Adsr.adsr[t,a,(int)(Xf*Attack20)];
-		     Sannstieg = Cutoff20/Attack20;
+		     AttackPegel = (float)Adsr.adsr[t,a,(int)(Xf*AttackLange)];
+		     Sannstieg = AttackPegel/AttackLange;
 		     for (z =0; z < Attack; z++)
 		     {
                      mono[z+sv] += (float)(A * (1 + AMod * LFO2.sample[t,z]) * z*Sannstieg * sample[0,z]);

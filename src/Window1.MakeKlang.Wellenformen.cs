@@ -20,7 +20,7 @@ namespace Synth
             #region Überall gebrauchte Variablen:
             private static int NumSamples = 100000;
             private static int SamplesSecound = 44100;
-            private float Attack20, Cutoff20, Sannstieg;
+            private float AttackLange, AttackPegel, Sannstieg;
             private int Attack;
             
             #endregion
