@@ -113,7 +113,7 @@ public partial class Window1 : System.Windows.Window
 
                     // Maps the sample index onto envelope entries 0..9999. For example, 88200
                     // samples give Xf ≈ 0.1134, so the last sample reads entry 9999.
-                    double Xf = (double)(9999)/SampleDauer;   // Envelope-Schritt
+                    double Xf = 9999.0/SampleDauer;   // Envelope-Schritt
 
 		    A = Vol[t,a];
 		    AMod = AM[t,a];
@@ -127,7 +127,7 @@ public partial class Window1 : System.Windows.Window
 		    AttackLange = (float)(10 * Adsr.Attack[t,a]/Xf);
 		    Attack   = (int)AttackLange;
 
-		    if ((float)AttackLange > 0)
+		    if (AttackLange > 0)
 		    {
 		     // The ramp ends on the envelope value at the end of the attack, so z*Sannstieg joins
 		     // the table without a jump.
@@ -165,7 +165,7 @@ public partial class Window1 : System.Windows.Window
 	    	    	makeSchwebung(t, F1, SampleDauer, 0);  //Soundprogramm 
 
 		    {
-                    	double Xf = (double)(9999)/SampleDauer;   // Envelope-Schritt
+                    	double Xf = 9999.0/SampleDauer;   // Envelope-Schritt
 		    	A = Vol[t,1];
 		    	AMod = AM[t,1];
                     for (z =0; z < SampleDauer; z++)
@@ -344,7 +344,7 @@ public partial class Window1 : System.Windows.Window
 	    	     makeSchwebung(t, F1, SampleDauer, a);  //Soundprogramm 
                     }
 
-                    double Xf = (double)(9999)/SampleDauer;   // Envelope-Schritt
+                    double Xf = 9999.0/SampleDauer;   // Envelope-Schritt
 
 		    A = Vol[t,a];
 		    AMod = AM[t,a];
@@ -353,7 +353,7 @@ public partial class Window1 : System.Windows.Window
     		    	AttackLange = (float)(10 * Adsr.Attack[t,a]/Xf);	     
 		     Attack   = (int)AttackLange;
 
-		    if ((float)AttackLange > 0)
+		    if (AttackLange > 0)
 		    {
 		     AttackPegel = (float)Adsr.adsr[t,a,(int)(Xf*AttackLange)];
 		     Sannstieg = AttackPegel/AttackLange;
@@ -390,7 +390,7 @@ public partial class Window1 : System.Windows.Window
 	    	    	makeSchwebung(t, F1, SampleDauer, 0);  //Soundprogramm 
 
 		    {
-                    	double Xf = (double)(9999)/SampleDauer;   // Envelope-Schritt
+                    	double Xf = 9999.0/SampleDauer;   // Envelope-Schritt
 		    	A = Vol[t,1];
 		    	AMod = AM[t,1];
 		     sv = (int)(SampleDauer * PM[t,a]/2); 
@@ -400,7 +400,7 @@ public partial class Window1 : System.Windows.Window
 		    	AttackLange = (float)(5 * Adsr.Attack[t,a]/Xf);	     
 		     Attack   = (int)AttackLange;
 
-		    if ((float)AttackLange > 0)
+		    if (AttackLange > 0)
 		    {
 		     AttackPegel = (float)Adsr.adsr[t,a,(int)(Xf*AttackLange)];
 		     Sannstieg = AttackPegel/AttackLange;
@@ -650,7 +650,7 @@ public partial class Window1 : System.Windows.Window
                 float Cut = (float)Adsr.sym[t,1,0];
 		    
 		    // The sym envelope is read with indices 0..999.
-		    double Xf = (double)(999)/SampleDauer;   // Envelope-Schritt
+		    double Xf = 999.0/SampleDauer;   // Envelope-Schritt
 
 
 	        i = 1;
@@ -706,12 +706,12 @@ public partial class Window1 : System.Windows.Window
                     {
                         if (Modulator == 1)
                         {
-                            Xf = (double)(9999)/SampleDauer;
+                            Xf = 9999.0/SampleDauer;
                             Mod = (1 + ModulierteMenge * LFO3.sample[t, 0]) * (1 - HuellTiefe * Adsr.adsr[t, 1, 0]);
                         }
                         if (Modulator == 2)
                         {
-                            Xf = (double)(999) / SampleDauer;
+                            Xf = 999.0 / SampleDauer;
                             Mod = (1 + ModulierteMenge * LFO3.sample[t, 0]) * (1 - HuellTiefe * Adsr.sym[t, 1, 0]);
                         }
                         if (Modulator == 0)
