@@ -321,7 +321,7 @@ namespace Synth {
 						kopie[i] = mono[i] / 2;
 					}
 
-					Quad = Quad = (float)(1 - (EdE * (alpha[t, 5, 0] - 0.5)));
+					Quad = (float)(1 - (EdE * (alpha[t, 5, 0] - 0.5)));
 					// Read pointer advancing by Quad per sample. Above 1 it reads faster and
 					// raises pitch, and below 1 it lowers it.
 					K1 = delay - 1;
@@ -339,7 +339,7 @@ namespace Synth {
 							Quad = (float)(1 - Erg * (Shift * LFO3.sample[t, i] - EdE * alpha[t, 5, (int)(Alpha * i)]));
 					}
 
-					Quad = Quad = (float)(1 + (EdE * (alpha[t, 5, 0] - 0.5)));
+					Quad = (float)(1 + (EdE * (alpha[t, 5, 0] - 0.5)));
 					K2 = delay - 1;
 
 					// The second pass uses rate Wert, whose LFO term has the opposite sign to the
