@@ -795,7 +795,7 @@ namespace Synth {
 					if (xfq1 > 1f) {
 						xfq1 = 1f;
 					}
-					float b = (float)(40f * xfq1);
+					float b = 40f * xfq1;
 
 					Window1.y[0] = Window1.mono[0];				// unfiltered signal
 					for (i = 1; i < SampleDauer; i++) {
@@ -869,7 +869,7 @@ namespace Synth {
 
 					// Fades over the last 3000 samples before thresh. If thresh is below 3000,
 					// start is negative, the index throws and the catch ends the effect there.
-					int start = (int)(thresh - 3000);
+					int start = thresh - 3000;
 					for (i = start; i < thresh; i++) {
 						Window1.mono[i] = (1f - (i - start) / (3000f)) * Window1.mono[i];	// fade-out
 					}
@@ -897,7 +897,7 @@ namespace Synth {
 						Window1.mono[i] = Window1.mono[i] + resonanceVol * Window1.mono[i - feedbackTime];
 					}
 
-					int start = (int)(thresh - 3000);
+					int start = thresh - 3000;
 					for (i = start; i < thresh; i++) {
 						Window1.mono[i] = (1f - (i - start) / (3000f)) * Window1.mono[i];	// fade-out
 					}
@@ -925,7 +925,7 @@ namespace Synth {
 						Window1.mono[i] = Window1.mono[i] + resonanceVol * Window1.mono[i - feedbackTime];
 					}
 
-					int start = (int)(thresh - 3000);
+					int start = thresh - 3000;
 					for (i = start; i < thresh; i++) {
 						Window1.mono[i] = (1f - (i - start) / (3000f)) * Window1.mono[i];	// fade-out
 					}
@@ -953,7 +953,7 @@ namespace Synth {
 						Window1.mono[i] = Window1.mono[i] + resonanceVol * Window1.mono[i - feedbackTime];
 					}
 
-					int start = (int)(thresh - 3000);
+					int start = thresh - 3000;
 					for (i = start; i < thresh; i++) {
 						Window1.mono[i] = (1f - (i - start) / (3000f)) * Window1.mono[i];	// fade-out
 					}
@@ -981,7 +981,7 @@ namespace Synth {
 						Window1.mono[i] = Window1.mono[i] + resonanceVol * Window1.mono[i - feedbackTime];
 					}
 
-					int start = (int)(thresh - 3000);
+					int start = thresh - 3000;
 					for (i = start; i < thresh; i++) {
 						Window1.mono[i] = (1f - (i - start) / (3000f)) * Window1.mono[i];	// fade-out
 					}
@@ -1010,7 +1010,7 @@ namespace Synth {
 						Window1.mono[i] = Window1.mono[i] + (Window1.mono[i - feedbackTime]);
 					}
 
-					int start = (int)(thresh - 3000);
+					int start = thresh - 3000;
 					for (i = start; i < thresh; i++) {
 						Window1.mono[i] = (1f - (i - start) / (3000f)) * Window1.mono[i];	// fade-out
 					}
@@ -1033,8 +1033,7 @@ namespace Synth {
 							// The delay grows with position and is updated once per period. With a
 							// period of 100 and Shift2 = 0.5, it is 200 samples at the middle of
 							// the note. Before the first update it equals one period.
-							int Veloc = (int)(feedbackTime * 8 * Window1.Shift2[t] * i / SampleDauer);
-							iter = Veloc;
+							iter = (int)(feedbackTime * 8 * Window1.Shift2[t] * i / SampleDauer);
 						}
 						Window1.mono[i] = Window1.mono[i] + (float)(0.7 * (Window1.mono[i - iter]));
 					}
