@@ -353,8 +353,8 @@ namespace Synth {
 				try {
 					float Q = 5;
 					// The centre is 4000 Hz at WFrequenz = 1, and Q is fixed at 5.
-					double Qval = 4000 * Window1.WFrequenz[t];
-					double pw = Window1.P2 * Qval / Window1.SamplesSecond;
+					double fMitte = 4000 * Window1.WFrequenz[t];
+					double pw = Window1.P2 * fMitte / Window1.SamplesSecond;
 
 					float cos1 = (float)Math.Cos(pw);
 					float sin1 = (float)Math.Sin(pw);
@@ -363,7 +363,7 @@ namespace Synth {
 					double tiefe = 1d;
 					double wven = 1d;
 
-					tiefe = Qval * 0.9 * Window1.WTiefe[t];
+					tiefe = fMitte * 0.9 * Window1.WTiefe[t];
 					// The sweep rate is 10 * WEnv Hz for the fixed 44100 used here, so WEnv = 0.5
 					// gives a 5 Hz wobble. This rate does not follow SamplesSecond.
 					wven = 62.83185307179586 * Window1.WEnv[t] / 44100;
@@ -387,7 +387,7 @@ namespace Synth {
 							fm = Math.Sin(wven * n + Window1.P2 * Window1.WPhase[t]);
 							// Writes the shared field Window1.Frequenz, which keeps the last swept
 							// value after this method returns.
-							Window1.Frequenz = Qval + (1.0 + tiefe * fm * Window1.alpha[t, 8, (int)(alphafaktor2 * n)]);
+							Window1.Frequenz = fMitte + (1.0 + tiefe * fm * Window1.alpha[t, 8, (int)(alphafaktor2 * n)]);
 							pw = Window1.P2 * Window1.Frequenz / Window1.SamplesSecond;
 							cos1 = (float)Math.Cos(pw);
 							sin1 = (float)Math.Sin(pw);
