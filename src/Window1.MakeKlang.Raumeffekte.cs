@@ -29,27 +29,27 @@ namespace Synth {
 					double FShiftKopie = FShift;
 
 					omega = 2 * Math.PI * FShiftKopie / SamplesSecond;
-					float cs11 = (float)Math.Cos(omega);
-					float Anteil2 = (float)Math.Sin(omega);
-					float Anteil3 = (float)(Anteil2 / Q);
+					float cos1 = (float)Math.Cos(omega);
+					float sin1 = (float)Math.Sin(omega);
+					float alpha1 = (float)(sin1 / Q);
 
 					if (FShiftKopie > 10000)
 						FShiftKopie = 10000;
 
 					omega = 2 * Math.PI * FShiftKopie / SamplesSecond;
-					cs11 = (float)Math.Cos(omega);
-					Anteil2 = (float)Math.Sin(omega);
-					Anteil3 = (float)(Anteil2 / Q);
+					cos1 = (float)Math.Cos(omega);
+					sin1 = (float)Math.Sin(omega);
+					alpha1 = (float)(sin1 / Q);
 
 					float b0;
 					float b2;
 					float a1;
 					float a2;
 
-					b0 = Anteil2 / 2f / (1f + Anteil3);
-					b2 = -Anteil2 / 2f / (1f + Anteil3);
-					a1 = -2f * cs11 / (1f + Anteil3);
-					a2 = (1f - Anteil3) / (1f + Anteil3);
+					b0 = sin1 / 2f / (1f + alpha1);
+					b2 = -sin1 / 2f / (1f + alpha1);
+					a1 = -2f * cos1 / (1f + alpha1);
+					a2 = (1f - alpha1) / (1f + alpha1);
 
 					int i;
 					for (i = 0; i < SampleDauer; i++)
@@ -73,17 +73,17 @@ namespace Synth {
 								FShiftKopie = 10000;
 
 							omega = 2 * Math.PI * FShiftKopie / SamplesSecond;
-							cs11 = (float)Math.Cos(omega);
-							Anteil2 = (float)Math.Sin(omega);
-							Anteil3 = (float)(Anteil2 / Q);
+							cos1 = (float)Math.Cos(omega);
+							sin1 = (float)Math.Sin(omega);
+							alpha1 = (float)(sin1 / Q);
 
-							b0 = Anteil2 / 2f / (1f + Anteil3);
-							b2 = -Anteil2 / 2f / (1f + Anteil3);
-							a1 = -2f * cs11 / (1f + Anteil3);
-							a2 = (1f - Anteil3) / (1f + Anteil3);
+							b0 = sin1 / 2f / (1f + alpha1);
+							b2 = -sin1 / 2f / (1f + alpha1);
+							a1 = -2f * cos1 / (1f + alpha1);
+							a2 = (1f - alpha1) / (1f + alpha1);
 						}
 
-						// Band-pass biquad normalised by 1 + Anteil3. Input terms read the
+						// Band-pass biquad normalised by 1 + alpha1. Input terms read the
 						// unfiltered kopie and feedback terms read the filtered mono, which is why
 						// the copy comes first and the loop starts at 2.
 						mono[i] = b0 * kopie[i] + b2 * kopie[i - 2] - a1 * mono[i - 1] - a2 * mono[i - 2];
