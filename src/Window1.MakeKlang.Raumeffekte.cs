@@ -213,8 +213,8 @@ namespace Synth {
 
 					LFO3.Track = t;
 
-					float Alpha;
-					Alpha = (float)(200.0 / SampleDauer);
+					float alphastep;
+					alphastep = (float)(200.0 / SampleDauer);
 
 					EdelayKopie = (float)(0.96 * DelayBack[t]);
 
@@ -254,9 +254,9 @@ namespace Synth {
 
 					for (i = dtime; i < SampleDauer; i++)
 					{
-						// Alpha maps the note onto envelope positions 0 to 200, and the LFO scales
+						// alphastep maps the note onto envelope positions 0 to 200, and the LFO scales
 						// the gain by 1 plus or minus Shift.
-						EdEhilf = (float)((1 + Shift * LFO3.sample[t, i]) * alpha[t, 5, (int)(Alpha * i)]);
+						EdEhilf = (float)((1 + Shift * LFO3.sample[t, i]) * alpha[t, 5, (int)(alphastep * i)]);
 
 
 						mono[i] = mono[i] + EdEhilf * kopie[i - dtime] + EdelayKopie * mono[i - 1];
@@ -284,8 +284,8 @@ namespace Synth {
 					float EdE;
 					float Wert;
 
-					float Alpha, Alpha0;
-					Alpha = (float)(Alphafaktor / SampleDauer);
+					float alphastep, Alpha0;
+					alphastep = (float)(Alphafaktor / SampleDauer);
 
 					Alpha0 = (float)(0.96 * DelayBack[t]);
 					EdE = (float)(0.05 * DelayEnv[t]);
@@ -336,7 +336,7 @@ namespace Synth {
 							mono[i] = 0;
 
 						if (i % 100 == 0)
-							Quad = (float)(1 - Erg * (Shift * LFO3.sample[t, i] - EdE * alpha[t, 5, (int)(Alpha * i)]));
+							Quad = (float)(1 - Erg * (Shift * LFO3.sample[t, i] - EdE * alpha[t, 5, (int)(alphastep * i)]));
 					}
 
 					Quad = (float)(1 + (EdE * (alpha[t, 5, 0] - 0.5)));
@@ -357,7 +357,7 @@ namespace Synth {
 
 
 						if (i % 100 == 0)
-							Wert = (float)(1 + Erg * (Shift * LFO3.sample[t, i] + EdE * alpha[t, 5, (int)(Alpha * i)]));
+							Wert = (float)(1 + Erg * (Shift * LFO3.sample[t, i] + EdE * alpha[t, 5, (int)(alphastep * i)]));
 					}
 				}
 				catch { ; };
