@@ -280,7 +280,7 @@ namespace Synth {
 
 					float Shift;
 					float Erg;
-					float Quad;
+					float Rate;
 					float EdE;
 					float Wert;
 
@@ -296,7 +296,7 @@ namespace Synth {
 					K1 = 0;
 					K2 = 0;
 
-					Quad = 1;
+					Rate = 1;
 					Erg = (float)DelayWet[t];
 
 					int ip;
@@ -321,13 +321,13 @@ namespace Synth {
 						kopie[i] = mono[i] / 2;
 					}
 
-					Quad = (float)(1 - (EdE * (alpha[t, 5, 0] - 0.5)));
-					// Read pointer advancing by Quad per sample. Above 1 it reads faster and
+					Rate = (float)(1 - (EdE * (alpha[t, 5, 0] - 0.5)));
+					// Read pointer advancing by Rate per sample. Above 1 it reads faster and
 					// raises pitch, and below 1 it lowers it.
 					K1 = delay - 1;
 					for (i = delay; i <= SampleDauer; i++)
 					{
-						K1 = K1 + Quad;
+						K1 = K1 + Rate;
 						ip = (int)K1;
 						dp = K1 - ip;
 						if (ip < 88000)
@@ -336,10 +336,10 @@ namespace Synth {
 							mono[i] = 0;
 
 						if (i % 100 == 0)
-							Quad = (float)(1 - Erg * (Shift * LFO3.sample[t, i] - EdE * alpha[t, 5, (int)(alphastep * i)]));
+							Rate = (float)(1 - Erg * (Shift * LFO3.sample[t, i] - EdE * alpha[t, 5, (int)(alphastep * i)]));
 					}
 
-					Quad = (float)(1 + (EdE * (alpha[t, 5, 0] - 0.5)));
+					Rate = (float)(1 + (EdE * (alpha[t, 5, 0] - 0.5)));
 					K2 = delay - 1;
 
 					// The second pass uses rate Wert, whose LFO term has the opposite sign to the
