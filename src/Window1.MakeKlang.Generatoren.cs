@@ -16,7 +16,7 @@ namespace Synth {
             /// × Relativ 440, lange = 100 and FDigital = 441, so a 44000-sample SampleDauer becomes
             /// 44100 samples.
             /// </summary>
-            private void Cosinus(int t, double F1, int n, int SampleDauer) { p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / (double)lange; FDigital = (double)SamplesSecound / (double)lange; SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
+            private void Cosinus(int t, double F1, int n, int SampleDauer) { p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / lange; FDigital = (double)SamplesSecound / lange; SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
                 // x periods form one block of roughly 500 samples. For example, lange 100 gives x
                 // = 5. Any lange above 500 gives 0, which is raised to 1.
                 x = 500 / lange; if (x < 1) x = 1;
@@ -30,7 +30,7 @@ namespace Synth {
                 while (p < SampleLange - x * lange);
                 for (int i = p; i <= SampleLange; i++) sample[n, i] = 0f;
             }
-            private void Saw(int t, double F1, int n, int SampleDauer) { p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / (double)lange; FDigital = (double)SamplesSecound / (double)lange; SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
+            private void Saw(int t, double F1, int n, int SampleDauer) { p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / lange; FDigital = (double)SamplesSecound / lange; SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
                 x = 500 / lange; if (x < 1) x = 1;
                 do {
 
@@ -42,8 +42,8 @@ namespace Synth {
                 while (p < SampleLange - x * lange);
                 for (int i = p; i <= SampleLange; i++) sample[n, i] = 0f;
             }
-            private void RingOdd(int t, double F1, int n, int SampleDauer) { p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / (double)lange;
-                FDigital = (double)SamplesSecound / (double)lange; SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
+            private void RingOdd(int t, double F1, int n, int SampleDauer) { p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / lange;
+                FDigital = (double)SamplesSecound / lange; SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
                 w1 = wf;
                 w2 = wf * 3;
                 w3 = wf * 5;
@@ -71,7 +71,7 @@ namespace Synth {
                 for (int i = p; i <= SampleLange; i++) sample[n, i] = 0f;
             }
             private void RingEven(int t, double F1, int n, int SampleDauer) {
-                p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / (double)lange; FDigital = (double)SamplesSecound / (double)lange;
+                p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / lange; FDigital = (double)SamplesSecound / lange;
                 SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
                 w1 = wf;
                 w2 = wf * 2;
@@ -91,7 +91,7 @@ namespace Synth {
                 for (int i = p; i <= SampleLange; i++) sample[n, i] = 0f; 
            }
             private void RingAll(int t, double F1, int n, int SampleDauer) {
-                p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / (double)lange; FDigital = (double)SamplesSecound / (double)lange;
+                p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / lange; FDigital = (double)SamplesSecound / lange;
                 SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
                 x = 500 / lange; if (x < 1) x = 1;
                 do {    float e; 
@@ -118,8 +118,8 @@ namespace Synth {
             private void FMParallel(int t, double F1, int n, int SampleDauer) {
                 p = 0;
                 lange = (int)(SamplesSecound / (F1 * Relativ[t, n]));
-                wf = PI2 / (double)lange;
-                FDigital = (double)SamplesSecound / (double)lange;
+                wf = PI2 / lange;
+                FDigital = (double)SamplesSecound / lange;
                 SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
 
                 x = 500 / lange; if (x < 1) x = 1;
@@ -142,7 +142,7 @@ namespace Synth {
             }
 
             private void FMKaskade(int t, double F1, int n, int SampleDauer) {
-                p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / (double)lange; FDigital = (double)SamplesSecound / (double)lange;
+                p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / lange; FDigital = (double)SamplesSecound / lange;
                 SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
                 x = 500 / lange; if (x < 1) x = 1;
                 do {    float e; double z = (999d / SampleLange); 
@@ -165,7 +165,7 @@ namespace Synth {
                 // lange is doubled only after FDigital and the step wf are fixed. The copied
                 // segment then holds two fundamental periods, so the 2.5 × wf term completes a
                 // whole number of cycles (5) inside it.
-                p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / (double)lange; FDigital = (double)SamplesSecound / (double)lange; lange = 2*lange;
+                p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / lange; FDigital = (double)SamplesSecound / lange; lange = 2*lange;
                                                                                                                                                SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
                 w1 = wf * 2;
                 w2 = wf * 2.5;
@@ -185,7 +185,7 @@ namespace Synth {
                 for (int i = p; i <= SampleLange; i++) sample[n, i] = 0f;
             }
             private void FMOdd(int t, double F1, int n, int SampleDauer) {
-                p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / (double)lange; FDigital = (double)SamplesSecound / (double)lange;
+                p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / lange; FDigital = (double)SamplesSecound / lange;
                 SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
                 w1 = wf;
                 w2 = wf * 2;
@@ -206,7 +206,7 @@ namespace Synth {
                 for (int i = p; i <= SampleLange; i++) sample[n, i] = 0f;
             }
             private void FMRing(int t, double F1, int n, int SampleDauer) {
-                p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / (double)lange; FDigital = (double)SamplesSecound / (double)lange;
+                p = 0; lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); wf = PI2 / lange; FDigital = (double)SamplesSecound / lange;
                 SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
                 w1 = wf;
                 w2 = wf * 2;
@@ -234,7 +234,7 @@ namespace Synth {
             /// </summary>
             private void makeMorph(int t, double F1, int n, int SampleDauer) {
 
-                lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); FDigital = (double)SamplesSecound / (double)lange;
+                lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); FDigital = (double)SamplesSecound / lange;
 
                 SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
                 double F11 = F1;
@@ -324,7 +324,7 @@ namespace Synth {
                 // Samples from SampleDauer through SampleLange are zeroed, so the stretched length
                 // only adds silence.
                 for (int i = SampleDauer; i <= SampleLange; i++) sample[0, i] = 0f;
-                FDigital = (double)SamplesSecound / (double)lange;
+                FDigital = (double)SamplesSecound / lange;
 
             }
 
@@ -333,7 +333,7 @@ namespace Synth {
             /// into row 0.
             /// </summary>
             private void makeRing(int t, double F1, int n, int SampleDauer) {
-                lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); FDigital = (double)SamplesSecound / (double)lange; SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
+                lange = (int)(SamplesSecound / (F1 * Relativ[t, n])); FDigital = (double)SamplesSecound / lange; SampleLange = (int)(SampleDauer * FDigital / (F1 * Relativ[t, n])); if (SampleLange > Samples) SampleLange = Samples;
                 double FH;
                 for (int i = 1; i <= 3; i++) {
                     // Each Tune step detunes by 3 %. For example, Tune 2 gives 1.06 × F1.
@@ -384,8 +384,8 @@ namespace Synth {
                 float h3 = (float)alpha[t, 3, 0];
                 double w = 99.8/SampleLange;
                 lange = (int)(SamplesSecound / F1);
-                FDigital = (double)SamplesSecound / (double)lange;
-                wf = PI2 / (double)lange;
+                FDigital = (double)SamplesSecound / lange;
+                wf = PI2 / lange;
                 for (int i = 0; i < SampleLange; i++) {
                     // Every 100 samples each depth moves a quarter of the way toward its alpha[t,
                     // k] value. w maps the note onto alpha indices 0 to about 99.
@@ -399,14 +399,14 @@ namespace Synth {
                 // The generator calls above overwrote lange and FDigital with each voice's own
                 // period. They are restored here for F1 × Relativ[t, n].
                 lange = (int)(SamplesSecound / (F1 * Relativ[t, n]));
-                FDigital = (double)SamplesSecound / (double)lange;
+                FDigital = (double)SamplesSecound / lange;
 
             }
             /// <summary>
             /// The period here ignores Relativ. Relativ instead sets the read step through the
             /// GetWave table.
             /// </summary>
-            private void makeNoise(int t, double F1, int n, int SampleDauer) { p = 0; lange = (int)(SamplesSecound / F1); wf = PI2 / (double)lange; FDigital = (double)SamplesSecound / (double)lange; SampleLange = (int)(SampleDauer * FDigital / F1); if (SampleLange > Samples) SampleLange = Samples;
+            private void makeNoise(int t, double F1, int n, int SampleDauer) { p = 0; lange = (int)(SamplesSecound / F1); wf = PI2 / lange; FDigital = (double)SamplesSecound / lange; SampleLange = (int)(SampleDauer * FDigital / F1); if (SampleLange > Samples) SampleLange = Samples;
                 x = 500 / lange; if (x < 1) x = 1;
                  // al maps block positions onto the alpha[t, n] amplitude curve, which is read
                  // once per block.
@@ -415,7 +415,7 @@ namespace Synth {
 
                     // r is Relativ[t, n] / lange. For example, Relativ 1 and lange 100 give a step
                     // of 0.01.
-                    r = (float)(Relativ[t, n] / (double)(lange));
+                    r = (float)(Relativ[t, n] / lange);
                     e = (float)alpha[t, n,(int)(al * p)];
                     for (int i = 0; i < lange; i++) sample[n, p + i] =e* GetWave(7, r * i);
                     for (int m = 1; m < x; m++)

@@ -28,7 +28,7 @@ namespace Synth {
 				// still lasts about SampleDauer samples, capped at Window1.Samples.
 				Window1.lange = (int)(SamplesSecound / F1);
 				wf = PI2 / Window1.lange;
-				FDigital = (double)SamplesSecound / (double)Window1.lange;
+				FDigital = (double)SamplesSecound / Window1.lange;
 				SampleLange = (int)(SampleDauer * FDigital / F1);
 				if (SampleLange > Window1.Samples) SampleLange = Window1.Samples;
 
@@ -180,7 +180,7 @@ namespace Synth {
 
 				Window1.lange = (int)(SamplesSecound / F1);
 				wf = PI2 / Window1.lange;
-				FDigital = (double)SamplesSecound / (double)Window1.lange;
+				FDigital = (double)SamplesSecound / Window1.lange;
 				SampleLange = (int)(SampleDauer * FDigital / F1);
 				if (SampleLange > Window1.Samples) SampleLange = Window1.Samples;
 
@@ -384,7 +384,7 @@ namespace Synth {
 
 			private void KarplusAktuell(int t, double F1, int n, int SampleDauer) {
 				Window1.lange = (int)(SamplesSecound / (F1 * Window1.Relativ[t, n]));
-				FDigital = (double)SamplesSecound / (double)Window1.lange;
+				FDigital = (double)SamplesSecound / Window1.lange;
 				SampleLange = (int)(SampleDauer * FDigital / (F1 * Window1.Relativ[t, n]));
 				if (SampleLange > Window1.Samples)
 					SampleLange = Window1.Samples;
@@ -557,7 +557,7 @@ namespace Synth {
 
 			private void Karplus(int t, double F1, int n, int SampleDauer) {
 				Window1.lange = (int)(SamplesSecound / (F1 * Window1.Relativ[t, n]));
-				FDigital = (double)SamplesSecound / (double)Window1.lange;
+				FDigital = (double)SamplesSecound / Window1.lange;
 				SampleLange = (int)(SampleDauer * FDigital / (F1 * Window1.Relativ[t, n]));
 				if (SampleLange > Window1.Samples)
 					SampleLange = Window1.Samples;
@@ -801,7 +801,7 @@ namespace Synth {
 
 			private void makeWavetableKlang(int t, double F1, int n, int SampleDauer) {
 				Window1.lange = (int)(SamplesSecound / (F1 * Window1.Relativ[t, n]));
-				FDigital = (double)SamplesSecound / (double)Window1.lange;
+				FDigital = (double)SamplesSecound / Window1.lange;
 				SampleLange = (int)(SampleDauer * FDigital / (F1 * Window1.Relativ[t, n]));
 				if (SampleLange > Window1.Samples)
 					SampleLange = Window1.Samples;
@@ -846,7 +846,7 @@ namespace Synth {
 			/// </summary>
 			private void makeWavetableKlang2(int t, double F1, int n, int SampleDauer) {
 				Window1.lange = (int)(SamplesSecound / (F1 * Window1.Relativ[t, n]));
-				FDigital = (double)SamplesSecound / (double)Window1.lange;
+				FDigital = (double)SamplesSecound / Window1.lange;
 				SampleLange = (int)(SampleDauer * FDigital / (F1 * Window1.Relativ[t, n]));
 				if (SampleLange > Window1.Samples)
 					SampleLange = Window1.Samples;
