@@ -468,11 +468,11 @@ namespace Synth {
 					halb2 = (int)(lange * (1 - Window1.Pan[t, 1]));
 					al = (float)(PI2 / halb / 2);
 					for (a = 0; a <= halb; a++) {
-						pm[a] = (float)Math.Sin((double)(al * a));
+						pm[a] = (float)Math.Sin(al * a);
 					}
 					al = (float)(PI2 / (lange - halb) / 2);
 					for (a = halb; a <= lange; a++) {
-						pm[a] = (float)-Math.Sin((double)(al * (a - halb)));
+						pm[a] = (float)-Math.Sin(al * (a - halb));
 					}
 					break;
 				case 405:
@@ -482,11 +482,11 @@ namespace Synth {
 					halb2 = (int)(lange * (1 - Window1.Pan[t, 1]));
 					al = (float)(PI2 / halb / 2);
 					for (a = 0; a <= halb; a++) {
-						pm[a] = (float)(2 * Math.Sin((double)(al * a)) - 1);
+						pm[a] = (float)(2 * Math.Sin(al * a) - 1);
 					}
 					al = (float)(Window1.P2 / (lange - halb) / 2);
 					for (a = halb; a <= lange; a++) {
-						pm[a] = (float)(2 * Math.Sin((double)(al * (a - halb))) - 1);
+						pm[a] = (float)(2 * Math.Sin(al * (a - halb)) - 1);
 					}
 					break;
 				case 406:
@@ -504,14 +504,14 @@ namespace Synth {
 					w = (float)(PI2 / lange);
 					A = (float)(Window1.Pan[t, 1]);
 					for (a = 0; a <= lange; a++) {
-						pm[a] = (float)(Math.Sin((double)(w * a)) * (1f - A + A * Math.Sin((double)(3 * w * a))) * (1f - A + A * Math.Sin((double)(5 * w * a))));
+						pm[a] = (float)(Math.Sin(w * a) * (1f - A + A * Math.Sin(3 * w * a)) * (1f - A + A * Math.Sin(5 * w * a)));
 					}
 					break;
 				case 408:
 					w = (float)(PI2 / lange);
 					A = (float)(Window1.P2 * Window1.Pan[t, 1] / 2);
 					for (a = 0; a <= lange; a++) {
-						pm[a] = (float)Math.Sin((double)(w * a + A * Math.Sin((double)(3 * w * a + A * Math.Sin((double)(5 * w * a)))))); ;
+						pm[a] = (float)Math.Sin(w * a + A * Math.Sin(3 * w * a + A * Math.Sin(5 * w * a)));
 					}
 					break;
 				}
@@ -644,11 +644,11 @@ namespace Synth {
 					halb2 = (int)(lange * (1 - Window1.Pan[t, 1]));
 					al = (float)(PI2 / halb / 2);
 					for (a = 0; a <= halb; a++) {
-						pm[a] = (float)Math.Sin((double)(al * a));
+						pm[a] = (float)Math.Sin(al * a);
 					}
 					al = (float)(PI2 / (lange - halb) / 2);
 					for (a = halb; a <= lange; a++) {
-						pm[a] = (float)-Math.Sin((double)(al * (a - halb)));
+						pm[a] = (float)-Math.Sin(al * (a - halb));
 					}
 					break;
 				case 405:
@@ -658,11 +658,11 @@ namespace Synth {
 					halb2 = (int)(lange * (1 - Window1.Pan[t, 1]));
 					al = (float)(PI2 / halb / 2);
 					for (a = 0; a <= halb; a++) {
-						pm[a] = (float)(2 * Math.Sin((double)(al * a)) - 1);
+						pm[a] = (float)(2 * Math.Sin(al * a) - 1);
 					}
 					al = (float)(Window1.P2 / (lange - halb) / 2);
 					for (a = halb; a <= lange; a++) {
-						pm[a] = (float)(2 * Math.Sin((double)(al * (a - halb))) - 1);
+						pm[a] = (float)(2 * Math.Sin(al * (a - halb)) - 1);
 					}
 					break;
 				case 406:
@@ -679,14 +679,14 @@ namespace Synth {
 					w = (float)(PI2 / lange);
 					A = (float)(Window1.Pan[t, 1]);
 					for (a = 0; a <= lange; a++) {
-						pm[a] = (float)(Math.Sin((double)(w * a)) * (1f - A + A * Math.Sin((double)(3 * w * a))) * (1f - A + A * Math.Sin((double)(5 * w * a))));
+						pm[a] = (float)(Math.Sin(w * a) * (1f - A + A * Math.Sin(3 * w * a)) * (1f - A + A * Math.Sin(5 * w * a)));
 					}
 					break;
 				case 408:
 					w = (float)(PI2 / lange);
 					A = (float)(Window1.P2 * Window1.Pan[t, 1] / 2);
 					for (a = 0; a <= lange; a++) {
-						pm[a] = (float)Math.Sin((double)(w * a + A * Math.Sin((double)(3 * w * a + A * Math.Sin((double)(5 * w * a)))))); ;
+						pm[a] = (float)Math.Sin(w * a + A * Math.Sin(3 * w * a + A * Math.Sin(5 * w * a)));
 					}
 					break;
 				}
