@@ -52,7 +52,7 @@ namespace Synth
                 i = SampleLange / lange;
 
 
-                double c = (double)999 / SampleLange;
+                double c = 999.0 / SampleLange;
                 double timeWavetable;
 
                 for (j = 0; j < lange; j++)
@@ -78,7 +78,7 @@ namespace Synth
                 // values taken as shares of SampleDauer, so Summe must not be zero. Example: 1, 1,
                 // 2, 0 with SampleDauer 40000 gives 10000 attack samples.
                 double Summe = Adsr.Attack[t, 1] + Adsr.Decay[t, 1] + Adsr.Sustain[t, 1] + Adsr.Release[t, 1];
-                timeWavetable = (double)SampleDauer * Adsr.Attack[t, 1] / Summe;
+                timeWavetable = SampleDauer * Adsr.Attack[t, 1] / Summe;
                 i = (int)(timeWavetable / lange);
                 if (i < 1) i = 1;
                 // k runs to i inclusive, so i + 1 periods are written. Weight a1 falls linearly
@@ -97,7 +97,7 @@ namespace Synth
                 //Decay
 
                 p1 = k - 1;
-                timeWavetable = (double)SampleDauer * Adsr.Decay[t, 1] / Summe;
+                timeWavetable = SampleDauer * Adsr.Decay[t, 1] / Summe;
                 i = (int)(timeWavetable / lange);
 
                 // Each stage starts on the last period of the previous stage and overwrites it, so
@@ -120,7 +120,7 @@ namespace Synth
                 //Sustain
 
                 p1 = k - 1;
-                timeWavetable = (double)SampleDauer * Adsr.Sustain[t, 1] / Summe;
+                timeWavetable = SampleDauer * Adsr.Sustain[t, 1] / Summe;
                 i = (int)(timeWavetable / lange);
 
                 p2 = p1 * lange;
@@ -140,7 +140,7 @@ namespace Synth
 
                 //Release
                 p1 = k - 1;
-                timeWavetable = (double)SampleDauer * Adsr.Release[t, 1] / Summe;
+                timeWavetable = SampleDauer * Adsr.Release[t, 1] / Summe;
                 i = (int)(timeWavetable / lange);
 
                 p2 = p1 * lange;
@@ -185,7 +185,7 @@ namespace Synth
                 i = SampleLange / lange;
 
 
-                double c = (double)999 / SampleLange;
+                double c = 999.0 / SampleLange;
                 double timeWavetable = 0;
 
                 for (j = 0; j < lange; j++)
@@ -258,7 +258,7 @@ namespace Synth
                 double w;
 
                 // Maps the sample position onto 0 to 999 for the per-voice sym envelope.
-                double c = (double)999 / SampleLange;
+                double c = 999.0 / SampleLange;
 
                 do
                 {
@@ -338,7 +338,7 @@ namespace Synth
                 x = 500 / lange;
                 if (x < 1) x = 1;
 
-                double a = (double)1000 / SampleLange;
+                double a = 1000.0 / SampleLange;
 
                 float A, B;
 
@@ -404,7 +404,7 @@ namespace Synth
                 x = 500 / lange;
                 if (x < 1) x = 1;
 
-                double c = (double)999 / SampleLange;
+                double c = 999.0 / SampleLange;
 
                 int z;
                 do
@@ -466,7 +466,7 @@ namespace Synth
                 x = 500 / lange;
                 if (x < 1) x = 1;
 
-                double c = (double)999 / SampleLange;
+                double c = 999.0 / SampleLange;
 
                 int z;
                 do
@@ -485,8 +485,8 @@ namespace Synth
                     // must land strictly between 0 and lange. The rise goes from -1 to 1 and the
                     // fall goes back to -1.
                     Anstieg = (int)(PAN * lange);
-                    Steigung = (float)2 / Anstieg;
-                    Abfall = (float)2 / (lange - Anstieg);
+                    Steigung = 2f / Anstieg;
+                    Abfall = 2f / (lange - Anstieg);
 
                     for (int i = 0; i <= lange; i++)
                     {
@@ -527,7 +527,7 @@ namespace Synth
                 x = 500 / lange;
                 if (x < 1) x = 1;
 
-                double c = (double)999 / SampleLange;
+                double c = 999.0 / SampleLange;
 
                 int z;
                 do
@@ -545,8 +545,8 @@ namespace Synth
                     Anstieg = (int)(PAN * lange);
                     // At least 3 rise samples keeps w1 and Steigung finite.
                     if (Anstieg < 3) Anstieg = 3;
-                    Steigung = (float)2 / Anstieg;
-                    Abfall = (float)2 / (lange - Anstieg);
+                    Steigung = 2f / Anstieg;
+                    Abfall = 2f / (lange - Anstieg);
 
                     // Each part covers half of a PI2 turn, so the rise gives a positive half arch
                     // and the fall a negative one. The two arches differ in length when PAN is not
@@ -594,7 +594,7 @@ namespace Synth
                 x = 500 / lange;
                 if (x < 1) x = 1;
 
-                double c = (double)999 / SampleLange;
+                double c = 999.0 / SampleLange;
 
                 int z;
                 do
@@ -610,8 +610,8 @@ namespace Synth
 
                     Anstieg = (int)(PAN * lange);
                     if (Anstieg < 3) Anstieg = 3;
-                    Steigung = (float)2 / Anstieg;
-                    Abfall = (float)2 / (lange - Anstieg);
+                    Steigung = 2f / Anstieg;
+                    Abfall = 2f / (lange - Anstieg);
 
                     // A quarter of a PI2 turn per part, mapped by -1 + 2 * value, so the rise goes
                     // from -1 up to 1 and the fall goes back down.
@@ -623,10 +623,10 @@ namespace Synth
                     {
 
                         if (i <= Anstieg)
-                            sample[n, p + i] = (float)-1 + 2 * (float)GetSinus(w1 * i);
+                            sample[n, p + i] = -1f + 2 * GetSinus(w1 * i);
 
                         else
-                            sample[n, p + i] = (float)1 - 2 * (float)GetSinus(w2 * (i - Anstieg));//Abfall
+                            sample[n, p + i] = 1f - 2 * GetSinus(w2 * (i - Anstieg));//Abfall
                     }
 
                     for (z = 1; z < x; z++)
@@ -658,7 +658,7 @@ namespace Synth
                 x = 500 / lange;
                 if (x < 1) x = 1;
 
-                double c = (double)999 / SampleLange;
+                double c = 999.0 / SampleLange;
 
                 int z;
                 do
@@ -675,8 +675,8 @@ namespace Synth
                     Anstieg = (int)(PAN * lange);
 
                     if (Anstieg < 3) Anstieg = 3;
-                    Steigung = (float)2 / Anstieg;
-                    Abfall = (float)2 / (lange - Anstieg);
+                    Steigung = 2f / Anstieg;
+                    Abfall = 2f / (lange - Anstieg);
                     w1 = PI2 / Anstieg / 2;
 
                     w2 = PI2 / (lange - Anstieg) / 2;
@@ -687,10 +687,10 @@ namespace Synth
                         // Both parts use the same upward mapping, so the second part repeats the
                         // rise shape instead of mirroring it.
                         if (i <= Anstieg)
-                            sample[n, p + i] = (float)-1 + 2 * (float)GetSinus(w1 * i);
+                            sample[n, p + i] = -1f + 2 * GetSinus(w1 * i);
 
                         else
-                            sample[n, p + i] = (float)-1 + 2 * (float)GetSinus(w2 * (i - Anstieg));//Abfall
+                            sample[n, p + i] = -1f + 2 * GetSinus(w2 * (i - Anstieg));//Abfall
                     }
 
                     for (z = 1; z < x; z++)
@@ -721,7 +721,7 @@ namespace Synth
                 x = 500 / lange;
                 if (x < 1) x = 1;
 
-                double c = (double)999 / SampleLange;
+                double c = 999.0 / SampleLange;
 
                 int z;
                 do
@@ -737,8 +737,8 @@ namespace Synth
 
                     Anstieg = (int)(PAN * lange);
                     if (Anstieg < 3) Anstieg = 3;
-                    Steigung = (float)2 / Anstieg;
-                    Abfall = (float)2 / (lange - Anstieg);
+                    Steigung = 2f / Anstieg;
+                    Abfall = 2f / (lange - Anstieg);
 
                     w1 = PI2 / Anstieg / 4;
 
@@ -750,10 +750,10 @@ namespace Synth
                         // Both parts use the rising quarter-turn mapping, so the second part
                         // starts again at -1.
                         if (i <= Anstieg)
-                            sample[n, p + i] = (float)-1 + 2 * (float)GetSinus(w1 * i);
+                            sample[n, p + i] = -1f + 2 * GetSinus(w1 * i);
 
                         else
-                            sample[n, p + i] = (float)-1 + 2 * (float)GetSinus(w2 * (i - Anstieg));//Abfall
+                            sample[n, p + i] = -1f + 2 * GetSinus(w2 * (i - Anstieg));//Abfall
                     }
 
                     for (z = 1; z < x; z++)
@@ -794,7 +794,7 @@ namespace Synth
 
                 int l = 1;
                 // Maps sample j onto 0 to 9999 of the first adsr envelope.
-                double ee = (double)9999 / SampleDauer;
+                double ee = 9999.0 / SampleDauer;
                 float y1 = 1;
 
 
