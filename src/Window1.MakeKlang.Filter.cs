@@ -169,7 +169,7 @@ namespace Synth
                     // fakt maps the sample index onto the envelope table, so the last sample reads
                     // index Alphafaktor. The third dimension of alpha needs that many entries plus
                     // one.
-                    float fakt = (float)(Alphafaktor / (double)SampleDauer);
+                    float fakt = (float)(Alphafaktor / SampleDauer);
                     for (i = 0; i <= SampleDauer; i++)
                     {
                         // i = 0 passes this test, so the Wet and Dry set before the loop are
@@ -210,7 +210,7 @@ namespace Synth
                     double FreqBasis = Freq[1] * 64 / Math.Exp(Math.Log(32) * Vorfilter[t]);
                     int VorfilterModus = (int)VorfilterQuelle[t];
                     double ModTiefe = 0.95 * VorfilterModulation[t];
-                    double fakt = Alphafaktor / (double)SampleDauer;
+                    double fakt = Alphafaktor / SampleDauer;
                     double VFR = VorfilterResMod[t];
                     double Freq1 = FreqBasis;
                     double Vel = Velocity;
@@ -330,7 +330,7 @@ namespace Synth
                     double Freq1 = FreqBasis;
                     int VorfilterModus = (int)VorfilterQuelle[t];
                     double ModTiefe = 0.95 * VorfilterModulation[t];
-                    double fakt = Alphafaktor / (double)SampleDauer;
+                    double fakt = Alphafaktor / SampleDauer;
                     double Vel = Velocity;
                     if (Vel < 0.2)
                         Vel = 0.2;
@@ -612,7 +612,7 @@ namespace Synth
                     int VorfilterModus = (int)VorfilterQuelle[t];
                     double ModFaktor = 1;
                     double ModTiefe = 0.95 * VorfilterModulation[t];
-                    double fakt = Alphafaktor / (double)SampleDauer;
+                    double fakt = Alphafaktor / SampleDauer;
                     double Vel = Velocity;
                     if (Vel < 0.2)
                         Vel = 0.2;
@@ -702,7 +702,7 @@ namespace Synth
                     int VorfilterModus = (int)VorfilterQuelle[t];
                     double ModFaktor = 1;
                     double ModTiefe = 0.95 * VorfilterModulation[t];
-                    double fakt = Alphafaktor / (double)SampleDauer;
+                    double fakt = Alphafaktor / SampleDauer;
                     double Vel = Velocity;
                     if (Vel < 0.2)
                         Vel = 0.2;
@@ -872,7 +872,7 @@ namespace Synth
                     // indices up to that value.
                     double Faktor2 = fi;
                     if (SampleDauer > 0)
-                        Faktor2 = 9999.0 / (double)SampleDauer;
+                        Faktor2 = 9999.0 / SampleDauer;
                     double Lautstaerke = Velocity * Vol[t, 1] * Adsr.Master[t];
                     for (i = 0; i < SampleDauer; i++)
                     {

@@ -307,7 +307,7 @@ namespace Synth {
                 // gives 11000 × 0.25 = 2750 samples.
                 int Ver = (int)(11000 * PM[t, 13] * PM[t, 13]);
 
-                float g = (float)((9999d) / (double)SampleDauer);
+                float g = (float)(9999d / SampleDauer);
                 // Before voice B enters, row 0 is a plain copy of voice A.
                 for (int i = 0; i < Ver; i++) sample[0, i] = sample[1, i];
 

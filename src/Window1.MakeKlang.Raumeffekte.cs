@@ -185,7 +185,7 @@ namespace Synth {
 						for (i = j; i <= Samples; i++)
 						{
 							Dampf = (float)1 - ( (float) (i - j) / 3000);
-							mono[i] = (float)Dampf * mono[i];
+							mono[i] = Dampf * mono[i];
 						}
 
 
@@ -380,7 +380,7 @@ namespace Synth {
 						// SampleDauer.
 						for (i = SampleDauer; i < 88200; i++)
 						{
-							ReRaw[i] = 0; ;
+							ReRaw[i] = 0;
 							LiRaw[i] = 0;
 						}
 					}
@@ -398,7 +398,7 @@ namespace Synth {
 						}
 						for (i = SampleDauer; i < 88200; i++)
 						{
-							ReRaw[i] = 0; ;
+							ReRaw[i] = 0;
 							LiRaw[i] = 0;
 						}
 					}

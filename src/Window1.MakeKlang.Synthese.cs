@@ -541,7 +541,7 @@ namespace Synth {
 					if (amp2 > .99) {
 						amp2 = .99f;
 					}
-					gam = (float)(1f - amp2);
+					gam = 1f - amp2;
 					pm[0] = pm[lange] + gam * (pm[lange] - pm[0]);
 					for (a = 1; a <= lange; a++) {
 						pm[a] = (float)(HM2 * (pm[a - 1] + gam * (pm[a] - pm[a - 1])));
@@ -724,7 +724,7 @@ namespace Synth {
 						if (amp2 > .99) {
 							amp2 = .99f;
 						}
-						faktor = (float)(1f - amp2);
+						faktor = 1f - amp2;
 						pm[0] = pm[lange] + faktor * (pm[lange] - pm[0]);
 						rel = (float)Window1.Adsr.adsr[t, 1, (int)(dx * k * lange)];
 						pm[0] = pm[lange] + faktor * (pm[lange] - pm[0]);
