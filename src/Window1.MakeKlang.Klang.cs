@@ -113,7 +113,7 @@ public partial class Window1 : System.Windows.Window
 
                     // Maps the sample index onto envelope entries 0..9999. For example, 88200
                     // samples give Xf ≈ 0.1134, so the last sample reads entry 9999.
-                    double Xf = (double)(9999)/SampleDauer;   // Envelope-Schritt
+                    double Xf = 9999.0/SampleDauer;   // Envelope-Schritt
 
 		    A = Vol[t,a];
 		    AMod = AM[t,a];
@@ -124,15 +124,15 @@ public partial class Window1 : System.Windows.Window
 		    // Attack length in samples for the linear ramp. The envelope table is read at Xf*z, so
 		    // dividing by Xf turns table steps back into samples. With Xf 0.1134 and Attack 0.5,
 		    // the ramp covers 44 samples.
-		    Attack20 = (float)(10 * Adsr.Attack[t,a]/Xf);
-		    Attack   = (int)Attack20;
+		    AttackLange = (float)(10 * Adsr.Attack[t,a]/Xf);
+		    Attack   = (int)AttackLange;
 
-		    if ((float)Attack20 > 0)
+		    if (AttackLange > 0)
 		    {
 		     // The ramp ends on the envelope value at the end of the attack, so z*Sannstieg joins
 		     // the table without a jump.
-		     Cutoff20 = (float)Adsr.adsr[t,a,(int)(Xf*Attack20)];
-		     Sannstieg = Cutoff20/Attack20;
+		     AttackPegel = (float)Adsr.adsr[t,a,(int)(Xf*AttackLange)];
+		     Sannstieg = AttackPegel/AttackLange;
 		     for (z =0; z < Attack; z++)
 		     {
                      mono[z+sv] += (float)(A * (1 + AMod * LFO2.sample[t,z]) * z*Sannstieg *  sample[a,z]);
@@ -165,7 +165,7 @@ public partial class Window1 : System.Windows.Window
 	    	    	makeSchwebung(t, F1, SampleDauer, 0);  //Soundprogramm 
 
 		    {
-                    	double Xf = (double)(9999)/SampleDauer;   // Envelope-Schritt
+                    	double Xf = 9999.0/SampleDauer;   // Envelope-Schritt
 		    	A = Vol[t,1];
 		    	AMod = AM[t,1];
                     for (z =0; z < SampleDauer; z++)
@@ -344,19 +344,19 @@ public partial class Window1 : System.Windows.Window
 	    	     makeSchwebung(t, F1, SampleDauer, a);  //Soundprogramm 
                     }
 
-                    double Xf = (double)(9999)/SampleDauer;   // Envelope-Schritt
+                    double Xf = 9999.0/SampleDauer;   // Envelope-Schritt
 
 		    A = Vol[t,a];
 		    AMod = AM[t,a];
 		    sv = (int)(SampleDauer * PM[t,a]/2); 
 
-    		    	Attack20 = (float)(10 * Adsr.Attack[t,a]/Xf);	     
-		     Attack   = (int)Attack20;
+    		    	AttackLange = (float)(10 * Adsr.Attack[t,a]/Xf);	     
+		     Attack   = (int)AttackLange;
 
-		    if ((float)Attack20 > 0)
+		    if (AttackLange > 0)
 		    {
-		     Cutoff20 = (float)Adsr.adsr[t,a,(int)(Xf*Attack20)];
-		     Sannstieg = Cutoff20/Attack20;
+		     AttackPegel = (float)Adsr.adsr[t,a,(int)(Xf*AttackLange)];
+		     Sannstieg = AttackPegel/AttackLange;
 		     for (z =0; z < Attack; z++)
 		     {
                      mono[z+sv] += (float)(A * (1 + AMod * LFO2.sample[t,z]) * z*Sannstieg * sample[a,z]);
@@ -390,20 +390,20 @@ public partial class Window1 : System.Windows.Window
 	    	    	makeSchwebung(t, F1, SampleDauer, 0);  //Soundprogramm 
 
 		    {
-                    	double Xf = (double)(9999)/SampleDauer;   // Envelope-Schritt
+                    	double Xf = 9999.0/SampleDauer;   // Envelope-Schritt
 		    	A = Vol[t,1];
 		    	AMod = AM[t,1];
 		     sv = (int)(SampleDauer * PM[t,a]/2); 
 
 		    	// In combined mode this variant also ramps the attack, with half the factor used
 		    	// for single partials, and shifts the start by sv.
-		    	Attack20 = (float)(5 * Adsr.Attack[t,a]/Xf);	     
-		     Attack   = (int)Attack20;
+		    	AttackLange = (float)(5 * Adsr.Attack[t,a]/Xf);	     
+		     Attack   = (int)AttackLange;
 
-		    if ((float)Attack20 > 0)
+		    if (AttackLange > 0)
 		    {
-		     Cutoff20 = (float)Adsr.adsr[t,a,(int)(Xf*Attack20)];
-		     Sannstieg = Cutoff20/Attack20;
+		     AttackPegel = (float)Adsr.adsr[t,a,(int)(Xf*AttackLange)];
+		     Sannstieg = AttackPegel/AttackLange;
 		     for (z =0; z < Attack; z++)
 		     {
                      mono[z+sv] += (float)(A * (1 + AMod * LFO2.sample[t,z]) * z*Sannstieg * sample[0,z]);
@@ -650,7 +650,7 @@ public partial class Window1 : System.Windows.Window
                 float Cut = (float)Adsr.sym[t,1,0];
 		    
 		    // The sym envelope is read with indices 0..999.
-		    double Xf = (double)(999)/SampleDauer;   // Envelope-Schritt
+		    double Xf = 999.0/SampleDauer;   // Envelope-Schritt
 
 
 	        i = 1;
@@ -688,7 +688,7 @@ public partial class Window1 : System.Windows.Window
                     if (Freq[1] == 0) return;
                     Modulator = (int)VorfilterQuelle[t];
 
-                    double AlphaFaktor = 0.95;
+                    double HuellTiefe = 0.95;
                     double ModulierteMenge = 0.95 * VorfilterModulation[t];         // CutoffModulation
                     ModQuelle = (int)VorfilterModQuelle[t];
                     
@@ -700,19 +700,19 @@ public partial class Window1 : System.Windows.Window
                     // (0..999), 3 velocity, and above 3 the alpha table of that number.
                     if (Modulator > 3)
                     {
-                        Mod = (1 + ModulierteMenge * LFO3.sample[t, 0]) * (1 - AlphaFaktor * alpha[t,Modulator,0]);
+                        Mod = (1 + ModulierteMenge * LFO3.sample[t, 0]) * (1 - HuellTiefe * alpha[t,Modulator,0]);
                     }
                     else
                     {
                         if (Modulator == 1)
                         {
-                            Xf = (double)(9999)/SampleDauer;
-                            Mod = (1 + ModulierteMenge * LFO3.sample[t, 0]) * (1 - AlphaFaktor * Adsr.adsr[t, 1, 0]);
+                            Xf = 9999.0/SampleDauer;
+                            Mod = (1 + ModulierteMenge * LFO3.sample[t, 0]) * (1 - HuellTiefe * Adsr.adsr[t, 1, 0]);
                         }
                         if (Modulator == 2)
                         {
-                            Xf = (double)(999) / SampleDauer;
-                            Mod = (1 + ModulierteMenge * LFO3.sample[t, 0]) * (1 - AlphaFaktor * Adsr.sym[t, 1, 0]);
+                            Xf = 999.0 / SampleDauer;
+                            Mod = (1 + ModulierteMenge * LFO3.sample[t, 0]) * (1 - HuellTiefe * Adsr.sym[t, 1, 0]);
                         }
                         if (Modulator == 0)
                         {
@@ -742,17 +742,17 @@ public partial class Window1 : System.Windows.Window
                                     if (Modulator > 3)
                                     {
                                         Xf = Alphafaktor / SampleDauer;
-                                        Mod = (1 + ModulierteMenge * LFO3.sample[t, i]) * (1 - AlphaFaktor * alpha[t,Modulator,(int)(Xf*i)]);
+                                        Mod = (1 + ModulierteMenge * LFO3.sample[t, i]) * (1 - HuellTiefe * alpha[t,Modulator,(int)(Xf*i)]);
                                     }
                                     else
                                     {
                                         if (Modulator == 1)
                                         {
-                                            Mod = (1 + ModulierteMenge * LFO3.sample[t, i]) * (1 - AlphaFaktor * Adsr.adsr[t, 1, (int)(Xf*i)]);
+                                            Mod = (1 + ModulierteMenge * LFO3.sample[t, i]) * (1 - HuellTiefe * Adsr.adsr[t, 1, (int)(Xf*i)]);
                                         }
                                         if (Modulator == 2)
                                         {
-                                            Mod = (1 + ModulierteMenge * LFO3.sample[t, i]) * (1 - AlphaFaktor * Adsr.sym[t, 1, (int)(Xf * i)]);
+                                            Mod = (1 + ModulierteMenge * LFO3.sample[t, i]) * (1 - HuellTiefe * Adsr.sym[t, 1, (int)(Xf * i)]);
                                         }
                                         if (Modulator == 0)
                                         {

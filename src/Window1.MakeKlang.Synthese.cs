@@ -28,7 +28,7 @@ namespace Synth {
 				// still lasts about SampleDauer samples, capped at Window1.Samples.
 				Window1.lange = (int)(SamplesSecound / F1);
 				wf = PI2 / Window1.lange;
-				FDigital = (double)SamplesSecound / (double)Window1.lange;
+				FDigital = (double)SamplesSecound / Window1.lange;
 				SampleLange = (int)(SampleDauer * FDigital / F1);
 				if (SampleLange > Window1.Samples) SampleLange = Window1.Samples;
 
@@ -180,7 +180,7 @@ namespace Synth {
 
 				Window1.lange = (int)(SamplesSecound / F1);
 				wf = PI2 / Window1.lange;
-				FDigital = (double)SamplesSecound / (double)Window1.lange;
+				FDigital = (double)SamplesSecound / Window1.lange;
 				SampleLange = (int)(SampleDauer * FDigital / F1);
 				if (SampleLange > Window1.Samples) SampleLange = Window1.Samples;
 
@@ -353,26 +353,26 @@ namespace Synth {
 
 				// This picks the recording nearest to F1, skipping entries at 30 Hz or below.
 				// nearest starts at 10000 and is truncated to whole hertz, so on equal truncated
-				// distance the earlier entry wins. If nothing qualifies, Najd stays 0, and the
+				// distance the earlier entry wins. If nothing qualifies, nearestIndex stays 0, and the
 				// note is skipped only when entry 0 is below 20 Hz.
 				int nearest = 10000;
-				int Najd = 0;
+				int nearestIndex = 0;
 				for (a = 0; a < Window1.NumSam[t]; a++) {
 					if (Math.Abs(F1 - Window1.FSam[t, a]) < nearest && (Window1.FSam[t, a] > 30d)) {
 						nearest = (int)Math.Abs(F1 - Window1.FSam[t, a]);
-						Najd = a;
+						nearestIndex = a;
 						index++;
 					}
 				}
-				if (Window1.FSam[t, Najd] < 20) {
+				if (Window1.FSam[t, nearestIndex] < 20) {
 					return;
 				}
-				xx = F1 * Window1.Relativ[t, n] / Window1.FSam[t, Najd];
+				xx = F1 * Window1.Relativ[t, n] / Window1.FSam[t, nearestIndex];
 				for (a = 0; a <= SampleDauer; a++) {
 					index = (int)(xx * a);
 					// Each read also takes index + 1, so a recording needs more than 88000 values.
 					if (index < 88000)
-						Window1.sample[n, a] = (float)(amp * (Window1.spk[t, Najd, index] + ((Window1.spk[t, Najd, index + 1] - Window1.spk[t, Najd, index]) * ((xx * a) - index))));
+						Window1.sample[n, a] = (float)(amp * (Window1.spk[t, nearestIndex, index] + ((Window1.spk[t, nearestIndex, index + 1] - Window1.spk[t, nearestIndex, index]) * ((xx * a) - index))));
 					else
 						Window1.sample[n, a] = 0f;
 				}
@@ -384,7 +384,7 @@ namespace Synth {
 
 			private void KarplusAktuell(int t, double F1, int n, int SampleDauer) {
 				Window1.lange = (int)(SamplesSecound / (F1 * Window1.Relativ[t, n]));
-				FDigital = (double)SamplesSecound / (double)Window1.lange;
+				FDigital = (double)SamplesSecound / Window1.lange;
 				SampleLange = (int)(SampleDauer * FDigital / (F1 * Window1.Relativ[t, n]));
 				if (SampleLange > Window1.Samples)
 					SampleLange = Window1.Samples;
@@ -421,7 +421,7 @@ namespace Synth {
 				float HM2 = 1f;
 
 				float HM1 = lange / 200f;
-				float fridge;
+				float diff;
 
 				float um = (float)(Window1.SamplesSecond / 110f / lange);
 
@@ -468,11 +468,11 @@ namespace Synth {
 					halb2 = (int)(lange * (1 - Window1.Pan[t, 1]));
 					al = (float)(PI2 / halb / 2);
 					for (a = 0; a <= halb; a++) {
-						pm[a] = (float)Math.Sin((double)(al * a));
+						pm[a] = (float)Math.Sin(al * a);
 					}
 					al = (float)(PI2 / (lange - halb) / 2);
 					for (a = halb; a <= lange; a++) {
-						pm[a] = (float)-Math.Sin((double)(al * (a - halb)));
+						pm[a] = (float)-Math.Sin(al * (a - halb));
 					}
 					break;
 				case 405:
@@ -482,19 +482,19 @@ namespace Synth {
 					halb2 = (int)(lange * (1 - Window1.Pan[t, 1]));
 					al = (float)(PI2 / halb / 2);
 					for (a = 0; a <= halb; a++) {
-						pm[a] = (float)(2 * Math.Sin((double)(al * a)) - 1);
+						pm[a] = (float)(2 * Math.Sin(al * a) - 1);
 					}
 					al = (float)(Window1.P2 / (lange - halb) / 2);
 					for (a = halb; a <= lange; a++) {
-						pm[a] = (float)(2 * Math.Sin((double)(al * (a - halb))) - 1);
+						pm[a] = (float)(2 * Math.Sin(al * (a - halb)) - 1);
 					}
 					break;
 				case 406:
 					for (a = 0; a <= lange; a++) {
 						j = (int)(um * a);
 						if (j < 398) {
-							fridge = Window1.Wavetable[t, 1, j + 1] - Window1.Wavetable[t, 1, j];
-							pm[a] = Window1.Wavetable[t, 1, j] + fridge * (um * a - j);
+							diff = Window1.Wavetable[t, 1, j + 1] - Window1.Wavetable[t, 1, j];
+							pm[a] = Window1.Wavetable[t, 1, j] + diff * (um * a - j);
 						}
 						else
 							pm[a] = 0f;
@@ -504,14 +504,14 @@ namespace Synth {
 					w = (float)(PI2 / lange);
 					A = (float)(Window1.Pan[t, 1]);
 					for (a = 0; a <= lange; a++) {
-						pm[a] = (float)(Math.Sin((double)(w * a)) * (1f - A + A * Math.Sin((double)(3 * w * a))) * (1f - A + A * Math.Sin((double)(5 * w * a))));
+						pm[a] = (float)(Math.Sin(w * a) * (1f - A + A * Math.Sin(3 * w * a)) * (1f - A + A * Math.Sin(5 * w * a)));
 					}
 					break;
 				case 408:
 					w = (float)(PI2 / lange);
 					A = (float)(Window1.P2 * Window1.Pan[t, 1] / 2);
 					for (a = 0; a <= lange; a++) {
-						pm[a] = (float)Math.Sin((double)(w * a + A * Math.Sin((double)(3 * w * a + A * Math.Sin((double)(5 * w * a)))))); ;
+						pm[a] = (float)Math.Sin(w * a + A * Math.Sin(3 * w * a + A * Math.Sin(5 * w * a)));
 					}
 					break;
 				}
@@ -541,7 +541,7 @@ namespace Synth {
 					if (amp2 > .99) {
 						amp2 = .99f;
 					}
-					gam = (float)(1f - amp2);
+					gam = 1f - amp2;
 					pm[0] = pm[lange] + gam * (pm[lange] - pm[0]);
 					for (a = 1; a <= lange; a++) {
 						pm[a] = (float)(HM2 * (pm[a - 1] + gam * (pm[a] - pm[a - 1])));
@@ -557,7 +557,7 @@ namespace Synth {
 
 			private void Karplus(int t, double F1, int n, int SampleDauer) {
 				Window1.lange = (int)(SamplesSecound / (F1 * Window1.Relativ[t, n]));
-				FDigital = (double)SamplesSecound / (double)Window1.lange;
+				FDigital = (double)SamplesSecound / Window1.lange;
 				SampleLange = (int)(SampleDauer * FDigital / (F1 * Window1.Relativ[t, n]));
 				if (SampleLange > Window1.Samples)
 					SampleLange = Window1.Samples;
@@ -592,11 +592,11 @@ namespace Synth {
 				// This scales the damping step by period length: lange 200 gives 1, and lange 50
 				// gives 0.5.
 				float HM2 = (float)Math.Sqrt(lange / 200d);
-				float fridge;
+				float diff;
 
 				float um = (float)(Window1.SamplesSecond / 110f / lange);
 
-				float factor = 0f;
+				float spitz = 0f;
 				float faktdas = 1f;
 				float rel;
 				// dx maps a position within SampleDauer to an adsr index from 0 to 9999.
@@ -644,11 +644,11 @@ namespace Synth {
 					halb2 = (int)(lange * (1 - Window1.Pan[t, 1]));
 					al = (float)(PI2 / halb / 2);
 					for (a = 0; a <= halb; a++) {
-						pm[a] = (float)Math.Sin((double)(al * a));
+						pm[a] = (float)Math.Sin(al * a);
 					}
 					al = (float)(PI2 / (lange - halb) / 2);
 					for (a = halb; a <= lange; a++) {
-						pm[a] = (float)-Math.Sin((double)(al * (a - halb)));
+						pm[a] = (float)-Math.Sin(al * (a - halb));
 					}
 					break;
 				case 405:
@@ -658,19 +658,19 @@ namespace Synth {
 					halb2 = (int)(lange * (1 - Window1.Pan[t, 1]));
 					al = (float)(PI2 / halb / 2);
 					for (a = 0; a <= halb; a++) {
-						pm[a] = (float)(2 * Math.Sin((double)(al * a)) - 1);
+						pm[a] = (float)(2 * Math.Sin(al * a) - 1);
 					}
 					al = (float)(Window1.P2 / (lange - halb) / 2);
 					for (a = halb; a <= lange; a++) {
-						pm[a] = (float)(2 * Math.Sin((double)(al * (a - halb))) - 1);
+						pm[a] = (float)(2 * Math.Sin(al * (a - halb)) - 1);
 					}
 					break;
 				case 406:
 					for (a = 0; a <= lange; a++) {
 						j = (int)(um * a);
 						if (j < 398) {
-							fridge = Window1.Wavetable[t, 1, j + 1] - Window1.Wavetable[t, 1, j];
-							pm[a] = Window1.Wavetable[t, 1, j] + fridge * (um * a - j);
+							diff = Window1.Wavetable[t, 1, j + 1] - Window1.Wavetable[t, 1, j];
+							pm[a] = Window1.Wavetable[t, 1, j] + diff * (um * a - j);
 						} else
 							pm[a] = 0f;
 					}
@@ -679,14 +679,14 @@ namespace Synth {
 					w = (float)(PI2 / lange);
 					A = (float)(Window1.Pan[t, 1]);
 					for (a = 0; a <= lange; a++) {
-						pm[a] = (float)(Math.Sin((double)(w * a)) * (1f - A + A * Math.Sin((double)(3 * w * a))) * (1f - A + A * Math.Sin((double)(5 * w * a))));
+						pm[a] = (float)(Math.Sin(w * a) * (1f - A + A * Math.Sin(3 * w * a)) * (1f - A + A * Math.Sin(5 * w * a)));
 					}
 					break;
 				case 408:
 					w = (float)(PI2 / lange);
 					A = (float)(Window1.P2 * Window1.Pan[t, 1] / 2);
 					for (a = 0; a <= lange; a++) {
-						pm[a] = (float)Math.Sin((double)(w * a + A * Math.Sin((double)(3 * w * a + A * Math.Sin((double)(5 * w * a)))))); ;
+						pm[a] = (float)Math.Sin(w * a + A * Math.Sin(3 * w * a + A * Math.Sin(5 * w * a)));
 					}
 					break;
 				}
@@ -694,24 +694,24 @@ namespace Synth {
 				for (a = 0; a < Window1.Samples; a++) {
 					Window1.sample[n, a] = 0f;
 				}
-				// faktdas is the gain applied on each pass. After a pass, factor holds that pass's
-				// peak, and faktdas moves toward rel / factor so the peak follows the adsr value.
+				// faktdas is the gain applied on each pass. After a pass, spitz holds that pass's
+				// peak, and faktdas moves toward rel / spitz so the peak follows the adsr value.
 				// The pre-roll weights the old gain 3 to 1; the main loop weights it 2 to 1. On
-				// the first pass factor is 0, so the gain stays 1; an rel of 0 or less also keeps
+				// the first pass spitz is 0, so the gain stays 1; an rel of 0 or less also keeps
 				// the gain.
-				factor = 0f;
+				spitz = 0f;
 				faktdas = 1f;
 				for (k = 0; k <= Window1.Vorlauf[t]; k++) {
 					rel = (float)Window1.Adsr.adsr[t, 1, (int)(dx * k * lange)];
 
 					pm[0] = pm[lange] + faktor * (pm[lange] - pm[0]);
-					if ((rel > 0) && (factor > 0)) {
-						faktdas = (3 * faktdas + rel / factor) / 4;
+					if ((rel > 0) && (spitz > 0)) {
+						faktdas = (3 * faktdas + rel / spitz) / 4;
 					}
-					factor = 0;
+					spitz = 0;
 					for (a = 1; a <= lange; a++) {
 						pm[a] = faktdas * (pm[a - 1] + faktor * (pm[a] - pm[a - 1]));
-						if (Math.Abs(pm[a]) > factor) factor = Math.Abs(pm[a]);
+						if (Math.Abs(pm[a]) > spitz) spitz = Math.Abs(pm[a]);
 					}
 				}
 				// Any exception ends the render early and keeps what was written; the tail is
@@ -724,17 +724,17 @@ namespace Synth {
 						if (amp2 > .99) {
 							amp2 = .99f;
 						}
-						faktor = (float)(1f - amp2);
+						faktor = 1f - amp2;
 						pm[0] = pm[lange] + faktor * (pm[lange] - pm[0]);
 						rel = (float)Window1.Adsr.adsr[t, 1, (int)(dx * k * lange)];
 						pm[0] = pm[lange] + faktor * (pm[lange] - pm[0]);
-						if ((rel > 0) && (factor > 0)) {
-							faktdas = (2 * faktdas + rel / factor) / 3;
+						if ((rel > 0) && (spitz > 0)) {
+							faktdas = (2 * faktdas + rel / spitz) / 3;
 						}
-						factor = 0;
+						spitz = 0;
 						for (a = 1; a <= lange; a++) {
 							pm[a] = faktdas * (pm[a - 1] + faktor * (pm[a] - pm[a - 1]));
-							if (Math.Abs(pm[a]) > factor) factor = Math.Abs(pm[a]);
+							if (Math.Abs(pm[a]) > spitz) spitz = Math.Abs(pm[a]);
 							Window1.sample[n, k * lange + a] = pm[a];
 						}
 					}
@@ -801,7 +801,7 @@ namespace Synth {
 
 			private void makeWavetableKlang(int t, double F1, int n, int SampleDauer) {
 				Window1.lange = (int)(SamplesSecound / (F1 * Window1.Relativ[t, n]));
-				FDigital = (double)SamplesSecound / (double)Window1.lange;
+				FDigital = (double)SamplesSecound / Window1.lange;
 				SampleLange = (int)(SampleDauer * FDigital / (F1 * Window1.Relativ[t, n]));
 				if (SampleLange > Window1.Samples)
 					SampleLange = Window1.Samples;
@@ -809,7 +809,7 @@ namespace Synth {
 
 				int i, a;
 				int index;
-				float fridge;
+				float diff;
 
 
 				// hilf is the table step per output sample. Over one period it runs to
@@ -821,8 +821,8 @@ namespace Synth {
 				for (a = 0; a <= Window1.lange; a++) {
 					index = (int)(hilf * a);
 					if (index <= 401) {
-						fridge = Window1.Wavetable[t, 1, index + 1] - Window1.Wavetable[t, 1, index];
-						Window1.sample[n, a] = Window1.Wavetable[t, 1, index] + fridge * (hilf * a - index);
+						diff = Window1.Wavetable[t, 1, index + 1] - Window1.Wavetable[t, 1, index];
+						Window1.sample[n, a] = Window1.Wavetable[t, 1, index] + diff * (hilf * a - index);
 					} else
 						Window1.sample[n, a] = 0f;
 				}
@@ -846,7 +846,7 @@ namespace Synth {
 			/// </summary>
 			private void makeWavetableKlang2(int t, double F1, int n, int SampleDauer) {
 				Window1.lange = (int)(SamplesSecound / (F1 * Window1.Relativ[t, n]));
-				FDigital = (double)SamplesSecound / (double)Window1.lange;
+				FDigital = (double)SamplesSecound / Window1.lange;
 				SampleLange = (int)(SampleDauer * FDigital / (F1 * Window1.Relativ[t, n]));
 				if (SampleLange > Window1.Samples)
 					SampleLange = Window1.Samples;
@@ -854,7 +854,7 @@ namespace Synth {
 
 				int a, j;
 				int index;
-				float x, fridge;
+				float x, diff;
 
 				int x2;
 
@@ -865,11 +865,11 @@ namespace Synth {
 				for (a = 0; a < Window1.lange; a++) {
 					index = (int)(hilf * a);
 
-					fridge = Window1.Wavetable[t, 1, index + 1] - Window1.Wavetable[t, 1, index];
-					Window1.Wtb[1, a] = Window1.Wavetable[t, 1, index] + fridge * (hilf * a - index);
+					diff = Window1.Wavetable[t, 1, index + 1] - Window1.Wavetable[t, 1, index];
+					Window1.Wtb[1, a] = Window1.Wavetable[t, 1, index] + diff * (hilf * a - index);
 
-					fridge = Window1.Wavetable[t, 2, index + 1] - Window1.Wavetable[t, 2, index];
-					Window1.Wtb[2, a] = Window1.Wavetable[t, 2, index] + fridge * (hilf * a - index);
+					diff = Window1.Wavetable[t, 2, index + 1] - Window1.Wavetable[t, 2, index];
+					Window1.Wtb[2, a] = Window1.Wavetable[t, 2, index] + diff * (hilf * a - index);
 				}
 
 				for (j = 0; j < num1; j++) {

@@ -140,7 +140,7 @@ namespace Synth {
 					float xs = 2f;
 					double fo = 20.0;
 					double fm = fo;
-					double pw = 6.283185307179586 * fm / Window1.SamplesSecond;
+					double pw = Window1.P2 * fm / Window1.SamplesSecond;
 					float cos1 = (float)Math.Cos(pw);
 					float a2 = (float)((Math.Sin(pw)) / xs);
 					float b0 = (1f + cos1) / 2f / (1f + a2);
@@ -185,7 +185,7 @@ namespace Synth {
 					fo = fp * 0.9 * Window1.HMod[t];
 					fenv = fp * Window1.HEnv[t];
 
-					double pw = 6.283185307179586 * fm / Window1.SamplesSecond;
+					double pw = Window1.P2 * fm / Window1.SamplesSecond;
 					float cos1 = (float)Math.Cos(pw);
 					float a2 = (float)((Math.Sin(pw)) / xs);
 					float b0 = (1f + cos1) / 2f / (1f + a2);
@@ -205,7 +205,7 @@ namespace Synth {
 							// The cutoff is recomputed every 512 samples. Until n reaches 512 it
 							// stays at fp, with no LFO or envelope applied.
 							fm = fp + fo * Window1.LFO3.sample[t, n] + fenv * Window1.alpha[t, 6, (int)(alphafaktor2 * n)];
-							pw = 6.283185307179586 * fm / Window1.SamplesSecond;
+							pw = Window1.P2 * fm / Window1.SamplesSecond;
 							cos1 = (float)Math.Cos(pw);
 							a2 = (float)((Math.Sin(pw)) / xs);
 							b0 = (1f + cos1) / 2f / (1f + a2);
@@ -243,7 +243,7 @@ namespace Synth {
 					fo = Window1.TMod[t];
 					fenv = Window1.TEnv[t];
 
-					double pw = 6.283185307179586 * fm / Window1.SamplesSecond;
+					double pw = Window1.P2 * fm / Window1.SamplesSecond;
 					float cos1 = (float)Math.Cos(pw);
 					float a2 = (float)(Math.Sin(pw) / xs);
 					float b0;
@@ -313,7 +313,7 @@ namespace Synth {
 					fenv = fo * Window1.TEnv[t];
 
 					fm = fo;
-					double pw = 6.283185307179586 * fo / Window1.SamplesSecond;
+					double pw = Window1.P2 * fo / Window1.SamplesSecond;
 					float cos1 = (float)Math.Cos(pw);
 					float a2 = (float)(Math.Sin(pw) / xs);
 					float b0 = (1f - cos1) / 2f / (1f + a2);
@@ -331,7 +331,7 @@ namespace Synth {
 							// Cutoff = fo * (1 + 0.9 * TMod * LFO) plus fenv times the envelope,
 							// where fenv = fo * TEnv.
 							fm = fo + fo * 0.9 * Window1.TMod[t] * Window1.LFO3.sample[t, n] + fenv * Window1.alpha[t, 6, (int)(alphafaktor2 * n)];
-							pw = 6.283185307179586 * fm / Window1.SamplesSecond;
+							pw = Window1.P2 * fm / Window1.SamplesSecond;
 							cos1 = (float)Math.Cos(pw);
 							a2 = (float)((Math.Sin(pw)) / xs);
 							b0 = (1f - cos1) / 2f / (1f + a2);
@@ -353,8 +353,8 @@ namespace Synth {
 				try {
 					float Q = 5;
 					// The centre is 4000 Hz at WFrequenz = 1, and Q is fixed at 5.
-					double Qval = 4000 * Window1.WFrequenz[t];
-					double pw = 6.283185307179586 * Qval / Window1.SamplesSecond;
+					double fMitte = 4000 * Window1.WFrequenz[t];
+					double pw = Window1.P2 * fMitte / Window1.SamplesSecond;
 
 					float cos1 = (float)Math.Cos(pw);
 					float sin1 = (float)Math.Sin(pw);
@@ -363,7 +363,7 @@ namespace Synth {
 					double tiefe = 1d;
 					double wven = 1d;
 
-					tiefe = Qval * 0.9 * Window1.WTiefe[t];
+					tiefe = fMitte * 0.9 * Window1.WTiefe[t];
 					// The sweep rate is 10 * WEnv Hz for the fixed 44100 used here, so WEnv = 0.5
 					// gives a 5 Hz wobble. This rate does not follow SamplesSecond.
 					wven = 62.83185307179586 * Window1.WEnv[t] / 44100;
@@ -384,11 +384,11 @@ namespace Synth {
 					}
 					for (int n = 2; n < SampleDauer; n++) {
 						if (n % 512 == 0) {
-							fm = Math.Sin(wven * n + 6.283185307179586 * Window1.WPhase[t]);
+							fm = Math.Sin(wven * n + Window1.P2 * Window1.WPhase[t]);
 							// Writes the shared field Window1.Frequenz, which keeps the last swept
 							// value after this method returns.
-							Window1.Frequenz = Qval + (1.0 + tiefe * fm * Window1.alpha[t, 8, (int)(alphafaktor2 * n)]);
-							pw = 6.283185307179586 * Window1.Frequenz / Window1.SamplesSecond;
+							Window1.Frequenz = fMitte + (1.0 + tiefe * fm * Window1.alpha[t, 8, (int)(alphafaktor2 * n)]);
+							pw = Window1.P2 * Window1.Frequenz / Window1.SamplesSecond;
 							cos1 = (float)Math.Cos(pw);
 							sin1 = (float)Math.Sin(pw);
 							alpha = sin1 / Q;
@@ -795,7 +795,7 @@ namespace Synth {
 					if (xfq1 > 1f) {
 						xfq1 = 1f;
 					}
-					float b = (float)(40f * xfq1);
+					float b = 40f * xfq1;
 
 					Window1.y[0] = Window1.mono[0];				// unfiltered signal
 					for (i = 1; i < SampleDauer; i++) {
@@ -869,7 +869,7 @@ namespace Synth {
 
 					// Fades over the last 3000 samples before thresh. If thresh is below 3000,
 					// start is negative, the index throws and the catch ends the effect there.
-					int start = (int)(thresh - 3000);
+					int start = thresh - 3000;
 					for (i = start; i < thresh; i++) {
 						Window1.mono[i] = (1f - (i - start) / (3000f)) * Window1.mono[i];	// fade-out
 					}
@@ -897,7 +897,7 @@ namespace Synth {
 						Window1.mono[i] = Window1.mono[i] + resonanceVol * Window1.mono[i - feedbackTime];
 					}
 
-					int start = (int)(thresh - 3000);
+					int start = thresh - 3000;
 					for (i = start; i < thresh; i++) {
 						Window1.mono[i] = (1f - (i - start) / (3000f)) * Window1.mono[i];	// fade-out
 					}
@@ -925,7 +925,7 @@ namespace Synth {
 						Window1.mono[i] = Window1.mono[i] + resonanceVol * Window1.mono[i - feedbackTime];
 					}
 
-					int start = (int)(thresh - 3000);
+					int start = thresh - 3000;
 					for (i = start; i < thresh; i++) {
 						Window1.mono[i] = (1f - (i - start) / (3000f)) * Window1.mono[i];	// fade-out
 					}
@@ -953,7 +953,7 @@ namespace Synth {
 						Window1.mono[i] = Window1.mono[i] + resonanceVol * Window1.mono[i - feedbackTime];
 					}
 
-					int start = (int)(thresh - 3000);
+					int start = thresh - 3000;
 					for (i = start; i < thresh; i++) {
 						Window1.mono[i] = (1f - (i - start) / (3000f)) * Window1.mono[i];	// fade-out
 					}
@@ -981,7 +981,7 @@ namespace Synth {
 						Window1.mono[i] = Window1.mono[i] + resonanceVol * Window1.mono[i - feedbackTime];
 					}
 
-					int start = (int)(thresh - 3000);
+					int start = thresh - 3000;
 					for (i = start; i < thresh; i++) {
 						Window1.mono[i] = (1f - (i - start) / (3000f)) * Window1.mono[i];	// fade-out
 					}
@@ -1010,7 +1010,7 @@ namespace Synth {
 						Window1.mono[i] = Window1.mono[i] + (Window1.mono[i - feedbackTime]);
 					}
 
-					int start = (int)(thresh - 3000);
+					int start = thresh - 3000;
 					for (i = start; i < thresh; i++) {
 						Window1.mono[i] = (1f - (i - start) / (3000f)) * Window1.mono[i];	// fade-out
 					}
@@ -1033,8 +1033,7 @@ namespace Synth {
 							// The delay grows with position and is updated once per period. With a
 							// period of 100 and Shift2 = 0.5, it is 200 samples at the middle of
 							// the note. Before the first update it equals one period.
-							int Veloc = (int)(feedbackTime * 8 * Window1.Shift2[t] * i / SampleDauer);
-							iter = Veloc;
+							iter = (int)(feedbackTime * 8 * Window1.Shift2[t] * i / SampleDauer);
 						}
 						Window1.mono[i] = Window1.mono[i] + (float)(0.7 * (Window1.mono[i - iter]));
 					}

@@ -29,27 +29,27 @@ namespace Synth {
 					double FShiftKopie = FShift;
 
 					omega = 2 * Math.PI * FShiftKopie / SamplesSecond;
-					float cs11 = (float)Math.Cos(omega);
-					float Anteil2 = (float)Math.Sin(omega);
-					float Anteil3 = (float)(Anteil2 / Q);
+					float cos1 = (float)Math.Cos(omega);
+					float sin1 = (float)Math.Sin(omega);
+					float alpha1 = (float)(sin1 / Q);
 
 					if (FShiftKopie > 10000)
 						FShiftKopie = 10000;
 
 					omega = 2 * Math.PI * FShiftKopie / SamplesSecond;
-					cs11 = (float)Math.Cos(omega);
-					Anteil2 = (float)Math.Sin(omega);
-					Anteil3 = (float)(Anteil2 / Q);
+					cos1 = (float)Math.Cos(omega);
+					sin1 = (float)Math.Sin(omega);
+					alpha1 = (float)(sin1 / Q);
 
 					float b0;
 					float b2;
 					float a1;
 					float a2;
 
-					b0 = Anteil2 / 2f / (1f + Anteil3);
-					b2 = -Anteil2 / 2f / (1f + Anteil3);
-					a1 = -2f * cs11 / (1f + Anteil3);
-					a2 = (1f - Anteil3) / (1f + Anteil3);
+					b0 = sin1 / 2f / (1f + alpha1);
+					b2 = -sin1 / 2f / (1f + alpha1);
+					a1 = -2f * cos1 / (1f + alpha1);
+					a2 = (1f - alpha1) / (1f + alpha1);
 
 					int i;
 					for (i = 0; i < SampleDauer; i++)
@@ -73,17 +73,17 @@ namespace Synth {
 								FShiftKopie = 10000;
 
 							omega = 2 * Math.PI * FShiftKopie / SamplesSecond;
-							cs11 = (float)Math.Cos(omega);
-							Anteil2 = (float)Math.Sin(omega);
-							Anteil3 = (float)(Anteil2 / Q);
+							cos1 = (float)Math.Cos(omega);
+							sin1 = (float)Math.Sin(omega);
+							alpha1 = (float)(sin1 / Q);
 
-							b0 = Anteil2 / 2f / (1f + Anteil3);
-							b2 = -Anteil2 / 2f / (1f + Anteil3);
-							a1 = -2f * cs11 / (1f + Anteil3);
-							a2 = (1f - Anteil3) / (1f + Anteil3);
+							b0 = sin1 / 2f / (1f + alpha1);
+							b2 = -sin1 / 2f / (1f + alpha1);
+							a1 = -2f * cos1 / (1f + alpha1);
+							a2 = (1f - alpha1) / (1f + alpha1);
 						}
 
-						// Band-pass biquad normalised by 1 + Anteil3. Input terms read the
+						// Band-pass biquad normalised by 1 + alpha1. Input terms read the
 						// unfiltered kopie and feedback terms read the filtered mono, which is why
 						// the copy comes first and the loop starts at 2.
 						mono[i] = b0 * kopie[i] + b2 * kopie[i - 2] - a1 * mono[i - 1] - a2 * mono[i - 2];
@@ -185,7 +185,7 @@ namespace Synth {
 						for (i = j; i <= Samples; i++)
 						{
 							Dampf = (float)1 - ( (float) (i - j) / 3000);
-							mono[i] = (float)Dampf * mono[i];
+							mono[i] = Dampf * mono[i];
 						}
 
 
@@ -213,8 +213,8 @@ namespace Synth {
 
 					LFO3.Track = t;
 
-					float Alpha;
-					Alpha = (float)(200.0 / SampleDauer);
+					float alphastep;
+					alphastep = (float)(200.0 / SampleDauer);
 
 					EdelayKopie = (float)(0.96 * DelayBack[t]);
 
@@ -254,9 +254,9 @@ namespace Synth {
 
 					for (i = dtime; i < SampleDauer; i++)
 					{
-						// Alpha maps the note onto envelope positions 0 to 200, and the LFO scales
+						// alphastep maps the note onto envelope positions 0 to 200, and the LFO scales
 						// the gain by 1 plus or minus Shift.
-						EdEhilf = (float)((1 + Shift * LFO3.sample[t, i]) * alpha[t, 5, (int)(Alpha * i)]);
+						EdEhilf = (float)((1 + Shift * LFO3.sample[t, i]) * alpha[t, 5, (int)(alphastep * i)]);
 
 
 						mono[i] = mono[i] + EdEhilf * kopie[i - dtime] + EdelayKopie * mono[i - 1];
@@ -280,12 +280,12 @@ namespace Synth {
 
 					float Shift;
 					float Erg;
-					float Quad;
+					float Rate;
 					float EdE;
 					float Wert;
 
-					float Alpha, Alpha0;
-					Alpha = (float)(Alphafaktor / SampleDauer);
+					float alphastep, Alpha0;
+					alphastep = (float)(Alphafaktor / SampleDauer);
 
 					Alpha0 = (float)(0.96 * DelayBack[t]);
 					EdE = (float)(0.05 * DelayEnv[t]);
@@ -296,7 +296,7 @@ namespace Synth {
 					K1 = 0;
 					K2 = 0;
 
-					Quad = 1;
+					Rate = 1;
 					Erg = (float)DelayWet[t];
 
 					int ip;
@@ -321,13 +321,13 @@ namespace Synth {
 						kopie[i] = mono[i] / 2;
 					}
 
-					Quad = Quad = (float)(1 - (EdE * (alpha[t, 5, 0] - 0.5)));
-					// Read pointer advancing by Quad per sample. Above 1 it reads faster and
+					Rate = (float)(1 - (EdE * (alpha[t, 5, 0] - 0.5)));
+					// Read pointer advancing by Rate per sample. Above 1 it reads faster and
 					// raises pitch, and below 1 it lowers it.
 					K1 = delay - 1;
 					for (i = delay; i <= SampleDauer; i++)
 					{
-						K1 = K1 + Quad;
+						K1 = K1 + Rate;
 						ip = (int)K1;
 						dp = K1 - ip;
 						if (ip < 88000)
@@ -336,10 +336,10 @@ namespace Synth {
 							mono[i] = 0;
 
 						if (i % 100 == 0)
-							Quad = (float)(1 - Erg * (Shift * LFO3.sample[t, i] - EdE * alpha[t, 5, (int)(Alpha * i)]));
+							Rate = (float)(1 - Erg * (Shift * LFO3.sample[t, i] - EdE * alpha[t, 5, (int)(alphastep * i)]));
 					}
 
-					Quad = Quad = (float)(1 + (EdE * (alpha[t, 5, 0] - 0.5)));
+					Rate = (float)(1 + (EdE * (alpha[t, 5, 0] - 0.5)));
 					K2 = delay - 1;
 
 					// The second pass uses rate Wert, whose LFO term has the opposite sign to the
@@ -357,7 +357,7 @@ namespace Synth {
 
 
 						if (i % 100 == 0)
-							Wert = (float)(1 + Erg * (Shift * LFO3.sample[t, i] + EdE * alpha[t, 5, (int)(Alpha * i)]));
+							Wert = (float)(1 + Erg * (Shift * LFO3.sample[t, i] + EdE * alpha[t, 5, (int)(alphastep * i)]));
 					}
 				}
 				catch { ; };
@@ -380,7 +380,7 @@ namespace Synth {
 						// SampleDauer.
 						for (i = SampleDauer; i < 88200; i++)
 						{
-							ReRaw[i] = 0; ;
+							ReRaw[i] = 0;
 							LiRaw[i] = 0;
 						}
 					}
@@ -398,7 +398,7 @@ namespace Synth {
 						}
 						for (i = SampleDauer; i < 88200; i++)
 						{
-							ReRaw[i] = 0; ;
+							ReRaw[i] = 0;
 							LiRaw[i] = 0;
 						}
 					}
