@@ -78,7 +78,7 @@ namespace Synth
                 // values taken as shares of SampleDauer, so Summe must not be zero. Example: 1, 1,
                 // 2, 0 with SampleDauer 40000 gives 10000 attack samples.
                 double Summe = Adsr.Attack[t, 1] + Adsr.Decay[t, 1] + Adsr.Sustain[t, 1] + Adsr.Release[t, 1];
-                timeWavetable = SampleDauer * Adsr.Attack[t, 1] / Summe;
+                timeWavetable = (double)SampleDauer * Adsr.Attack[t, 1] / Summe;
                 i = (int)(timeWavetable / lange);
                 if (i < 1) i = 1;
                 // k runs to i inclusive, so i + 1 periods are written. Weight a1 falls linearly
@@ -97,7 +97,7 @@ namespace Synth
                 //Decay
 
                 p1 = k - 1;
-                timeWavetable = SampleDauer * Adsr.Decay[t, 1] / Summe;
+                timeWavetable = (double)SampleDauer * Adsr.Decay[t, 1] / Summe;
                 i = (int)(timeWavetable / lange);
 
                 // Each stage starts on the last period of the previous stage and overwrites it, so
@@ -120,7 +120,7 @@ namespace Synth
                 //Sustain
 
                 p1 = k - 1;
-                timeWavetable = SampleDauer * Adsr.Sustain[t, 1] / Summe;
+                timeWavetable = (double)SampleDauer * Adsr.Sustain[t, 1] / Summe;
                 i = (int)(timeWavetable / lange);
 
                 p2 = p1 * lange;
@@ -140,7 +140,7 @@ namespace Synth
 
                 //Release
                 p1 = k - 1;
-                timeWavetable = SampleDauer * Adsr.Release[t, 1] / Summe;
+                timeWavetable = (double)SampleDauer * Adsr.Release[t, 1] / Summe;
                 i = (int)(timeWavetable / lange);
 
                 p2 = p1 * lange;
