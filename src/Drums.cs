@@ -193,15 +193,15 @@ namespace Synth
                     BinaryReader br = new BinaryReader(fs);
                     long len = fs.Length;
                     char[] chunkID = new char[] { 'R', 'I', 'F', 'F' };
-                    string str1 = "";
+                    string chunkName = "";
                     char[] format = new char[] { 'W', 'A', 'V', 'E' };
-                    string str2 = "";
+                    string formatName = "";
 
                     fs.Position = 0;
                     chunkID = br.ReadChars(4);
                     for (t = 0; t <= 3; t++)
                     {
-                        str1 = str1 + chunkID[t];
+                        chunkName = chunkName + chunkID[t];
                     }
                     fs.Position = 4;
                     chunkSz = br.ReadInt32();
@@ -209,13 +209,13 @@ namespace Synth
                     format = br.ReadChars(4);
                     for (t = 0; t <= 3; t++)
                     {
-                        str2 = str2 + format[t];
+                        formatName = formatName + format[t];
                     }
                     fs.Position = 12;
                     chunkID = br.ReadChars(4);
                     for (t = 0; t <= 3; t++)
                     {
-                        str1 = str1 + chunkID[t];
+                        chunkName = chunkName + chunkID[t];
                     }
                     fs.Position = 16;
                     chunkSz = br.ReadInt32();
@@ -242,22 +242,22 @@ namespace Synth
                     // bytes. With chunkSz 16 the data chunk ID is at 36 and the samples begin 8
                     // bytes later, at 44.
                     data_start = 12 + chunkSz + 8;
-                    str1 = "";
+                    chunkName = "";
                     char[] data = new char[] { 'd', 'a', 't', 'a' };
                     fs.Position = data_start;
                     data = br.ReadChars(4);
                     for (t = 0; t <= 3; t++)
                     {
-                        str1 = str1 + data[t];
+                        chunkName = chunkName + data[t];
                     }
                     // Other chunks before the data chunk (e.g. LIST) are skipped by their size,
                     // padded to an even count.
-                    while (str1 != "data")
+                    while (chunkName != "data")
                     {
                         fs.Position = data_start + 4;
                         fs.Position = data_start + 8 + (br.ReadUInt32() + 1) / 2 * 2;
                         data_start = (int)fs.Position;
-                        str1 = new string(br.ReadChars(4));
+                        chunkName = new string(br.ReadChars(4));
                     }
                     fs.Position = 34;
                     wBits = br.ReadInt16();
