@@ -402,7 +402,7 @@ namespace Synth {
 				int lange = (int)(44100f / 5f);
 
 
-				int num1 = (int)Window1.Freq[1];
+				int Perioden = (int)Window1.Freq[1];
 				float alphastep = (float)(Window1.Alphafaktor / SampleDauer);
 
 
@@ -410,7 +410,7 @@ namespace Synth {
 				if (Window1.Freq[n] > 20000) return;
 
 				lange = (int)(SamplesSecound / (F1 * Window1.Relativ[t, n]));
-				num1 = (SampleLange / lange);
+				Perioden = (SampleLange / lange);
 
 				int halb = lange / 4;
 				int halb2 = lange - halb;
@@ -531,7 +531,7 @@ namespace Synth {
 					}
 				}
 
-				for (k = 0; k <= num1; k++) {
+				for (k = 0; k <= Perioden; k++) {
 					// Damping for each period comes from the sym envelope. The step (1 - gam) is
 					// scaled by lange / 200 and capped at 0.99, which keeps gam at 0.01 or above.
 					// With lange 100, an envelope value of 0.8 gives gam 0.9.
@@ -550,7 +550,7 @@ namespace Synth {
 						Window1.sample[n, k * lange + a] = pm[a];
 					}
 				}
-				for (a = num1 * lange + lange; a < Window1.Samples; a++) {
+				for (a = Perioden * lange + lange; a < Window1.Samples; a++) {
 					Window1.sample[n, a] = 0f;
 				}
 			}
@@ -574,14 +574,14 @@ namespace Synth {
 				int lange = (int)(44100f / 5f);
 
 
-				int num1 = (int)Window1.Freq[1];
+				int Perioden = (int)Window1.Freq[1];
 				float alphastep = (float)(Window1.Alphafaktor / SampleDauer);
 
 
 				if (Window1.Freq[n] > 20000) return;
 
 				lange = (int)(SamplesSecound / (F1 * Window1.Relativ[t, n]));
-				num1 = (SampleLange / lange);
+				Perioden = (SampleLange / lange);
 
 				int halb = lange / 4;
 				int halb2 = lange - halb;
@@ -717,7 +717,7 @@ namespace Synth {
 				// Any exception ends the render early and keeps what was written; the tail is
 				// still cleared below.
 				try {
-					for (k = 0; k <= num1; k++) {
+					for (k = 0; k <= Perioden; k++) {
 						faktor = (float)Window1.Adsr.sym[t, 1, (int)(alphastep * (k * lange))];
 						amp2 = 1f - faktor;
 						amp2 = amp2 * HM2;
@@ -740,7 +740,7 @@ namespace Synth {
 					}
 				} catch {
 				}
-				for (a = num1 * lange + lange; a < Window1.Samples; a++) {
+				for (a = Perioden * lange + lange; a < Window1.Samples; a++) {
 					Window1.sample[n, a] = 0f;
 				}
 			}
@@ -754,7 +754,7 @@ namespace Synth {
 			private void AutoShape(int t, double F, int SampleDauer) {
 				int i;
 				int lange = (int)(Window1.SamplesSecond / F);
-				int num1 = (SampleDauer / lange);
+				int Perioden = (SampleDauer / lange);
 
 				float spitz = 0f;
 
@@ -817,7 +817,7 @@ namespace Synth {
 				// guard index <= 401, reads go up to index 402.
 				float hilf = (float)(FDigital / 110d);
 
-				int num1 = SampleLange / Window1.lange;
+				int Perioden = SampleLange / Window1.lange;
 				for (a = 0; a <= Window1.lange; a++) {
 					index = (int)(hilf * a);
 					if (index <= 401) {
@@ -827,15 +827,15 @@ namespace Synth {
 						Window1.sample[n, a] = 0f;
 				}
 
-				// This copies the first period num1 - 1 times, and each copy overwrites the extra
+				// This copies the first period Perioden - 1 times, and each copy overwrites the extra
 				// value at a = lange.
-				for (i = 1; i < num1; i++) {
+				for (i = 1; i < Perioden; i++) {
 					for (a = 0; a <= Window1.lange; a++) {
 						Window1.sample[n, i * Window1.lange + a] = Window1.sample[n, a];
 					}
 				}
 
-				for (a = Window1.lange * num1; a <= SampleLange; a++) {
+				for (a = Window1.lange * Perioden; a <= SampleLange; a++) {
 					Window1.sample[n, a] = 0f;
 				}
 			}
@@ -860,7 +860,7 @@ namespace Synth {
 
 				float hilf = (float)(FDigital / 110d);
 
-				int num1 = SampleLange / Window1.lange;
+				int Perioden = SampleLange / Window1.lange;
 
 				for (a = 0; a < Window1.lange; a++) {
 					index = (int)(hilf * a);
@@ -872,7 +872,7 @@ namespace Synth {
 					Window1.Wtb[2, a] = Window1.Wavetable[t, 2, index] + diff * (hilf * a - index);
 				}
 
-				for (j = 0; j < num1; j++) {
+				for (j = 0; j < Perioden; j++) {
 					for (a = 0; a < Window1.lange; a++) {
 						x2 = j * Window1.lange + a;
 						x = 1f- (float)x2 / (float)SampleLange;
@@ -880,7 +880,7 @@ namespace Synth {
 					}
 				}
 
-				for (a = Window1.lange * num1; a <= SampleLange; a++) {
+				for (a = Window1.lange * Perioden; a <= SampleLange; a++) {
 					Window1.sample[n, a] = 0f;
 				}
 			}
